@@ -1,0 +1,43 @@
+using NodeCanvas.Framework;
+using ParadoxNotion.Design;
+using ValneRen;
+using System;
+
+namespace Cars.SMActionTasks.SytavanPrefActions
+{
+    /// <summary>
+    /// Stores a fixed bool under the key resolved from category and enum member name.
+    /// </summary>
+    [Category("SytavanPref Actions")]
+    public class ValneRenSetBoolActionTask : ActionTask
+    {
+        // Old PlayerPref Stuff, since we know what Enum keys we are using ahead of time you can just give them a Key and value
+        public SytavanPrefKeyCategory category;
+        public string enumKeyName;
+        public int enumKeyIndex;
+
+        private Enum key;
+
+        [RequiredField]
+        public bool _desiredValue;
+
+        protected override string OnInit()
+        {
+            // The key is resolved once at init; an unknown member name makes Enum.Parse throw.
+            key = (Enum)Enum.Parse(SytavanPrefProvider.GetKeyType(category), enumKeyName);
+            return base.OnInit();
+        }
+
+        protected override void OnExecute()
+        {
+            // The value is written only when it differs from the stored one.
+            if (PlayerPrefsAdapter.GetBool(key) != _desiredValue)
+            {
+                PlayerPrefsAdapter.SetBool(key, _desiredValue);
+            }
+            
+            base.OnExecute();
+            EndAction(true);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ICSharpCode.SharpZipLib.Core
+{
+
+    /// <summary>
+    /// Delegate invoked when a directory failure is detected.
+    /// </summary>
+    public delegate void DirectoryFailureHandler(object sender, ScanFailureEventArgs e);
+}

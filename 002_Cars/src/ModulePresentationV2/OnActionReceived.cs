@@ -1,0 +1,26 @@
+using ConditionsV2;
+using UnityEngine.UI;
+using Util;
+
+namespace ModulePresentationV2
+{
+	/// <summary>
+	/// Active condition evaluated every time the listenable invokes its registered action.
+	/// </summary>
+	public class OnActionReceived : AbstractActiveCondition
+	{
+		public OnActionReceived(IActionListenable actionListenable, int resolutionCode = 0) : base(resolutionCode)
+		{
+			actionListenable.AddActionListener (MeetCondition);
+		}
+
+		private void MeetCondition()
+		{
+			Evaluate ();
+		}
+
+		protected override void CleanupConditions ()
+		{
+		}
+	}
+}

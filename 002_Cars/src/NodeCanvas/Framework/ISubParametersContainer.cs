@@ -1,0 +1,11 @@
+using UnityEngine;
+using ParadoxNotion;
+using ParadoxNotion.Design;
+
+namespace NodeCanvas.Framework
+{
+    public interface ISubParametersContainer
+    {
+        BBParameter[] GetIncludeParseParameters();
+    }
+}

@@ -1,0 +1,7 @@
+namespace NodeCanvas.Framework
+{
+    public interface ISubTasksContainer
+    {
+        Task[] GetTasks();
+    }    
+}

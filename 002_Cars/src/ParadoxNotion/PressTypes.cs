@@ -1,0 +1,9 @@
+namespace ParadoxNotion
+{
+	public enum PressTypes
+	{
+		Down,
+		Up,
+		Pressed
+	}
+}

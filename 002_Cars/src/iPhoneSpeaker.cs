@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// These methods have empty bodies, so calling them does nothing.
+/// </summary>
+public class iPhoneSpeaker : MonoBehaviour {
+    public static void ForceToSpeaker() {}
+    public static void ReturnSpeakerDefaults() {}
+}
