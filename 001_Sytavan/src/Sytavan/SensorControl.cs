@@ -224,7 +224,7 @@ namespace Sytavan
 		/// </summary>
 		private void Toy_ReceivedAsyncMessage(object sender, ToyReceivedAsyncMessageEventArgs e)
 		{
-			if (e.AsyncMessage.Type != AsyncMessage.MessageType.SensorData || SensorDataReceieved == null)
+			if (e.AsyncMessage.Type != AsyncMessage.AsyncMessageType.Sensor || SensorDataReceieved == null)
 				return;
 
 			IDictionary<SensorDataType, AbstractSensorData> receievedSensors = new Dictionary<SensorDataType, AbstractSensorData>();

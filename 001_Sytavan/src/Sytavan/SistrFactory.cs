@@ -105,8 +105,7 @@ namespace Sytavan
 			}
 			string args = splitString[1];
 
-			// An empty args part, as in "c:x(", would throw here because of the index -1.
-			if (args[args.Length - 1] != ')')
+			if (args.Length == 0 || args[args.Length - 1] != ')')
 			{
 				DLog.Error("Could not build Sistr, args string is missing closing parenthesis");
 				return null;

@@ -5,6 +5,7 @@ namespace Sytavan
 {
 	/// <summary>
 	/// Connection lifecycle. MainAppCorrupt is a separate terminal state, apart from FailedConnect.
+	/// The states after it are those the car reports with toychangedstate once connected.
 	/// </summary>
 	public enum ToyState
 	{
@@ -13,7 +14,20 @@ namespace Sytavan
 		Connected,
 		FailedConnect,
 		Disconnecting,
-		MainAppCorrupt
+		MainAppCorrupt,
+		None,
+		NotConnected,
+		Initialized,
+		Handshook,
+		ProtocolRevalidated,
+		Ready,
+		FirmwareUpdate,
+		Upgrading,
+		LPMode,
+		RawMotor,
+		FForce,
+		Pluggedin,
+		ShuttingDown
 	}
 
 	/// <summary>

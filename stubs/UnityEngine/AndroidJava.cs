@@ -1,0 +1,80 @@
+// Stand-in for the engine's Java bridge on Android: only the calls the project makes, answered from
+// settings (the Wi-Fi SSID from CARS_WIFI_SSID, as Android reports it, in quotes).
+using System;
+
+namespace UnityEngine
+{
+	public class AndroidJavaObject : IDisposable
+	{
+		public AndroidJavaObject(string className, params object[] args)
+		{
+			ClassName = className;
+		}
+
+		public string ClassName { get; private set; }
+
+		public T Call<T>(string methodName, params object[] args)
+		{
+			return (T)Answer(ClassName + "." + methodName, args);
+		}
+
+		public void Call(string methodName, params object[] args)
+		{
+			Answer(ClassName + "." + methodName, args);
+		}
+
+		public T GetStatic<T>(string fieldName)
+		{
+			return (T)Answer(ClassName + "." + fieldName, new object[0]);
+		}
+
+		public T CallStatic<T>(string methodName, params object[] args)
+		{
+			return (T)Answer(ClassName + "." + methodName, args);
+		}
+
+		public void CallStatic(string methodName, params object[] args)
+		{
+			Answer(ClassName + "." + methodName, args);
+		}
+
+		private static object Answer(string member, object[] args)
+		{
+			switch (member)
+			{
+				case "com.unity3d.player.UnityPlayer.currentActivity":
+					return new AndroidJavaObject("android.app.Activity");
+				case "android.app.Activity.getSystemService":
+					return new AndroidJavaObject("android.net.wifi.WifiManager");
+				case "android.net.wifi.WifiManager.getConnectionInfo":
+					return new AndroidJavaObject("android.net.wifi.WifiInfo");
+				case "android.net.wifi.WifiInfo.getSSID":
+					return "\"" + Application.Setting("CARS_WIFI_SSID", "HomeNetwork") + "\"";
+			}
+			throw new NotSupportedException("Java call not known to the engine stand-in: " + member);
+		}
+
+		public void Dispose()
+		{
+		}
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className)
+		{
+		}
+	}
+}
+
+namespace AOT
+{
+	/// <summary>Marks a method that native code calls back; only the engine's ahead-of-time compiler reads it.</summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class MonoPInvokeCallbackAttribute : Attribute
+	{
+		public MonoPInvokeCallbackAttribute(Type type)
+		{
+		}
+	}
+}
