@@ -56,7 +56,7 @@ namespace Sytavan.Bridge {
             _eventQueue.AppExiting += EventQueue_AppExiting;
 
 
-			SCB_registerReceivedSistrCallback (SistrReceived);
+			SCB_registerReceivedSistrCallback (SistrReceivedCallback);
 
 #if UNITY_ANDROID
 			using (AndroidJavaClass unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
@@ -75,7 +75,7 @@ namespace Sytavan.Bridge {
             if (!_initialized)
                 return;
             
-            SCB_unregisterReceivedSistrCallback(SistrReceived);
+            SCB_unregisterReceivedSistrCallback(SistrReceivedCallback);
             _eventQueue.AppExiting -= EventQueue_AppExiting;     
 			SCB_SDKFinal();
             _initialized = false;
@@ -287,7 +287,7 @@ namespace Sytavan.Bridge {
 		/// </summary>
 		public static void Pause()
         {
-			SCB_unregisterReceivedSistrCallback(SistrReceived);
+			SCB_unregisterReceivedSistrCallback(SistrReceivedCallback);
             _eventQueue.AppExiting -= EventQueue_AppExiting;
         }
 
@@ -297,13 +297,13 @@ namespace Sytavan.Bridge {
 		/// </summary>
 		public static void Resume() 
 		{
-			SCB_registerReceivedSistrCallback(SistrReceived);
+			SCB_registerReceivedSistrCallback(SistrReceivedCallback);
             _eventQueue.AppExiting += EventQueue_AppExiting;
 		}
 
         private static void EventQueue_AppExiting(object sender, EventArgs e) 
 		{
-            SCB_unregisterReceivedSistrCallback(SistrReceived);
+            SCB_unregisterReceivedSistrCallback(SistrReceivedCallback);
             _eventQueue.AppExiting -= EventQueue_AppExiting;
             SCB_SDKFinal();
             _initialized = false;
@@ -348,6 +348,9 @@ namespace Sytavan.Bridge {
         private static extern void SCB_SDKFinal();
 
 		private delegate void SistrReceivedHandler(IntPtr sistrObject, string sistr);
+
+		// One delegate for the native side to hold: kept alive here, and the same one unregistered.
+		private static readonly SistrReceivedHandler SistrReceivedCallback = SistrReceived;
 
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
         private static extern void SCB_registerReceivedSistrCallback(SistrReceivedHandler callback);

@@ -85,7 +85,7 @@ namespace Sytavan.Debug
                 }
                 else
                 {
-                    NativeBridge.SendSistr(SistrFactory.MakeSistr('b', "setlogs", null));
+                    NativeBridge.SendSistr(SistrFactory.MakeSistr('b', "setlogs", new System.Collections.Generic.Dictionary<string, string> { { "disable", "1" } }));
                 }
             }
         }
