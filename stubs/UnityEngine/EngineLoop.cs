@@ -14,6 +14,7 @@ namespace UnityEngine
 		private static readonly List<Object> _live = new List<Object>();
 		private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
 		private static readonly List<KeyValuePair<Object, float>> _toDestroy = new List<KeyValuePair<Object, float>>();
+		private static readonly List<Action> _nextFrame = new List<Action>();
 		private static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> _messages = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
 
 		/// <summary>Seconds of game time one frame lasts.</summary>
@@ -37,7 +38,7 @@ namespace UnityEngine
 		#region Messages
 
 		/// <summary>Calls a message by name on a component: private ones and those of base classes too.</summary>
-		public static object Send(Component target, string message, params object[] args)
+		public static object Send(Object target, string message, params object[] args)
 		{
 			var method = Find(target.GetType(), message, args.Length);
 			if (method == null)
@@ -121,6 +122,11 @@ namespace UnityEngine
 		public static void Frame(float seconds = -1f)
 		{
 			Time.Advance(seconds < 0 ? FrameSeconds : seconds);
+			Input.BeginFrame();
+			var pending = _nextFrame.ToList();
+			_nextFrame.Clear();
+			foreach (var action in pending)
+				action();
 			foreach (var c in Behaviours().Where(c => !c._started).ToList())
 			{
 				if (c._destroyed || !c._enabledCalled)
@@ -141,6 +147,12 @@ namespace UnityEngine
 				_toDestroy.Remove(pair);
 				DestroyNow(pair.Key);
 			}
+		}
+
+		/// <summary>Work the engine finishes at the start of the next frame (asynchronous loads).</summary>
+		internal static void NextFrame(Action action)
+		{
+			_nextFrame.Add(action);
 		}
 
 		public static void Frames(int count)
@@ -200,8 +212,10 @@ namespace UnityEngine
 		{
 			Quit();
 			_live.Clear();
+			_nextFrame.Clear();
 			Errors.Clear();
 			Time.Reset();
+			SceneManagement.SceneManager.Reset();
 		}
 
 		#endregion

@@ -76,6 +76,16 @@ namespace UnityEngine
 				EngineLoop.ScheduleDestroy(obj, t);
 		}
 
+		public static void DestroyObject(Object obj)
+		{
+			Destroy(obj, 0f);
+		}
+
+		public static void DestroyObject(Object obj, float t)
+		{
+			Destroy(obj, t);
+		}
+
 		public static void DestroyImmediate(Object obj)
 		{
 			if (!IsNull(obj))
@@ -86,7 +96,11 @@ namespace UnityEngine
 		{
 			var go = target as GameObject ?? (target as Component)?.gameObject;
 			if (go != null)
-				go.transform.root.gameObject._dontDestroyOnLoad = true;
+			{
+				go = go.transform.root.gameObject;
+				go._dontDestroyOnLoad = true;
+				go._scene = "DontDestroyOnLoad";
+			}
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
@@ -120,6 +134,7 @@ namespace UnityEngine
 		internal readonly List<Component> _components = new List<Component>();
 		internal bool _activeSelf = true;
 		internal bool _dontDestroyOnLoad;
+		internal string _scene = SceneManagement.SceneManager.Current;
 		private readonly Transform _transform;
 
 		public GameObject() : this("New Game Object")
@@ -148,6 +163,11 @@ namespace UnityEngine
 		public string tag { get; set; } = "Untagged";
 
 		public int layer { get; set; }
+
+		public SceneManagement.Scene scene
+		{
+			get { return new SceneManagement.Scene { _name = _transform.root.gameObject._scene }; }
+		}
 
 		public bool activeSelf
 		{
@@ -233,6 +253,13 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>()
 		{
 			return GetComponentsInChildren<T>(false);
+		}
+
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+		{
+			return _transform.SelfAndDescendants()
+				.Where(t => includeInactive || t.gameObject.activeInHierarchy)
+				.SelectMany(t => t.gameObject.GetComponents(type)).ToArray();
 		}
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive)

@@ -1,8 +1,81 @@
-// Stand-in for the engine's UI controls (UnityEngine.UI).
+// Stand-in for the engine's UI controls (UnityEngine.UI). Controls keep their values and raise
+// onValueChanged only when the value changes; the host clicks buttons with onClick.Invoke().
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine
+{
+	public class Sprite : Object
+	{
+	}
+
+	public class CanvasGroup : Behaviour
+	{
+		public float alpha { get; set; } = 1f;
+		public bool interactable { get; set; } = true;
+		public bool blocksRaycasts { get; set; } = true;
+	}
+}
+
 namespace UnityEngine.UI
 {
-	public class Text : MonoBehaviour
+	public class Graphic : MonoBehaviour
+	{
+		public Color color { get; set; } = Color.white;
+	}
+
+	public class Text : Graphic
 	{
 		public string text { get; set; } = string.Empty;
+	}
+
+	public class Image : Graphic
+	{
+		public Sprite sprite { get; set; }
+		public float fillAmount { get; set; } = 1f;
+	}
+
+	public class Selectable : MonoBehaviour
+	{
+		public bool interactable { get; set; } = true;
+	}
+
+	public class Button : Selectable
+	{
+		[Serializable]
+		public class ButtonClickedEvent : UnityEvent
+		{
+		}
+
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+	}
+
+	public class Slider : Selectable
+	{
+		[Serializable]
+		public class SliderEvent : UnityEvent<float>
+		{
+		}
+
+		private float _value;
+
+		public float minValue { get; set; }
+		public float maxValue { get; set; } = 1f;
+		public bool wholeNumbers { get; set; }
+		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+
+		/// <summary>Clamped to minValue..maxValue (and rounded with wholeNumbers); raises onValueChanged when it changes.</summary>
+		public float value
+		{
+			get { return _value; }
+			set
+			{
+				var v = Mathf.Clamp(wholeNumbers ? Mathf.Round(value) : value, minValue, maxValue);
+				if (v == _value)
+					return;
+				_value = v;
+				onValueChanged.Invoke(v);
+			}
+		}
 	}
 }

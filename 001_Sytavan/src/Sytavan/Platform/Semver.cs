@@ -18,6 +18,12 @@ namespace Sytavan.Platform
       }
     }
 
+    public int Major { get { return _parts [0]; } }
+
+    public int Minor { get { return _parts [1]; } }
+
+    public int Patch { get { return _parts [2]; } }
+
     public override string ToString ()
     {
       return string.Join (".", Array.ConvertAll (_parts, p => p.ToString ()));
