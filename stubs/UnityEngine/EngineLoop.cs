@@ -25,6 +25,16 @@ namespace UnityEngine
 
 		public static bool IsQuitting { get; private set; }
 
+		/// <summary>A prefab asset: an active object outside every scene, which gets no messages
+		/// and is not found; Instantiate makes scene objects of it.</summary>
+		public static GameObject Prefab(string name)
+		{
+			var go = new GameObject(name);
+			go._asset = true;
+			go._scene = null;
+			return go;
+		}
+
 		internal static void Register(Object o)
 		{
 			_live.Add(o);
@@ -32,7 +42,7 @@ namespace UnityEngine
 
 		internal static IEnumerable<T> Live<T>() where T : Object
 		{
-			return _live.Where(o => !o._destroyed).OfType<T>().ToList();
+			return _live.Where(o => !o._destroyed && !((o as GameObject ?? (o as Component)?.gameObject)?.transform.root.gameObject._asset ?? false)).OfType<T>().ToList();
 		}
 
 		#region Messages

@@ -134,6 +134,7 @@ namespace UnityEngine
 		internal readonly List<Component> _components = new List<Component>();
 		internal bool _activeSelf = true;
 		internal bool _dontDestroyOnLoad;
+		internal bool _asset;
 		internal string _scene = SceneManagement.SceneManager.Current;
 		private readonly Transform _transform;
 
@@ -179,7 +180,7 @@ namespace UnityEngine
 			get
 			{
 				for (var t = _transform; t != null; t = t.parent)
-					if (!t.gameObject._activeSelf)
+					if (!t.gameObject._activeSelf || t.gameObject._asset)
 						return false;
 				return !_destroyed;
 			}
@@ -214,6 +215,7 @@ namespace UnityEngine
 		internal static Component Attach(GameObject go, Type componentType)
 		{
 			var c = (Component)Activator.CreateInstance(componentType, true);
+			Cloner.InitDefaults(c, 0);
 			c._gameObject = go;
 			go._components.Add(c);
 			EngineLoop.Register(c);
@@ -653,6 +655,33 @@ namespace UnityEngine
 					if (!Serialized(f))
 						continue;
 					f.SetValue(target, CopyValue(f.GetValue(source), map));
+				}
+			}
+		}
+
+		/// <summary>As the engine's serializer does, a serialized array, list, string or serializable
+		/// class left null gets an empty value.</summary>
+		internal static void InitDefaults(object target, int depth)
+		{
+			for (var type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+			{
+				foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!Serialized(f) || f.GetValue(target) != null)
+						continue;
+					var t = f.FieldType;
+					if (t.IsArray)
+						f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+					else if (t == typeof(string))
+						f.SetValue(target, string.Empty);
+					else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+						f.SetValue(target, Activator.CreateInstance(t));
+					else if (depth < 7 && t.IsClass && t.IsSerializable && !t.FullName.StartsWith("System.") && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
+					{
+						var value = Activator.CreateInstance(t);
+						InitDefaults(value, depth + 1);
+						f.SetValue(target, value);
+					}
 				}
 			}
 		}

@@ -25,13 +25,13 @@ namespace Behaviours
             else if (Input.GetKeyUp(KeyCode.Escape) && _backKeyPressed)
             {
                 // Pushed listeners are one-shot: the most recent is popped and run. The default
-                // listener runs only when the stack is empty, and it must have been set.
+                // listener, if one was set, runs only when the stack is empty.
                 if (_consumers.Count > 0)
                 {
                     Action action = _consumers.Pop();
                     action();
                 }
-                else
+                else if (_defaultListener != null)
                 {
                     _defaultListener();
                 }
