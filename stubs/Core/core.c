@@ -83,13 +83,14 @@ static void load_defaults(void)
     set_default("model", "CARS_TOY_MODEL", "1");
     set_default("statsid", "CARS_TOY_STATS_ID", "16");
     set_default("macaddress", "CARS_TOY_MAC", "C0:FF:EE:00:1A:2B");
-    set_default("wifimac", "CARS_TOY_WIFI_MAC", "C0:FF:EE:00:1A:2C");
+    set_default("wifimac", "CARS_TOY_WIFI_MAC", "192,255,238,0,26,44");
     set_default("pendingupdates", "CARS_TOY_PENDING_UPDATES", "none");
     set_default("mcustatus", "CARS_TOY_MCU_STATUS", "1");
     set_default("audiocrc", "CARS_TOY_AUDIO_CRC", "0");
     set_default("animationcrc", "CARS_TOY_ANIMATION_CRC", "0");
     set_default("lastfile", "CARS_TOY_LAST_FILE", "0");
     set_default("fail", "CARS_TOY_FAIL", "");
+    set_default("bluetooth", "CARS_PHONE_BLUETOOTH", "on");
     set_value("volume", "128");
     set_value("filter", "");
     set_value("logs", "off");
@@ -277,6 +278,8 @@ static int bridge(void *toy, const sistr *s, char **out, int *out_length)
         set_value("scanning", "1");
         if (linked_toy == NULL && passes_filter(value("name")))
             send_text(NULL, "b:toyfound(ds=%s/%s/%s;)", value("name"), value("address"), value("rssi"));
+    } else if (strcmp(s->name, "getbthstate") == 0) {
+        send_text(NULL, "b:getbthstate(state=%s;)", value("bluetooth"));
     } else if (strcmp(s->name, "stoplookfortoys") == 0) {
         set_value("scanning", "0");
     } else if (strcmp(s->name, "connecttoyds") == 0) {
@@ -478,7 +481,8 @@ const char *CoreStub_record(int index)
     return index >= 0 && index < record_count ? records[index] : NULL;
 }
 
-/* The car does something on its own. "captouch" (value: hood, ldoor, rdoor, roof, trunk),
+/* The car does something on its own. "advertise" reports it again to a search that runs;
+ * "captouch" (value: hood, ldoor, rdoor, roof, trunk),
  * "collision" and "maneuver" (value: straightaway, donutleft, ...) are sent only when the app
  * turned them on; "sensor" (value: "loc=1,2;vel=0,1") only while sensors stream; "drop" loses the
  * link; "text" sends the value as it is. Returns 0 if something was sent. */
@@ -486,6 +490,12 @@ int CoreStub_push(const char *event, const char *text)
 {
     static const char *maneuvers[] = { "", "straightaway", "donutleft", "donutright", "turnleft", "turnright", "upsidedown" };
     void *toy = linked_toy;
+    if (strcmp(event, "advertise") == 0) {
+        if (toy != NULL || strcmp(value("scanning"), "1") != 0 || !passes_filter(value("name")))
+            return -1;
+        send_text(NULL, "b:toyfound(ds=%s/%s/%s;)", value("name"), value("address"), value("rssi"));
+        return 0;
+    }
     if (toy == NULL)
         return -2;
     if (strcmp(event, "captouch") == 0 && strcmp(value("enablecaptouch.enable"), "1") == 0)

@@ -142,7 +142,9 @@ namespace UnityEngine
 				if (c._destroyed || !c._enabledCalled)
 					continue;
 				c._started = true;
-				Send(c, "Start");
+				var routine = Send(c, "Start") as IEnumerator;
+				if (routine != null && !c._destroyed)
+					StartCoroutine((MonoBehaviour)c, routine);
 			}
 			foreach (var c in Behaviours().Where(c => c._started).ToList())
 				if (c._enabledCalled && !c._destroyed)

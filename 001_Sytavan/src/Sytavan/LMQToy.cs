@@ -271,6 +271,10 @@ namespace Sytavan
            
         }
 
+        public void SetPowerOptions(LMQPowerOptions powerOptions) {
+            SetPowerOptions((PowerOptions)powerOptions);
+        }
+
         public void GetPowerOptions()
         {
             var sistr = SistrFactory.MakeCommandSistr("getpoweroptions");

@@ -7,6 +7,9 @@ namespace Sytavan {
         public NamePrefixToyFilter(string[] namePrefixes) {
 			_prefixes = namePrefixes;
         }
+
+        public NamePrefixToyFilter(string namePrefix) : this(new[] { namePrefix }) {
+        }
         
         /// <summary>
         /// Prefixes are joined with commas, e.g. {"AB","CD"} gives "AB,CD"; a prefix containing a

@@ -8,6 +8,7 @@ namespace Sytavan
     public class PowerOptionEventArgs : EventArgs
     {
         public PowerOptionEventArgs(LMQPowerOptions option) { PowerOption = option; }
+        public PowerOptionEventArgs(PowerOptions option) : this((LMQPowerOptions)option) { }
 		public LMQPowerOptions PowerOption { get; private set; }
     }
 }

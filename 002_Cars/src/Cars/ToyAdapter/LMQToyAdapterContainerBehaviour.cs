@@ -131,7 +131,6 @@ namespace Cars.ToyAdapter
         }
         public void PlayAudioFile(ushort startingSector, AudioPlaybackMode playbackMode)
         {
-            _toyAdapter.CollisionDetected += _toyAdapter_CollisionDetected;
             _toyAdapter.PlayAudioFile(startingSector, playbackMode);
         }
         public void DriveAckermann(float steeringAngle, float speed)

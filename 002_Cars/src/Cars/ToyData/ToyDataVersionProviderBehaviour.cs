@@ -358,19 +358,19 @@ namespace Cars.ToyData
             {
                 switch (e.PendingUpdates[i])
                 {
-                    case PendingUpdatesEventArgs.PendingUpdateFlags.ST:
+                    case PendingUpdatesEventArgs.PendingUpdateFlags.St:
                         _stUpdateFlagSet = true;
                         break;
 
-                    case PendingUpdatesEventArgs.PendingUpdateFlags.AUDIO:
+                    case PendingUpdatesEventArgs.PendingUpdateFlags.Audio:
                         _audioUpdateFlagSet = true;
                         break;
 
-                    case PendingUpdatesEventArgs.PendingUpdateFlags.NORDIC:
+                    case PendingUpdatesEventArgs.PendingUpdateFlags.Nordic:
                         _nordicUpdateFlagSet = true;
                         break;
 
-                    case PendingUpdatesEventArgs.PendingUpdateFlags.ANIMATION:
+                    case PendingUpdatesEventArgs.PendingUpdateFlags.Animations:
                         _animationUpdateFlagSet = true;
                         break;
                 }

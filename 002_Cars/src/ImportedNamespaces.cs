@@ -1,0 +1,9 @@
+// Namespaces that files of the app import and that hold no type.
+
+namespace Cars.Core
+{
+}
+
+namespace Cars.ToyUpdate.Utils
+{
+}
