@@ -29,6 +29,7 @@ namespace Host
 				yield return new Job("appcommands", "the app's commands reach the car and its replies come back", AppCommands);
 				yield return new Job("toydata", "the app collects the car's versions, address, language and Wi-Fi login", ToyData);
 				yield return new Job("battery", "the car's battery level and charger", Battery);
+				yield return new Job("captouch", "touching the car is ignored while it drives", CapTouch);
 				yield return new Job("sensordata", "position, speed, heading and acceleration from the car's sensors", SensorData);
 			}
 		}
@@ -205,6 +206,26 @@ namespace Host
 			car.RequestBatteryState();
 			EngineLoop.RunFor(5f);
 			return battery.BatteryPercentage == 64f && plugin.PluggedIn ? 0 : 1;
+		}
+
+		public static int CapTouch(string[] args)
+		{
+			var car = BuildApp();
+			Connect(car);
+			var mark = CoreStub.Count;
+			var go = Inactive("DriveScene");
+			Add<Cars.Driving.DrivingControllerBehaviour>(go, "_lmqToyAdapterContainer", car);
+			var driving = Add<Cars.Driving.DrivingControllerContainerBehaviour>(go);
+			Add<Cars.CapacitiveTouch.ToggleCapTouchWhenDrivingBehaviour>(go, "_drivingController", driving, "_toyAdapter", car);
+			go.SetActive(true);
+			EngineLoop.Frame();
+			Console.WriteLine("touch on: " + CoreStub.Get("enablecaptouch.enable"));
+			driving.Drive(0.5f);
+			Console.WriteLine("driving, touch on: " + CoreStub.Get("enablecaptouch.enable"));
+			driving.Drive(0f);
+			Console.WriteLine("stopped, touch on: " + CoreStub.Get("enablecaptouch.enable"));
+			SdkJobs.Settle(mark);
+			return CoreStub.Received(mark).Count(t => t.StartsWith("c:enablecaptouch")) == 3 ? 0 : 1;
 		}
 
 		public static int SensorData(string[] args)

@@ -99,6 +99,13 @@ namespace Cars.Tests
 		}
 
 		[Fact]
+		public void TouchIsOffWhileTheCarDrives()
+		{
+			Assert.Equal(0, ConnectionJobs.CapTouch(new string[0]));
+			Assert.Equal("1", CoreStub.Get("enablecaptouch.enable"));
+		}
+
+		[Fact]
 		public void SensorDataJobTurnsTheStreamIntoEvents()
 		{
 			Assert.Equal(0, ConnectionJobs.SensorData(new string[0]));

@@ -2,6 +2,7 @@ using System;
 using Cars.APIinterfaces;
 using Cars.ToyAdapter;
 using Cars.Utils;
+using Sytavan;
 using UnityEngine;
 
 namespace Cars.Driving

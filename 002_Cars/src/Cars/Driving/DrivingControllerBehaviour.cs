@@ -1,6 +1,7 @@
 using System;
 using Cars.APIinterfaces;
 using Cars.ToyAdapter;
+using Sytavan;
 using UnityEngine;
 
 namespace Cars.Driving
