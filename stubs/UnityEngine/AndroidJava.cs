@@ -1,5 +1,6 @@
 // Stand-in for the engine's Java bridge on Android: only the calls the project makes, answered from
-// settings (the Wi-Fi SSID from CARS_WIFI_SSID, as Android reports it, in quotes).
+// settings (the Wi-Fi SSID from CARS_WIFI_SSID, as Android reports it, in quotes; the external
+// storage folder from CARS_EXTERNAL_STORAGE).
 using System;
 
 namespace UnityEngine
@@ -48,6 +49,10 @@ namespace UnityEngine
 					return new AndroidJavaObject("android.net.wifi.WifiManager");
 				case "android.net.wifi.WifiManager.getConnectionInfo":
 					return new AndroidJavaObject("android.net.wifi.WifiInfo");
+				case "android.os.Environment.getExternalStorageDirectory":
+					return new AndroidJavaObject("java.io.File");
+				case "java.io.File.getPath":
+					return Application.Setting("CARS_EXTERNAL_STORAGE", Application.Folder("external"));
 				case "android.net.wifi.WifiInfo.getSSID":
 					return "\"" + Application.Setting("CARS_WIFI_SSID", "HomeNetwork") + "\"";
 			}

@@ -58,7 +58,7 @@ namespace UnityEngine
 			return Enum.TryParse(Setting(name, fallback.ToString()), true, out value) ? value : fallback;
 		}
 
-		private static string Folder(string name)
+		internal static string Folder(string name)
 		{
 			var path = Path.Combine(_root, name);
 			Directory.CreateDirectory(path);

@@ -133,6 +133,7 @@ namespace UnityEngine
 		{
 			Time.Advance(seconds < 0 ? FrameSeconds : seconds);
 			Input.BeginFrame();
+			Networking.UnityWebRequest.Pump();
 			var pending = _nextFrame.ToList();
 			_nextFrame.Clear();
 			foreach (var action in pending)

@@ -60,7 +60,7 @@ namespace AssetCopier
 
 		public System.Collections.IEnumerator WaitForFilesToBeCopied()
 		{
-			while ( !m_filesCopied )
+			while ( !FilesCopied )
 			{
 				yield return null;
 			}

@@ -74,10 +74,15 @@ namespace IO.DataPersistence {
             var bytes = new List<byte>();
 
             var i = 0;
+            var skip = 0;
             foreach ( var x in buffer ) {
-                if ( Equals( buffer, splitByte, i ) ) {
+                if ( skip > 0 ) {
+                    skip--;
+                } else if ( Equals( buffer, splitByte, i ) ) {
                     yield return bytes.ToArray();
                     bytes.Clear();
+                    // The rest of the separator is not data.
+                    skip = splitByte.Length - 1;
                 } else {
                     bytes.Add( x );
                 }
@@ -95,7 +100,7 @@ namespace IO.DataPersistence {
             var buffer = new byte[separator.Length];
 
             for ( var j = 0; j < buffer.Length; j++ ) {
-                if ( firstIndex >= source.Length - 1 ) {
+                if ( firstIndex >= source.Length ) {
                     break;
                 }
                 buffer[j] = source[firstIndex];

@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 
 namespace IO.Utils
 {
-    public static class IOUtils
+    public class IOUtils
     {
         /// <summary>
         /// Case is ignored on both sides, so an upper- or lower-case hex digest from a manifest
