@@ -7,3 +7,15 @@ namespace Cars.Core
 namespace Cars.ToyUpdate.Utils
 {
 }
+
+namespace Cars.SytavanPlatform.GameStateMachines
+{
+}
+
+namespace Shared.Extensions
+{
+}
+
+namespace ScratchBehaviour
+{
+}

@@ -136,7 +136,7 @@ namespace UnityEngine
 		internal bool _dontDestroyOnLoad;
 		internal bool _asset;
 		internal string _scene = SceneManagement.SceneManager.Current;
-		private readonly Transform _transform;
+		private Transform _transform;
 
 		public GameObject() : this("New Game Object")
 		{
@@ -154,6 +154,23 @@ namespace UnityEngine
 		public Transform transform
 		{
 			get { return _transform; }
+		}
+
+		/// <summary>A UI object: its Transform becomes a RectTransform, keeping its place in the hierarchy.</summary>
+		private RectTransform BecomeRect()
+		{
+			var old = _transform;
+			var rect = new RectTransform { _gameObject = this, localPosition = old.localPosition, localScale = old.localScale };
+			_components[_components.IndexOf(old)] = rect;
+			_transform = rect;
+			EngineLoop.Register(rect);
+			var parent = old.parent;
+			foreach (var child in old._children.ToList())
+				child.SetParent(rect, false);
+			old.SetParent(null, false);
+			old._destroyed = true;
+			rect.SetParent(parent, false);
+			return rect;
 		}
 
 		public GameObject gameObject
@@ -214,6 +231,8 @@ namespace UnityEngine
 
 		internal static Component Attach(GameObject go, Type componentType)
 		{
+			if (componentType == typeof(RectTransform) && go._transform != null && !(go._transform is RectTransform))
+				return go.BecomeRect();
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			Cloner.InitDefaults(c, 0);
 			c._gameObject = go;
@@ -468,6 +487,11 @@ namespace UnityEngine
 		public Vector3 localPosition { get; set; }
 
 		public Vector3 localScale { get; set; } = Vector3.one;
+
+		public Vector3 forward
+		{
+			get { return new Vector3(0f, 0f, 1f); }
+		}
 
 		public Vector3 position
 		{

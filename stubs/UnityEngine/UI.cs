@@ -22,6 +22,11 @@ namespace UnityEngine.UI
 	public class Graphic : MonoBehaviour
 	{
 		public Color color { get; set; } = Color.white;
+
+		public RectTransform rectTransform
+		{
+			get { return transform as RectTransform ?? gameObject.AddComponent<RectTransform>(); }
+		}
 	}
 
 	public class Text : Graphic
@@ -64,6 +69,12 @@ namespace UnityEngine.UI
 		public bool wholeNumbers { get; set; }
 		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
+		public float normalizedValue
+		{
+			get { return maxValue == minValue ? 0f : (value - minValue) / (maxValue - minValue); }
+			set { this.value = minValue + value * (maxValue - minValue); }
+		}
+
 		/// <summary>Clamped to minValue..maxValue (and rounded with wholeNumbers); raises onValueChanged when it changes.</summary>
 		public float value
 		{
@@ -75,6 +86,42 @@ namespace UnityEngine.UI
 					return;
 				_value = v;
 				onValueChanged.Invoke(v);
+			}
+		}
+	}
+
+	public class ToggleGroup : MonoBehaviour
+	{
+		public bool allowSwitchOff { get; set; }
+	}
+
+	/// <summary>A switch; turning one on turns the others of its group off.</summary>
+	public class Toggle : Selectable
+	{
+		[Serializable]
+		public class ToggleEvent : UnityEvent<bool>
+		{
+		}
+
+		private bool _isOn;
+
+		public ToggleGroup group { get; set; }
+
+		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+
+		public bool isOn
+		{
+			get { return _isOn; }
+			set
+			{
+				if (_isOn == value)
+					return;
+				_isOn = value;
+				if (value && group != null)
+					foreach (var other in FindObjectsOfType<Toggle>())
+						if (other != this && other.group == group)
+							other.isOn = false;
+				onValueChanged.Invoke(value);
 			}
 		}
 	}

@@ -31,6 +31,16 @@ namespace UnityEngine
 			get { return new Vector3(1, 1, 1); }
 		}
 
+		public static float Dot(Vector3 a, Vector3 b)
+		{
+			return a.x * b.x + a.y * b.y + a.z * b.z;
+		}
+
+		public float magnitude
+		{
+			get { return (float)Math.Sqrt(x * x + y * y + z * z); }
+		}
+
 		public static Vector3 operator +(Vector3 a, Vector3 b)
 		{
 			return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -44,6 +54,21 @@ namespace UnityEngine
 		public static Vector3 operator *(Vector3 a, float d)
 		{
 			return new Vector3(a.x * d, a.y * d, a.z * d);
+		}
+
+		public static Vector3 operator *(float d, Vector3 a)
+		{
+			return a * d;
+		}
+
+		public static Vector3 operator /(Vector3 a, float d)
+		{
+			return new Vector3(a.x / d, a.y / d, a.z / d);
+		}
+
+		public float sqrMagnitude
+		{
+			get { return x * x + y * y + z * z; }
 		}
 
 		public static bool operator ==(Vector3 a, Vector3 b)
@@ -90,6 +115,32 @@ namespace UnityEngine
 		public static Vector2 zero
 		{
 			get { return new Vector2(0, 0); }
+		}
+
+		public static Vector2 one
+		{
+			get { return new Vector2(1, 1); }
+		}
+
+		public void Set(float newX, float newY)
+		{
+			x = newX;
+			y = newY;
+		}
+
+		public Vector2 normalized
+		{
+			get { var m = magnitude; return m > 1e-5f ? new Vector2(x / m, y / m) : zero; }
+		}
+
+		public static Vector2 operator /(Vector2 a, float d)
+		{
+			return new Vector2(a.x / d, a.y / d);
+		}
+
+		public static Vector2 operator -(Vector2 a)
+		{
+			return new Vector2(-a.x, -a.y);
 		}
 
 		public float magnitude

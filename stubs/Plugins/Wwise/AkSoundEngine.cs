@@ -146,6 +146,17 @@ public class AkEvent : MonoBehaviour
 	public int eventID;
 
 	public AkEventCallbackData m_callbackData;
+
+	/// <summary>Registers the event's triggers; this stand-in has none of its own.</summary>
+	protected void Start()
+	{
+	}
+
+	/// <summary>Posts the event on the object.</summary>
+	public virtual void HandleEvent(GameObject in_gameObject)
+	{
+		AkSoundEngine.PostEvent((uint)eventID, in_gameObject != null ? in_gameObject : gameObject);
+	}
 }
 
 public class AkAmbient : AkEvent

@@ -1,6 +1,5 @@
 using Cars.Animation;
 using Cars.ToyAdapter;
-using LMQToy;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -30,7 +30,7 @@ namespace Scripts.Analytics.SytavanStats
 			// uses local time.
 			OnStatReceived.Raise (this, new ManeuverStatEvent {
 				startTime = DateTime.Now,
-				maneuverType = Cars.Driving.ManeuverDetectors.ManeuverType.LeftTurn
+				maneuverType = global::Cars.Driving.ManeuverDetectors.ManeuverType.LeftTurn
 			});
 		}
 	}
