@@ -25,6 +25,7 @@ namespace Host
 				yield return new Job("dragdrive", "drive by dragging on the touch pad, with the joystick puck", DragDrive);
 				yield return new Job("sliderdrive", "drive with a speed and a steering slider that springs back", SliderDrive);
 				yield return new Job("holdbuttons", "hold to boost, drift, flip drive and reverse", HoldButtons);
+				yield return new Job("maneuvers", "maneuvers found in the car's sensor stream, and the drive statistics", Maneuvers);
 				yield return new Job("driveswitch", "driving turned off and on by reports and the app going away", DriveSwitch);
 			}
 		}
@@ -149,6 +150,75 @@ namespace Host
 			}
 			var sent = SdkJobs.Settle(mark);
 			return sent.Count == 4 && driving.SpeedScale == 0.8f ? 0 : 1;
+		}
+
+		/// <summary>Pushes a sensor reading each frame for the given seconds.</summary>
+		public static void Stream(float seconds, Func<float, string> reading)
+		{
+			for (var t = 0f; t < seconds - 1e-3f; t += EngineLoop.FrameSeconds)
+			{
+				CoreStub.Push("sensor", reading(t));
+				EngineLoop.Frame();
+			}
+		}
+
+		private static string Reading(float x, float y, float speed, float yaw, float z = 1f)
+		{
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "loc={0},{1};vel=0,{2};att=0,0,{3};accel=0,0,{4};", x, y, speed, yaw, z);
+		}
+
+		public static int Maneuvers(string[] args)
+		{
+			LMQToyAdapterContainerBehaviour car;
+			var driving = DriveScene(out car);
+			var go = Inactive("Maneuvers");
+			var speed = Add<Cars.Sensors.DataProviders.SpeedDataProviderBehaviour>(go);
+			var yaw = Add<Cars.Sensors.DataProviders.YawDataProviderBehaviour>(go);
+			var accel = Add<Cars.Sensors.DataProviders.AccelerometerProviderBehaviour>(go);
+			var boostButton = Add<BoostSpeedScaleOnHoldBehaviour>(go, "_drivingController", driving, "_boostSpeedScale", 1.2f);
+			var reverseButton = Add<ReportReverseOnHoldBehaviour>(go);
+			var detectors = new Cars.Driving.ManeuverDetectors.AbstractManeuverDetectorBehaviour[]
+			{
+				Add<Cars.Driving.ManeuverDetectors.HighSpeedDetectorBehaviour>(go, "_maneuverType", Cars.Driving.ManeuverDetectors.ManeuverType.HighSpeed, "_speedProvider", speed, "_highSpeedThreshold", 0.8f, "_timeToMaintainHighSpeed", 1f),
+				Add<Cars.Driving.ManeuverDetectors.StraightAwayManeuverDetectorBehaviour>(go, "_maneuverType", Cars.Driving.ManeuverDetectors.ManeuverType.StraightAway, "_yawProvider", yaw, "_locatorProvider", speed, "_maxYawFlucuation", 5f, "_minimumDistance", 20f),
+				Add<Cars.Driving.ManeuverDetectors.TurnDetectorBehaviour>(go, "_maneuverType", Cars.Driving.ManeuverDetectors.ManeuverType.LeftTurn, "_yawProvider", yaw, "_yawThreshold", 80f, "_zeroThreshold", 1f),
+				Add<Cars.Driving.ManeuverDetectors.SharpTurnDetectorBehaviour>(go, "_maneuverType", Cars.Driving.ManeuverDetectors.ManeuverType.SharpTurn, "_yawProvider", yaw, "_minAngularVelocity", 150f),
+				Add<Cars.Driving.ManeuverDetectors.UpsideDownManeuverDetectorBehaviour>(go, "_maneuverType", Cars.Driving.ManeuverDetectors.ManeuverType.UpsideDown, "_accelerometer", accel, "_accelerometerThreshold", -0.5f),
+				Add<Cars.Driving.ManeuverDetectors.CollisionManeuverDetectorBehaviour>(go, "_maneuverType", Cars.Driving.ManeuverDetectors.ManeuverType.Collision, "_toyContainer", car),
+				Add<Cars.Driving.ManeuverDetectors.ReverseManeuverDetectorBehaviour>(go, "_maneuverType", Cars.Driving.ManeuverDetectors.ManeuverType.Reverse, "_reverseOnHold", reverseButton, "_locatorDataProvider", speed, "_durationThreshold", 1f),
+				Add<Cars.Driving.ManeuverDetectors.BoostManeuverDetectorBehaviour>(go, "_maneuverType", Cars.Driving.ManeuverDetectors.ManeuverType.Boost, "_boostOnHold", boostButton, "_locatorDataProvider", speed),
+				Add<Cars.Driving.ManeuverDetectors.InactivityManeuverDetectorBehaviour>(go, "_maneuverType", Cars.Driving.ManeuverDetectors.ManeuverType.Inactivity, "_buttonReporters", new List<AbstractMonitorBehaviour>(), "_yawDataProvider", yaw, "_locatorDataProvider", speed)
+			};
+			var found = new List<string>();
+			foreach (var detector in detectors)
+				detector.ManeuverDetected += (s, e) => { found.Add(e.Type.ToString()); ConnectionJobs.Print("maneuver: " + e.Type + " at " + Time.time.ToString("F1") + " s"); };
+			var report = Add<Cars.Driving.ManeuverDetectors.ReportOnManeuverDetectedBehaviour>(go, "_maneuverDetector", detectors);
+			var reports = 0;
+			report.Reported += (s, e) => reports++;
+			var trigger = Add<Cars.GameEvent.TriggerGameEventOnReported>(go, "_monitors", new AbstractMonitorBehaviour[] { report });
+			var stats = Add<Scripts.Analytics.SytavanStats.ManeuverStatsMonitorBehaviour>(go, "manueverEvent", trigger);
+			var statistics = 0;
+			stats.OnStatReceived += (s, e) => statistics++;
+			go.SetActive(true);
+			EngineLoop.RunFor(1f);
+			Console.WriteLine("full speed straight ahead");
+			Stream(2f, t => Reading(0f, t * 20f, 0.9f, 0f));
+			Console.WriteLine("a sharp left turn");
+			Stream(0.5f, t => Reading(-t * 10f, 40f, 0.5f, t * 200f));
+			Console.WriteLine("a bump, then the car lands on its roof");
+			CoreStub.Push("collision");
+			Stream(2.5f, t => Reading(-5f, 40f, 0f, 100f, -1f));
+			Console.WriteLine("reverse held while moving, then boost");
+			reverseButton.OnPointerDown(Touch(0f, 0f));
+			Stream(1.5f, t => Reading(-5f, 40f - t, 0.3f, 100f));
+			reverseButton.OnPointerUp(Touch(0f, 0f));
+			boostButton.OnPointerDown(Touch(0f, 0f));
+			Stream(0.3f, t => Reading(-5f, 40f + t, 0.3f, 100f));
+			boostButton.OnPointerUp(Touch(0f, 0f));
+			Console.WriteLine("left alone");
+			Stream(16f, t => Reading(-5f, 40f, 0f, 100f));
+			Console.WriteLine("{0} maneuvers, {1} reports, {2} drive statistics", found.Count, reports, statistics);
+			return found.Distinct().Count() == detectors.Length && reports == found.Count ? 0 : 1;
 		}
 
 		public static int DriveSwitch(string[] args)

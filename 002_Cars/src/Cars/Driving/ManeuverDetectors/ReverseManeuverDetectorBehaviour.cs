@@ -37,11 +37,12 @@ namespace Cars.Driving.ManeuverDetectors
             {
                 _accumulatedTime += Time.deltaTime;
 
-                // Time is not reset on firing, so once reached this fires every frame until the
-                // hold stops or speed drops to zero or below.
+                // Time is reset on firing, so a long reverse fires once per duration, as the
+                // other detectors do.
                 if( _accumulatedTime >= _durationThreshold )
                 {
                     ManeuverDetected.Raise(this, new ManeuverDetectedEventArgs(_maneuverType));
+                    Reset();
                 }
             }
         }
