@@ -54,6 +54,14 @@ namespace Host
 			return go;
 		}
 
+		/// <summary>The scene's camera, tagged as the main one.</summary>
+		public static void MainCamera()
+		{
+			var cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
+			cameraObject.AddComponent<Camera>();
+			cameraObject.AddComponent<MainCameraSingletonBehaviour>();
+		}
+
 		public static PointerEventData Touch(float x, float y)
 		{
 			return new PointerEventData { pointerId = 1, position = new Vector2(x, y), pressPosition = new Vector2(x, y) };
@@ -63,9 +71,7 @@ namespace Host
 		{
 			LMQToyAdapterContainerBehaviour car;
 			var driving = DriveScene(out car);
-			var cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
-			cameraObject.AddComponent<Camera>();
-			Add<MainCameraSingletonBehaviour>(cameraObject);
+			MainCamera();
 			var pad = Widget("TouchPad", 500f, 300f, 200f);
 			var cameras = Add<MainCameraContainerBehaviour>(pad);
 			var drag = Add<DragTouchBehaviour>(pad, "_cameraContainer", cameras);

@@ -17,10 +17,13 @@ namespace UnityEngine
 		LinuxEditor = 16
 	}
 
+	/// <summary>The engine's numbering, which saved data uses.</summary>
 	public enum SystemLanguage
 	{
-		Arabic, Chinese, Danish, Dutch, English, Finnish, French, German, Italian, Japanese, Korean,
-		Norwegian, Polish, Portuguese, Russian, Spanish, Swedish, Turkish, ChineseSimplified,
+		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
+		Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian,
+		Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
+		Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
 		ChineseTraditional, Unknown
 	}
 

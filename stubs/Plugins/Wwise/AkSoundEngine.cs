@@ -97,11 +97,13 @@ public static class AkSoundEngine
 	public static AKRESULT LoadBank(IntPtr in_pInMemoryBankPtr, uint in_uInMemoryBankSize, out uint out_bankID)
 	{
 		out_bankID = in_pInMemoryBankPtr == IntPtr.Zero || in_uInMemoryBankSize == 0 ? 0 : ++_nextPlayingId;
+		Debug.Log("Wwise: " + (out_bankID == 0 ? "no bank loaded" : "loaded bank " + out_bankID + " of " + in_uInMemoryBankSize + " bytes"));
 		return out_bankID == 0 ? AKRESULT.AK_Fail : AKRESULT.AK_Success;
 	}
 
 	public static AKRESULT UnloadBank(uint in_bankID, IntPtr in_pInMemoryBankPtr)
 	{
+		Debug.Log("Wwise: unloaded bank " + in_bankID);
 		return AKRESULT.AK_Success;
 	}
 
@@ -152,10 +154,27 @@ public class AkEvent : MonoBehaviour
 	{
 	}
 
-	/// <summary>Posts the event on the object.</summary>
+	/// <summary>Posts the event on the object, as its trigger does; the methods named in its
+	/// callback data are called on their objects when the callbacks come.</summary>
 	public virtual void HandleEvent(GameObject in_gameObject)
 	{
-		AkSoundEngine.PostEvent((uint)eventID, in_gameObject != null ? in_gameObject : gameObject);
+		var target = in_gameObject != null ? in_gameObject : gameObject;
+		if (m_callbackData == null || m_callbackData.callbackFunc.Count == 0)
+		{
+			AkSoundEngine.PostEvent((uint)eventID, target);
+			return;
+		}
+		var flags = (uint)m_callbackData.callbackFlags.Aggregate(0, (all, flag) => all | flag);
+		AkSoundEngine.PostEvent((uint)eventID, target, flags, (cookie, type, info) =>
+		{
+			for (var i = 0; i < m_callbackData.callbackFunc.Count && i < m_callbackData.callbackGameObj.Count; i++)
+				foreach (var component in m_callbackData.callbackGameObj[i].GetComponents<MonoBehaviour>())
+				{
+					var method = component.GetType().GetMethod(m_callbackData.callbackFunc[i], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+					if (method != null)
+						method.Invoke(component, new[] { cookie, type, info });
+				}
+		}, target);
 	}
 }
 
