@@ -84,6 +84,12 @@ namespace Cars.Tests
 		}
 
 		[Fact]
+		public void GameControlJobStartsPausesQuitsAndFinishesTheGameFromReports()
+		{
+			Assert.Equal(0, RaceJobs.GameControl(new string[0]));
+		}
+
+		[Fact]
 		public void BackButtonWithoutListenersDoesNothing()
 		{
 			Assert.Equal(0, BaseJobs.BackButton(new string[0]));

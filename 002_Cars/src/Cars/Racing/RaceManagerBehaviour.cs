@@ -142,7 +142,7 @@ namespace Cars.Racing
 		{
 			bool racerCanPit = !_player.HasFinishedRace && !_inPit;
 			// A limit of zero or less on either measure makes that measure never trigger a pit.
-			float collisionPercentage = PlayerCollisionCount <= 0 ? 0 : Mathf.Clamp((float)_playerCollisionCount / (float)_trackData.NumberOfCollisionsForPit, 0, 1);
+			float collisionPercentage = _trackData.NumberOfCollisionsForPit <= 0 ? 0 : Mathf.Clamp((float)_playerCollisionCount / (float)_trackData.NumberOfCollisionsForPit, 0, 1);
 			float distancePercentage = _trackData.DistanceToPit <= 0 ? 0 : (float)DistanceSinceLastPit / (float)_trackData.DistanceToPit;
 			distancePercentage = Mathf.Clamp(distancePercentage, 0, 1);
 

@@ -1,0 +1,80 @@
+using System.Linq;
+using Cars.Driving;
+using Cars.Driving.ManeuverDetectors;
+using Cars.ToyAdapter;
+using Host;
+using UnityEngine;
+using Xunit;
+using static Host.SceneBuilder;
+
+namespace Cars.Tests
+{
+	public class DriveTests
+	{
+		[Theory]
+		[InlineData("dragdrive")]
+		[InlineData("sliderdrive")]
+		[InlineData("holdbuttons")]
+		[InlineData("driveswitch")]
+		[InlineData("maneuvers")]
+		[InlineData("sounds")]
+		public void DrivingJobsRunThrough(string job)
+		{
+			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
+		}
+
+		[Fact]
+		public void DrivingClampsSpeedAndSteeringToTheControllersLimits()
+		{
+			LMQToyAdapterContainerBehaviour car;
+			var driving = DriveJobs.DriveScene(out car);
+			var mark = CoreStub.Count;
+			driving.Drive(new Vector2(1f, 1f));
+			EngineLoop.Frame();
+			Assert.Equal("c:setackermannsteeringparameters(angle=-15;speed=0.32000002;)", CoreStub.Received(mark).Last());
+		}
+
+		[Fact]
+		public void AHeldReverseIsReportedOncePerDuration()
+		{
+			LMQToyAdapterContainerBehaviour car;
+			DriveJobs.DriveScene(out car);
+			var go = Inactive("Reverse");
+			var speed = Add<Cars.Sensors.DataProviders.SpeedDataProviderBehaviour>(go);
+			var button = Add<ReportReverseOnHoldBehaviour>(go);
+			var detector = Add<ReverseManeuverDetectorBehaviour>(go, "_reverseOnHold", button, "_locatorDataProvider", speed, "_durationThreshold", 1f);
+			var found = 0;
+			detector.ManeuverDetected += (s, e) => found++;
+			go.SetActive(true);
+			EngineLoop.Frame();
+			button.OnPointerDown(DriveJobs.Touch(0f, 0f));
+			DriveJobs.Stream(2.5f, t => "loc=0,0;vel=0,0.3;");
+			Assert.Equal(2, found);
+		}
+
+		[Theory]
+		[InlineData("race")]
+		[InlineData("racedisplay")]
+		[InlineData("pitstop")]
+		public void RaceJobsRunThrough(string job)
+		{
+			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
+		}
+
+		[Fact]
+		public void ATrackWithoutACollisionLimitNeverCallsForAPit()
+		{
+			var scene = RaceJobs.BuildRace(0);
+			var required = 0;
+			scene.Race.PitStopRequired += (s, e) => required++;
+			scene.Root.SetActive(true);
+			EngineLoop.Frame();
+			scene.Race.SetTrackData(scene.Track);
+			scene.Race.StartGame();
+			CoreStub.Push("collision");
+			RaceJobs.DriveOn(1f, 0.06f);
+			Assert.Equal(1, scene.Race.PlayerCollisionCount);
+			Assert.Equal(0, required);
+		}
+	}
+}
