@@ -19,3 +19,7 @@ namespace Shared.Extensions
 namespace ScratchBehaviour
 {
 }
+
+namespace Cars.ToyUpdate
+{
+}

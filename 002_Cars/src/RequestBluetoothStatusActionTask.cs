@@ -16,13 +16,14 @@ public class RequestBluetoothStatusActionTask : ActionTask
 
     protected override string OnInit()
     {
-        _bluetoothStatusProvider.value.BluetoothEnabled += HandleBluetoothStatusReceived;
-        _bluetoothStatusProvider.value.BluetoothDisabled += HandleBluetoothStatusReceived;
         return base.OnInit();
     }
 
     protected override void OnExecute()
     {
+        // Subscribed on each run, since OnStop unsubscribes at the end of every run.
+        _bluetoothStatusProvider.value.BluetoothEnabled += HandleBluetoothStatusReceived;
+        _bluetoothStatusProvider.value.BluetoothDisabled += HandleBluetoothStatusReceived;
         // The flag keeps a repeated execute from sending a second request while an answer is still
         // outstanding.
         if (!_statusRequested)

@@ -1,11 +1,20 @@
 // Stand-in for the engine's UI controls (UnityEngine.UI). Controls keep their values and raise
 // onValueChanged only when the value changes; the host clicks buttons with onClick.Invoke().
 using System;
+using System.Collections.Generic;
 using UnityEngine.Events;
 
 namespace UnityEngine
 {
 	public class Sprite : Object
+	{
+	}
+
+	public class Texture2D : Object
+	{
+	}
+
+	public class AudioClip : Object
 	{
 	}
 
@@ -123,6 +132,52 @@ namespace UnityEngine.UI
 							other.isOn = false;
 				onValueChanged.Invoke(value);
 			}
+		}
+	}
+
+	/// <summary>A list to pick from; value is the row picked.</summary>
+	public class Dropdown : Selectable
+	{
+		public class OptionData
+		{
+			public OptionData(string text)
+			{
+				this.text = text;
+			}
+
+			public string text { get; set; }
+		}
+
+		[Serializable]
+		public class DropdownEvent : UnityEvent<int>
+		{
+		}
+
+		private int _value;
+
+		public List<OptionData> options { get; set; } = new List<OptionData>();
+
+		public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+
+		public Text captionText { get; set; }
+
+		public int value
+		{
+			get { return _value; }
+			set
+			{
+				if (_value == value)
+					return;
+				_value = value;
+				onValueChanged.Invoke(value);
+			}
+		}
+
+		/// <summary>Shows the picked row's text in the caption.</summary>
+		public void RefreshShownValue()
+		{
+			if (captionText != null && _value >= 0 && _value < options.Count)
+				captionText.text = options[_value].text;
 		}
 	}
 }

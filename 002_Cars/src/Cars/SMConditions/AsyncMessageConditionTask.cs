@@ -2,7 +2,7 @@ using UnityEngine;
 using NodeCanvas.Framework;
 using Cars.ToyAdapter;
 using Sytavan;
-using Sytavan.AsyncMessage;
+using static Sytavan.AsyncMessage;
 
 namespace Cars.SMConditions
 {

@@ -40,6 +40,7 @@ namespace Cars.SMActionTasks.SceneActions
             else
             {
                 SceneManager.LoadScene(_sceneToLoad, _loadSceneMode);
+                EndAction();
             }
         }
 
