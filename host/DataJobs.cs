@@ -142,15 +142,23 @@ namespace Host
 		public static int Localize(string[] args)
 		{
 			EngineLoop.Reset();
-			var sheet = args.Length > 0 ? args[0] : Path.Combine(Application.temporaryCachePath, "LocalizationSheet.txt");
-			if (args.Length == 0)
-				File.WriteAllText(sheet, "Key,Type,Desc,English [en],French [fr],German [de]\n" +
-					"Menu/Drive,Text,,Drive,Conduire,Fahren\nMenu/Race,Text,,\"Race, now\",Course,Rennen\n");
-			Localization.LocalizationSource.SetLocSource(sheet);
+			LoadSheet(args.Length > 0 ? args[0] : null);
 			Console.WriteLine("language {0} ({1})", LocalizationManager.CurrentLanguage, LocalizationManager.CurrentLanguageCode);
 			Console.WriteLine("Menu/Drive: " + ScriptLocalization.Get("Menu/Drive"));
 			Console.WriteLine("Menu/Race: " + ScriptLocalization.Get("Menu/Race"));
 			return ScriptLocalization.Get("Menu/Drive") != null ? 0 : 1;
+		}
+
+		/// <summary>Loads a localization sheet, a small one of the app's terms when none is given.</summary>
+		public static void LoadSheet(string sheet = null)
+		{
+			if (sheet == null)
+			{
+				sheet = Path.Combine(Application.temporaryCachePath, "LocalizationSheet.txt");
+				File.WriteAllText(sheet, "Key,Type,Desc,English [en],French [fr],German [de]\n" +
+					"Menu/Drive,Text,,Drive,Conduire,Fahren\nMenu/Race,Text,,\"Race, now\",Course,Rennen\n");
+			}
+			Localization.LocalizationSource.SetLocSource(sheet);
 		}
 
 		public static int AnalyticsEvents(string[] args)

@@ -174,21 +174,21 @@ namespace UnityEngine
 				Frame();
 		}
 
-		/// <summary>Runs frames for the given seconds of game time.</summary>
+		/// <summary>Runs frames for the given seconds of frame time.</summary>
 		public static void RunFor(float seconds)
 		{
-			var end = Time.time + seconds;
-			while (Time.time < end - 1e-4f)
-				Frame(Math.Min(FrameSeconds, end - Time.time));
+			var end = Time.unscaledTime + seconds;
+			while (Time.unscaledTime < end - 1e-4f)
+				Frame(Math.Min(FrameSeconds, end - Time.unscaledTime));
 		}
 
-		/// <summary>Runs frames until the condition holds; false if it did not within the given seconds of game time.</summary>
+		/// <summary>Runs frames until the condition holds; false if it did not within the given seconds of frame time.</summary>
 		public static bool RunUntil(Func<bool> condition, float maxSeconds = 10f)
 		{
-			var end = Time.time + maxSeconds;
+			var end = Time.unscaledTime + maxSeconds;
 			while (!condition())
 			{
-				if (Time.time >= end)
+				if (Time.unscaledTime >= end)
 					return false;
 				Frame();
 			}

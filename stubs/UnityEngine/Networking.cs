@@ -196,6 +196,10 @@ namespace UnityEngine.Networking
 		/// <summary>Completes the transfers that ended: runs each frame, on the main thread.</summary>
 		internal static void Pump()
 		{
+			// A frame lasts real time too: it gives a transfer that is still on its way a moment.
+			var waiting = _running.Where(r => !r._transfer.IsCompleted).Select(r => (Task)r._transfer).ToArray();
+			if (waiting.Length > 0)
+				Task.WaitAny(waiting, 50);
 			foreach (var request in _running.Where(r => r._transfer.IsCompleted).ToList())
 			{
 				if (request._transfer.IsFaulted)
