@@ -300,7 +300,78 @@ namespace Host
 			popupModule.ContinueButton.onClick.Invoke();
 			popupModule.GetComponent<SendReportBehaviour>().SendReport();
 			EngineLoop.Frames(3);
-			return UnityEngine.Object.FindObjectOfType<PopupGeneralSceneModuleBehaviour>() == null ? 0 : 1;
+			var generalGone = UnityEngine.Object.FindObjectOfType<PopupGeneralSceneModuleBehaviour>() == null;
+			return generalGone && ToyStatus(go, car) ? 0 : 1;
+		}
+
+		/// <summary>The car's status overlay: on the charger, lost and looked for, Bluetooth off, back again.</summary>
+		private static bool ToyStatus(GameObject flow, Cars.ToyAdapter.LMQToyAdapterContainerBehaviour car)
+		{
+			var scene = Inactive("ConnectionScene");
+			var connectionEvent = Add<ToyConnectionEvent>(scene, "_bluetoothDisconnectTimeoutSeconds", 2f, "OnToyConnected", new UnityEngine.Events.UnityEvent(),
+				"OnToyDisconnected", new UnityEngine.Events.UnityEvent(), "OnBluetoothEnabled", new UnityEngine.Events.UnityEvent(), "OnBluetoothDisabled", new UnityEngine.Events.UnityEvent());
+			Add<ToyDataVersionProviderBehaviour>(scene, "_lastResponseTimeout", 5f);
+			var toyData = Add<ToyDataVersionProviderBehaviourContainer>(scene);
+			var plugin = Add<Cars.Sensors.ToyPluginStateBehaviour>(scene);
+			scene.SetActive(true);
+			ConnectionJobs.Connect(car);
+			EngineLoop.RunFor(6f);
+			SceneManager.RegisterBuilder("ToyNotification", () =>
+			{
+				var root = Inactive("Notification");
+				Add<ToyNotificationSceneModuleBehaviour>(root, "_connectionEvent", connectionEvent, "_toyData", toyData, "_animator", Add<Animator>(root),
+					"_carAnimator", Add<Animator>(Inactive("Car", root)), "_pluginState", plugin, "_unloadOnOff", true, "_offReporter", Add<SendReportBehaviour>(root),
+					"_titleText", Add<Text>(Inactive("Title", root)), "_descriptionText", Add<Text>(Inactive("Description", root)), "_pluginDescriptionText", Add<Text>(Inactive("PluginText", root)),
+					"_continueButton", Add<Button>(Inactive("Continue", root)), "_pluginImageGameObject", Inactive("PluginImage", root),
+					"_bluetoothTitleLocKey", "Menu/Race", "_bluetoothTriggerName", "bluetooth", "_disconnectedTitleLocKey", "Menu/Drive", "_disconnectedTriggerName", "disconnected",
+					"_pluginTitleLocKey", "Menu/Drive", "_pluginTriggerName", "plugin", "_criticalBatteryTitleLocKey", "Menu/Race", "_criticalBatteryTriggerName", "battery");
+				root.SetActive(true);
+			});
+			var factory = Add<ToyNotificationSceneModuleFactoryBehaviour>(flow, "_sceneName", "ToyNotification");
+			factory.SceneModuleUnloaded += (s, e) => Report("status overlay", "unloaded");
+			Console.WriteLine("the car's status: put it on the charger");
+			factory.LoadPluginNotification(false);
+			EngineLoop.Frames(3);
+			var module = UnityEngine.Object.FindObjectOfType<ToyNotificationSceneModuleBehaviour>();
+			var animator = module.GetComponent<Animator>();
+			var triggers = new[] { "plugin", "disconnected", "bluetooth", "battery" };
+			Func<string> shown = () =>
+			{
+				// The controller takes up a trigger as it moves to its state.
+				var set = string.Join(", ", triggers.Where(animator.GetBool));
+				foreach (var trigger in triggers)
+					animator.ResetTrigger(trigger);
+				return (animator.GetBool("on") ? "on" : "off") + ", " + (set == "" ? "no new state" : set) + ", title " + module.GetComponentsInChildren<Text>()[0].text;
+			};
+			Report("shown", shown());
+			Console.WriteLine("the car drives out of range");
+			var mark = CoreStub.Count;
+			CoreStub.Push("drop", "away");
+			EngineLoop.RunFor(20f);
+			var searches = CoreStub.Received(mark).Count(c => c.StartsWith("b:lookfortoys"));
+			Report("shown", shown() + ", searches in 20 s: " + searches);
+			Console.WriteLine("the phone's Bluetooth is turned off, then on");
+			CoreStub.Set("bluetooth", "off");
+			connectionEvent.RequestBluetoothState();
+			EngineLoop.Frames(2);
+			Report("shown", shown());
+			CoreStub.Set("bluetooth", "on");
+			connectionEvent.RequestBluetoothState();
+			EngineLoop.Frames(2);
+			Report("shown", shown());
+			Console.WriteLine("the car is back");
+			CoreStub.Push("advertise");
+			EngineLoop.RunUntil(() => car.State == Sytavan.ToyState.Connected, 2f);
+			EngineLoop.Frames(2);
+			Report("shown", shown());
+			Console.WriteLine("the car is on its charger");
+			CoreStub.Set("batterystate", "charging");
+			car.RequestBatteryState();
+			EngineLoop.Frames(3);
+			Report("shown", shown());
+			module.GetComponent<SendReportBehaviour>().SendReport();
+			EngineLoop.Frames(3);
+			return searches == 2 && UnityEngine.Object.FindObjectOfType<ToyNotificationSceneModuleBehaviour>() == null;
 		}
 
 		public static int Tutorial(string[] args)

@@ -276,7 +276,7 @@ static int bridge(void *toy, const sistr *s, char **out, int *out_length)
         set_value("filter", field);
     } else if (strcmp(s->name, "lookfortoys") == 0) {
         set_value("scanning", "1");
-        if (linked_toy == NULL && passes_filter(value("name")))
+        if (linked_toy == NULL && strcmp(value("away"), "1") != 0 && passes_filter(value("name")))
             send_text(NULL, "b:toyfound(ds=%s/%s/%s;)", value("name"), value("address"), value("rssi"));
     } else if (strcmp(s->name, "getbthstate") == 0) {
         send_text(NULL, "b:getbthstate(state=%s;)", value("bluetooth"));
@@ -485,12 +485,13 @@ const char *CoreStub_record(int index)
  * "captouch" (value: hood, ldoor, rdoor, roof, trunk),
  * "collision" and "maneuver" (value: straightaway, donutleft, ...) are sent only when the app
  * turned them on; "sensor" (value: "loc=1,2;vel=0,1") only while sensors stream; "drop" loses the
- * link; "text" sends the value as it is. Returns 0 if something was sent. */
+ * link (value "away": searches miss the car until it advertises again); "text" sends the value as it is. Returns 0 if something was sent. */
 int CoreStub_push(const char *event, const char *text)
 {
     static const char *maneuvers[] = { "", "straightaway", "donutleft", "donutright", "turnleft", "turnright", "upsidedown" };
     void *toy = linked_toy;
     if (strcmp(event, "advertise") == 0) {
+        set_value("away", "0");
         if (toy != NULL || strcmp(value("scanning"), "1") != 0 || !passes_filter(value("name")))
             return -1;
         send_text(NULL, "b:toyfound(ds=%s/%s/%s;)", value("name"), value("address"), value("rssi"));
@@ -519,6 +520,7 @@ int CoreStub_push(const char *event, const char *text)
     } else if (strcmp(event, "sensor") == 0 && *value("sensor.req") && strcmp(value("sensor.req"), "none") != 0)
         send_text(toy, "a:sensor(%s)", text);
     else if (strcmp(event, "drop") == 0) {
+        set_value("away", strcmp(text, "away") == 0 ? "1" : "0");
         linked_toy = NULL;
         send_text(toy, "b:toychangedstate(state=disconnected;)");
     } else if (strcmp(event, "text") == 0)
