@@ -43,7 +43,15 @@ namespace Host
 		/// <summary>Finds the car with a name filter and connects the first one found, as the app does.</summary>
 		public static LMQToy ConnectCar(string prefix = "LM-")
 		{
+			return ConnectToy(prefix) as LMQToy;
+		}
+
+		/// <summary>Finds and connects a toy of any kind; the simulated toy takes the given name first.</summary>
+		public static IToy ConnectToy(string prefix, string toyName = null)
+		{
 			StartScene();
+			if (toyName != null)
+				CoreStub.Set("name", toyName);
 			IToy ready = null;
 			EventHandler<ToyReadyEventArgs> onReady = (s, e) => ready = e.Toy;
 			ToyBox.Instance.ToyReady += onReady;
@@ -58,7 +66,7 @@ namespace Host
 			ToyBox.Instance.ToyReady -= onReady;
 			if (ready != null)
 				Console.WriteLine("connected {0} ({1}), state {2}", ready.Name, ready.Identifier, ready.State);
-			return ready as LMQToy;
+			return ready;
 		}
 
 		/// <summary>Runs a few frames, then prints what the car received since the mark.</summary>
@@ -108,7 +116,7 @@ namespace Host
 			return list != null && !(value is string) ? string.Join(",", list.Cast<object>()) : Convert.ToString(value);
 		}
 
-		private static int Fail(string message)
+		public static int Fail(string message)
 		{
 			Console.WriteLine(message);
 			return 1;

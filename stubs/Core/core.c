@@ -376,6 +376,111 @@ static int command(void *toy, const sistr *s)
     return 0;
 }
 
+/* ---- firmware updates ('f', addressed by the toy's name) ---- */
+
+/* Writes the firmware file to the named toy once it is no longer linked; with the phone's
+ * Bluetooth off or the file missing the update fails. */
+static int firmware(const sistr *s)
+{
+    char path[VALUE_SIZE], name[VALUE_SIZE], crc_text[32];
+    int ok;
+    unsigned long crc;
+    if (strcmp(s->name, "firmwareupdate") != 0) {
+        keep_args(s);
+        return 0;
+    }
+    arg(s, "filepath", path, sizeof path);
+    arg(s, "robotname", name, sizeof name);
+    send_text(NULL, "f:firmwarestate(state=updating;)");
+    crc = file_crc32(path, &ok);
+    if (!ok || strcmp(value("bluetooth"), "on") != 0 || strcmp(name, value("name")) != 0 || linked_toy != NULL) {
+        send_text(NULL, "f:firmwarestatus(status=fail;)");
+        return 0;
+    }
+    for (int progress = 25; progress <= 100; progress += 25)
+        send_text(NULL, "f:firmwareprogress(progress=%d;)", progress);
+    snprintf(crc_text, sizeof crc_text, "%lu", crc);
+    set_value("firmwarecrc", crc_text);
+    send_text(NULL, "f:firmwarestatus(status=complete;)");
+    return 0;
+}
+
+/* ---- audio uploads ('x') ---- */
+
+static int uploader_id;
+static int next_uploader_id;
+
+/* Counts the lines of a file after its title line; -1 if it cannot be read. */
+static int manifest_files(const char *path)
+{
+    FILE *file = fopen(path, "r");
+    int c, lines = 0, at_line_start = 1;
+    if (file == NULL)
+        return -1;
+    while ((c = fgetc(file)) != EOF) {
+        if (at_line_start && c != '\n' && c != '\r')
+            lines++;
+        at_line_start = c == '\n';
+    }
+    fclose(file);
+    return lines > 0 ? lines - 1 : 0;
+}
+
+/* One uploader at a time: createupman returns its id (0 while another is held). austartupload
+ * writes a manifest's files (the LMQ image), au writes one .bin file at a sector (Force Band). */
+static int upload(void *toy, const sistr *s)
+{
+    char auid[32], path[VALUE_SIZE], field[VALUE_SIZE];
+    const char *n = s->name;
+    int ok;
+    if (toy == NULL || toy != linked_toy)
+        return -2;
+    if (strcmp(n, "createupman") == 0) {
+        if (uploader_id != 0)
+            return 0;
+        uploader_id = ++next_uploader_id;
+        return uploader_id;
+    }
+    arg(s, "auid", auid, sizeof auid);
+    if (uploader_id == 0 || atoi(auid) != uploader_id)
+        return -4;
+    arg(s, "path", path, sizeof path);
+    if (strcmp(n, "destroyupman") == 0) {
+        uploader_id = 0;
+    } else if (strcmp(n, "auinfo") == 0) {
+        send_text(toy, "x:auinfodone(auid=%s;locked=0;lang=%s;rev=%s;complete=%s;)", auid,
+                  *value("austartupload.lang") ? value("austartupload.lang") : "0",
+                  *value("austartupload.rev") ? value("austartupload.rev") : "0",
+                  *value("austartupload.complete") ? value("austartupload.complete") : "0");
+    } else if (strcmp(n, "austartupload") == 0) {
+        int files = manifest_files(path);
+        if (files < 0 || strcmp(value("bluetooth"), "on") != 0) {
+            send_text(toy, "x:aufail(auid=%s;code=%d;)", auid, files < 0 ? 2 : 3);
+            return 0;
+        }
+        for (int i = 1; i <= files; i++) {
+            send_text(toy, "x:auadvancedprog(auid=%s;progress=%g;files=%d;currentfile=%d;currentfileprogress=1;)", auid, (double)i / files, files, i);
+            send_text(toy, "x:auprog(auid=%s;progress=%g;)", auid, (double)i / files);
+        }
+        keep_args(s);
+        send_text(toy, "x:audone(auid=%s;)", auid);
+    } else if (strcmp(n, "au") == 0) {
+        unsigned long crc = file_crc32(path, &ok);
+        if (!ok) {
+            send_text(toy, "x:aufail(auid=%s;code=2;)", auid);
+            return 0;
+        }
+        arg(s, "destsec", field, sizeof field);
+        snprintf(path, sizeof path, "sector.%.32s", field);
+        snprintf(field, sizeof field, "%lu", crc);
+        set_value(path, field);
+        send_text(toy, "x:auprog(auid=%s;progress=0.5;)", auid);
+        send_text(toy, "x:auprog(auid=%s;progress=1;)", auid);
+        send_text(toy, "x:audone(auid=%s;)", auid);
+    }
+    return 0;
+}
+
 /* ---- the exports the SDK loads ---- */
 
 int SCB_SDKInit(void)
@@ -437,6 +542,10 @@ int SCB_sendSistr(void *toy, const char *text, char **out_data, int *out_length)
         return bridge(toy, &s, out_data, out_length);
     case 'c':
         return command(toy, &s);
+    case 'f':
+        return firmware(&s);
+    case 'x':
+        return upload(toy, &s);
     default:
         keep_args(&s);
         return 0;
@@ -457,6 +566,7 @@ void CoreStub_reset(void)
     load_defaults();
     clear_records();
     linked_toy = NULL;
+    uploader_id = 0;
 }
 
 void CoreStub_set(const char *key, const char *text)

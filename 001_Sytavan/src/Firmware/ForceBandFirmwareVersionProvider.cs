@@ -27,7 +27,7 @@ namespace Firmware
         public void RequestToyFirmware(IToy toy)
         {
             _toy.ReceivedResponse += Toy_ReceivedResponse;
-            ((ISistrSender)this._toy).SendSistr(SistrFactory.MakeSistr('b', "fwgetversmainapp", null));
+            ((ISistrSender)this._toy).SendSistr(SistrFactory.MakeCommandSistr("fwgetversmainapp"));
         }
 
         private void Toy_ReceivedResponse(object sender, ToyReceivedResponseEventArgs e)
