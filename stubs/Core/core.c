@@ -91,6 +91,15 @@ static void load_defaults(void)
     set_default("lastfile", "CARS_TOY_LAST_FILE", "0");
     set_default("fail", "CARS_TOY_FAIL", "");
     set_default("bluetooth", "CARS_PHONE_BLUETOOTH", "on");
+    set_value("tempc", "31.5");
+    set_value("tempf", "88.7");
+    set_value("voltage", "3.9");
+    set_value("chassisid", "2");
+    set_value("sku", "0042");
+    set_value("fcbcrc", "0x5A17");
+    set_value("setheadposition.heading", "0");
+    set_value("doshoulder.action", "threelegs");
+    set_value("setcurweap.weap", "saber");
     set_value("volume", "128");
     set_value("filter", "");
     set_value("logs", "off");
@@ -312,6 +321,54 @@ static int bridge(void *toy, const sistr *s, char **out, int *out_length)
     return 0;
 }
 
+/* ---- the other toy kinds' requests ---- */
+
+/* Replies that only the other kinds (not the car) send: the request, then the reply with
+ * {key} standing for the toy's value of that key. */
+static const char *kind_replies[][2] = {
+    { "gettemp", "r:gettemp(tempc={tempc};tempf={tempf};)" },
+    { "getbthinfo", "r:getbthinfo(addr={macaddress};name={setbthname.name};)" },
+    { "getbluetoothname", "r:getbluetoothname(name={setbluetoothname.name};)" },
+    { "getcfgblkcrc", "r:getcfgblkcrc(crc={fcbcrc};)" },
+    { "getchassisid", "r:getchassisid(id={chassisid};)" },
+    { "getsku", "r:getsku(sku={sku};)" },
+    { "ping", "r:ping()" },
+    { "echo", "r:echo()" },
+    { "sleep", "r:sleep()" },
+    { "entersoftsleep", "r:entersoftsleep()" },
+    { "getbatt", "r:getbatt(state={batterystate};)" },
+    { "getbattvolt", "r:getbattvolt(volt={voltage};state={batterystate};)" },
+    { "getautonomyoptionflags", "r:getautonomyoptionflags(flg={setpoweroptions.flg};)" },
+    { "getheadposition", "r:getheadposition(heading={setheadposition.heading};)" },
+    { "getshoulder", "r:getshoulder(action={doshoulder.action};)" },
+    { "doshoulder", "a:shoulderactioncomplete(action={doshoulder.action};)" },
+    { "playaudiofile", "r:playaudiofile(sector={playaudiofile.sec};)" },
+    { "getcurweap", "r:getcurweap(weap={setcurweap.weap};)" },
+};
+
+static void kind_reply(void *toy, const char *name)
+{
+    for (size_t i = 0; i < sizeof kind_replies / sizeof kind_replies[0]; i++) {
+        const char *p = kind_replies[i][1];
+        char text[2048], key[KEY_SIZE * 2];
+        size_t length = 0;
+        if (strcmp(name, kind_replies[i][0]) != 0)
+            continue;
+        while (*p && length < sizeof text - 1) {
+            const char *close = *p == '{' ? strchr(p, '}') : NULL;
+            if (close == NULL) {
+                text[length++] = *p++;
+                continue;
+            }
+            snprintf(key, sizeof key, "%.*s", (int)(close - p - 1), p + 1);
+            length += (size_t)snprintf(text + length, sizeof text - length, "%s", value(key));
+            p = close + 1;
+        }
+        text[length < sizeof text ? length : sizeof text - 1] = '\0';
+        send_text(toy, "%s", text);
+    }
+}
+
 /* ---- car commands ('c') ---- */
 
 static int command(void *toy, const sistr *s)
@@ -321,6 +378,8 @@ static int command(void *toy, const sistr *s)
     if (toy == NULL || toy != linked_toy)
         return -2;
     keep_args(s);
+    if (type_of(value("name")) != 3)
+        kind_reply(toy, n);
     if (strcmp(n, "getbattpercent") == 0)
         send_text(toy, "r:getbattpercent(val=%s;)", value("battery"));
     else if (strcmp(n, "setaudiovol") == 0)
@@ -350,7 +409,7 @@ static int command(void *toy, const sistr *s)
     else if (strcmp(n, "setpoweroptions") == 0 && arg(s, "flg", field, sizeof field) != 0)
         set_value("setpoweroptions.flg", "");
     else if (strcmp(n, "fwgetversmainapp") == 0)
-        send_text(toy, "r:fwgetversmainapp(vers=%s;)", value("nordicversion"));
+        send_text(toy, "r:fwgetversmainapp(vers=%s;mdlnum=%s;appver=%s;)", value("nordicversion"), value("model"), value("stversion"));
     else if (strcmp(n, "getsecondarymcuversion") == 0)
         send_text(toy, "r:getsecondarymcuversiondone(vers=%s;)", value("stversion"));
     else if (strcmp(n, "getsecondarymcustatus") == 0)
@@ -595,7 +654,8 @@ const char *CoreStub_record(int index)
  * "captouch" (value: hood, ldoor, rdoor, roof, trunk),
  * "collision" and "maneuver" (value: straightaway, donutleft, ...) are sent only when the app
  * turned them on; "sensor" (value: "loc=1,2;vel=0,1") only while sensors stream; "drop" loses the
- * link (value "away": searches miss the car until it advertises again); "text" sends the value as it is. Returns 0 if something was sent. */
+ * link (value "away": searches miss the car until it advertises again); "text" sends the value as
+ * it is. Returns 0 if something was sent. */
 int CoreStub_push(const char *event, const char *text)
 {
     static const char *maneuvers[] = { "", "straightaway", "donutleft", "donutright", "turnleft", "turnright", "upsidedown" };
@@ -611,7 +671,7 @@ int CoreStub_push(const char *event, const char *text)
         return -2;
     if (strcmp(event, "captouch") == 0 && strcmp(value("enablecaptouch.enable"), "1") == 0)
         send_text(toy, "a:captouch(loc=%s;)", text);
-    else if (strcmp(event, "collision") == 0 && strcmp(value("enablecoldet.enable"), "1") == 0)
+    else if (strcmp(event, "collision") == 0 && (strcmp(value("enablecoldet.enable"), "1") == 0 || atoi(value("cfgcoldet.meth")) != 0))
         send_text(toy, "a:collision()");
     else if (strcmp(event, "maneuver") == 0) {
         char data[VALUE_SIZE];

@@ -345,9 +345,11 @@ namespace Sytavan {
                             // Cleared before Roll so that Roll's own TransitionThreeLegs can start
                             // a new transition if the robot is still not three-legged.
                             isDriveCommandQueued = false;
-                            // Always replays as a roll even when the queued command was an aim;
-                            // isAiming is not consulted on this path.
-                            Roll(commandedHeading, commandedSpeed);
+                            if (isAiming) {
+                                RotateAim(commandedHeading);
+                            } else {
+                                Roll(commandedHeading, commandedSpeed);
+                            }
                         }
                     }
                     break;

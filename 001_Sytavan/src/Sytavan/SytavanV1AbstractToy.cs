@@ -545,6 +545,7 @@ namespace Sytavan
 						EnteredSoftSleep(this, System.EventArgs.Empty);
 					}
 					break;
+				case Response.ResponseType.GetBatteryInfo:
 				case Response.ResponseType.GetBatteryVoltage:
 					//BatteryStateChanged
 					if (BatteryStateChanged != null)
