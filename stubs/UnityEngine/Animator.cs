@@ -58,7 +58,7 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
 		private readonly Dictionary<int, string> _names = new Dictionary<int, string>();
-		private readonly List<KeyValuePair<string, StateMachineBehaviour>> _behaviours = new List<KeyValuePair<string, StateMachineBehaviour>>();
+		private List<KeyValuePair<string, StateMachineBehaviour>> _behaviours = new List<KeyValuePair<string, StateMachineBehaviour>>();
 		private string _state;
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
@@ -125,6 +125,12 @@ namespace UnityEngine
 			var behaviour = ScriptableObject.CreateInstance<T>();
 			_behaviours.Add(new KeyValuePair<string, StateMachineBehaviour>(state, behaviour));
 			return behaviour;
+		}
+
+		/// <summary>A copy made by Instantiate gets its own state-machine behaviours, as each animator does.</summary>
+		internal void OwnBehaviours()
+		{
+			_behaviours = _behaviours.Select(b => new KeyValuePair<string, StateMachineBehaviour>(b.Key, (StateMachineBehaviour)ScriptableObject.CreateInstance(b.Value.GetType()))).ToList();
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

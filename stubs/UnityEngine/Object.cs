@@ -643,6 +643,8 @@ namespace UnityEngine
 			var copy = CopyTree(sourceGo.transform, parent, map);
 			foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)))
 				CopyFields(pair.Key, pair.Value, map);
+			foreach (var animator in map.Values.OfType<Animator>())
+				animator.OwnBehaviours();
 			copy.gameObject.name = sourceGo.name + "(Clone)";
 			EngineLoop.Refresh(copy.gameObject);
 			return map[original];
@@ -652,6 +654,13 @@ namespace UnityEngine
 		{
 			var go = new GameObject(source.name) { tag = source.gameObject.tag, layer = source.gameObject.layer };
 			go._activeSelf = false;
+			var sourceRect = source as RectTransform;
+			if (sourceRect != null)
+			{
+				var rect = go.AddComponent<RectTransform>();
+				rect.sizeDelta = sourceRect.sizeDelta;
+				rect.pivot = sourceRect.pivot;
+			}
 			map[source.gameObject] = go;
 			map[source] = go.transform;
 			go.transform.localPosition = source.localPosition;

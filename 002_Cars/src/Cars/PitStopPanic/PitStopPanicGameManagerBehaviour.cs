@@ -276,7 +276,7 @@ namespace Cars.PitStopPanic
                     _carSpawnTime += Time.deltaTime;
                     // Spawns at most one car per interval, and only while fewer cars are in the
                     // pit than remain for this strategy.
-                    if (_carSpawnTime > _strategies[_levelIndex].DelayBetweenCarSpawn)
+                    if (_carSpawnTime > _carSpawnDelay)
                     {
                         SpawnCar();
                         _carSpawnTime = 0.0f;

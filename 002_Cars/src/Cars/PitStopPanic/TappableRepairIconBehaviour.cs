@@ -146,10 +146,11 @@ namespace Cars.PitStopPanic
         /// </summary>
         void Press()
         {
+            bool tappedAgain = _selectedIcon == this;
             if (_selectedIcon != null)
             {
                 _selectedIcon.Deselect();
-                if (_selectedIcon == this)
+                if (tappedAgain)
                 {
                     return;
                 }
