@@ -4,6 +4,7 @@ using System.Linq;
 using AssemblyCSharp;
 using Cars.AnimatorUtilities;
 using Cars.PitStopPanic;
+using Cars.PitStopPanic.GameEvents;
 using UnityEngine;
 using UnityEngine.UI;
 using static Host.SceneBuilder;
@@ -19,6 +20,9 @@ namespace Host
 			get
 			{
 				yield return new Job("pitstoppanic", "play from the menu: a level, cars in free lanes, pause, game over, a new game", PlayFromMenu);
+				yield return new Job("pittray", "the icon tray: icons slide in, merge into combos of up to four, the oldest falls off", Tray);
+				yield return new Job("pitscore", "the score and wrenches at the end, with the localized congratulation", Score);
+				yield return new Job("pitevents", "the game's events for sounds and car reactions, and its sounds", GameEvents);
 				yield return new Job("pitrepair", "repair a car: tap a tray icon, tap its lane, until the car drives out", RepairCar);
 			}
 		}
@@ -34,6 +38,7 @@ namespace Host
 			public CarLanesManagerBehaviour Lanes;
 			public RepairIconSpawnerTrayManagerBehaviour Tray;
 			public RepairIconMatchBehaviour Match;
+			public PitStopPanicScoreSystemBehaviour Score;
 		}
 
 		/// <summary>A level of the game: cars in it, at once, delays, timer, icons and the repair kinds.</summary>
@@ -46,6 +51,8 @@ namespace Host
 		public static PitScene Build(int laneCount = 2)
 		{
 			SdkJobs.StartScene();
+			var sheet = SdkServiceJobs.WriteFile("PitStopSheet.txt", "Key,Type,Desc,English [en],French [fr]\npsp_congratulations,Text,,You earned # wrenches!,Tu gagnes # cl\u00e9s !\n");
+			global::Localization.LocalizationSource.SetLocSource(sheet);
 			var pit = new PitScene();
 			var root = Inactive("PitStopPanic");
 			var kinds = Enum.GetValues(typeof(RepairType)).Cast<RepairType>().ToList();
@@ -86,6 +93,12 @@ namespace Host
 			pit.Game = Add<PitStopPanicGameManagerBehaviour>(root, "_countdownCompleteReporter", pit.Countdown, "_strategies", Enumerable.Range(0, 20).Select(Level).ToList(),
 				"_laneManager", pit.Lanes, "_repairIconSpawner", pit.Tray, "_gameOverLaneFailCount", 2);
 			Add<SpawnedIconMoverBehaviour>(trayObject, "_iconSpawner", pit.Tray, "_animationMovementCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f), "_gameManager", pit.Game);
+			var scoreObject = Inactive("Score", root);
+			pit.Score = Add<PitStopPanicScoreSystemBehaviour>(scoreObject, "_carLanes", pit.Lanes, "_gameManager", pit.Game, "_iconMatcher", pit.Match,
+				"_scoreTextField", Add<Text>(Inactive("ScoreText", scoreObject)), "_repairPointValues", new List<int> { 10, 25, 45, 70 }, "_wrenchAwardLevels", new List<int> { 20, 60, 120 },
+				"_laneSucceededPointValue", 50, "_laneSucceededPointValuePerPercent", 1, "_laneSucceededPercentThreshold", 0.2f,
+				"_wrenchesEarnedTextField", Add<Text>(Inactive("Wrenches", scoreObject)), "_wrenchesAvailableTextField", Add<Text>(Inactive("Congratulations", scoreObject)),
+				"_wrenchImageGameObjects", Enumerable.Range(1, 3).Select(i => Inactive("Wrench" + i, scoreObject)).ToList());
 			var menuObject = Inactive("Menu", root);
 			pit.MenuAnimator = Add<Animator>(menuObject);
 			pit.Easy = Add<Button>(Inactive("Easy", menuObject));
@@ -159,6 +172,103 @@ namespace Host
 			pit.NewGame.onClick.Invoke();
 			Console.WriteLine(Describe(pit));
 			return paused && frozen && over && pit.Lanes.CarLanes.All(l => l.Vacant) ? 0 : 1;
+		}
+
+		public static int Tray(string[] args)
+		{
+			var pit = Build(1);
+			var combos = new List<int>();
+			var fallen = 0;
+			UnityEngine.Object.FindObjectOfType<SpawnedIconMoverBehaviour>().ComboCreated += (s, e) =>
+			{
+				combos.Add(e.ComboValue);
+				Console.WriteLine("  combo: {0} x{1} at {2:F1} s", e.RepairType, e.ComboValue, Time.time);
+			};
+			pit.Tray.RepairIconDestroyed += (s, e) =>
+			{
+				if (e.RepairIcon.transform.localPosition.x > 0)
+				{
+					fallen++;
+					Console.WriteLine("  {0} x{1} falls off the end at {2:F1} s", e.RepairIcon.RepairType, e.RepairIcon.Multiplier, Time.time);
+				}
+			};
+			pit.Easy.onClick.Invoke();
+			pit.Countdown.SendReport();
+			for (var i = 0; i < 4; i++)
+			{
+				Run(pit, 5f);
+				Console.WriteLine("{0:F0} s: {1}", Time.time, Describe(pit));
+			}
+			return combos.Count > 0 && combos.Max() <= 4 && fallen > 0 ? 0 : 1;
+		}
+
+		public static int Score(string[] args)
+		{
+			var pit = Build(1);
+			var lane = pit.Lanes.CarLanes[0];
+			var texts = pit.Score.GetComponentsInChildren<Text>();
+			pit.Easy.onClick.Invoke();
+			pit.Countdown.SendReport();
+			Run(pit, 5f, () => !lane.Vacant);
+			foreach (var need in lane.GetAllActiveIcons().Select(i => i.RepairType).ToList())
+			{
+				Repair(pit, lane, need);
+				Console.WriteLine("repaired {0}: score {1}", need, texts[0].text);
+			}
+			Run(pit, 2f, () => lane.Vacant);
+			var score = pit.Score.Score;
+			var wrenches = pit.Score.WrenchesEarned;
+			Console.WriteLine("car out: score {0}, wrenches {1}", score, wrenches);
+			pit.NewGame.onClick.Invoke();
+			Console.WriteLine("at the end: {0} wrench(es), \"{1}\", shown {2}", texts[1].text, texts[2].text,
+				string.Join(" ", pit.Score.GetComponentsInChildren<Transform>(true).Where(t => t.name.StartsWith("Wrench") && char.IsDigit(t.name.Last()) && t.gameObject.activeSelf).Select(t => t.name)));
+			return score > 50 && texts[2].text == string.Format("You earned {0} wrenches!", wrenches) ? 0 : 1;
+		}
+
+		public static int GameEvents(string[] args)
+		{
+			var pit = Build(1);
+			var lane = pit.Lanes.CarLanes[0];
+			var go = Inactive("GameEvents");
+			var triggered = new List<string>();
+			var mover = UnityEngine.Object.FindObjectOfType<SpawnedIconMoverBehaviour>();
+			var lanes = new[] { lane };
+			foreach (var gameEvent in new Cars.GameEvent.AbstractGameEventBehaviour[] {
+				Add<PitStopPanicGameStartEventBehaviour>(go, "_gameManager", pit.Game),
+				Add<PitStopPanicGameWinEventBehaviour>(go, "_gameManager", pit.Game, "_scoreSystem", pit.Score),
+				Add<PitStopPanicGameFailEventBehaviour>(go, "_gameManager", pit.Game, "_scoreSystem", pit.Score),
+				Add<PitStopPanicComboAppliedEventBehaviour>(go, "_iconMatcher", pit.Match, "_comboCount", 1, "_eventPercentage", 1f),
+				Add<PitStopPanicComboEventBehaviour>(go, "_carLanes", lanes, "_iconMover", mover, "_repairType", RepairType.Gas),
+				Add<PitStopPanicRepairAvailableEventBehaviour>(go, "_carLanes", lanes, "_iconSpawner", pit.Tray, "_matchBehaviour", pit.Match,
+					"_minNumberOfRepairRequirements", 0, "_maxNumberOfRepairRequirements", 0, "_repairType", RepairType.Gas),
+				Add<PitStopPanicWrongRepairEventBehaviour>(go, "_matchBehaviour", pit.Match, "_minNumberOfRepairsBetweenTrigger", 1, "_maxNumberOfRepairsBetweenTrigger", 1),
+				Add<LMQRepairedWithTimerRemainingEventBehaviour>(go, "_carLane", lane, "_timerRemainingThreshold", 0.1f) })
+			{
+				var name = gameEvent.GetType().Name;
+				gameEvent.EventTriggered += (s, e) => { triggered.Add(name); Console.WriteLine("  game event: " + name); };
+			}
+			Func<string, int, AkAmbient> sound = (name, id) => Add<AkAmbient>(Inactive(name, go), "eventID", id);
+			Add<CarLaneSoundsBehaviour>(go, "_carLanes", lanes.ToList(), "_carStop", sound("CarStop", 4001), "_carGo", sound("CarGo", 4002), "_carGoBroken", sound("CarGoBroken", 4003),
+				"_batteryRepair", sound("Battery", 4004), "_gasRepair", sound("Gas", 4005), "_gearRepair", sound("Gear", 4006), "_oilRepair", sound("Oil", 4007),
+				"_bounusTime", sound("Bonus", 4008), "_incorrectRepair", sound("Incorrect", 4009), "_tireRepair", sound("Tire", 4010));
+			Add<RepairIconMatchSoundsBehaviour>(go, "_repairIcons", pit.Match, "_2CreateCombo", sound("Combo2", 4011), "_3CreateCombo", sound("Combo3", 4012), "_4CreateCombo", sound("Combo4", 4013));
+			Add<RepairIconSpawnerTrayManagerSoundBehaviour>(go, "_iconSpawner", pit.Tray, "_iconCreatedSound", sound("IconCreated", 4014));
+			go.SetActive(true);
+			var posted = AkSoundEngine.Posted.Count;
+			pit.Easy.onClick.Invoke();
+			pit.Countdown.SendReport();
+			Run(pit, 5f, () => !lane.Vacant);
+			var needs = lane.GetAllActiveIcons().Select(i => i.RepairType).ToList();
+			Repair(pit, lane, needs[0]);
+			Repair(pit, lane, needs[0]);
+			foreach (var kind in needs.Skip(1))
+				Repair(pit, lane, kind);
+			Run(pit, 2f, () => lane.Vacant);
+			pit.NewGame.onClick.Invoke();
+			Console.WriteLine("sounds: " + string.Join(", ", AkSoundEngine.Posted.Skip(posted).Distinct()));
+			var expected = new[] { "PitStopPanicGameStartEventBehaviour", "PitStopPanicComboAppliedEventBehaviour", "PitStopPanicWrongRepairEventBehaviour",
+				"LMQRepairedWithTimerRemainingEventBehaviour", "PitStopPanicGameWinEventBehaviour" };
+			return expected.All(triggered.Contains) && !triggered.Contains("PitStopPanicGameFailEventBehaviour") ? 0 : 1;
 		}
 
 		/// <summary>A tap on an icon of the tray: the finger goes down and up.</summary>

@@ -11,6 +11,9 @@ namespace Cars.Tests
 		[Theory]
 		[InlineData("pitstoppanic")]
 		[InlineData("pitrepair")]
+		[InlineData("pittray")]
+		[InlineData("pitscore")]
+		[InlineData("pitevents")]
 		public void PitStopJobsRunThrough(string job)
 		{
 			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
