@@ -23,6 +23,8 @@ namespace Host
 				yield return new Job("pittray", "the icon tray: icons slide in, merge into combos of up to four, the oldest falls off", Tray);
 				yield return new Job("pitscore", "the score and wrenches at the end, with the localized congratulation", Score);
 				yield return new Job("pitevents", "the game's events for sounds and car reactions, and its sounds", GameEvents);
+				yield return new Job("racepit", "the pit stop of a race: repairs from its collisions and distance, the race paused with the game", RacePit);
+				yield return new Job("pittutorial", "the game's tutorial: eight pages showing a part, a combo and a blank block, remembered once done", Tutorial);
 				yield return new Job("pitrepair", "repair a car: tap a tray icon, tap its lane, until the car drives out", RepairCar);
 			}
 		}
@@ -48,9 +50,10 @@ namespace Host
 			return new PitStopPanicGameStrategy(2 + index / 4, 2, 1f, 2f, 1f, 0.05f + index * 0.005f, 1.5f, 0, kinds);
 		}
 
-		public static PitScene Build(int laneCount = 2)
+		public static PitScene Build(int laneCount = 2, bool newScene = true)
 		{
-			SdkJobs.StartScene();
+			if (newScene)
+				SdkJobs.StartScene();
 			var sheet = SdkServiceJobs.WriteFile("PitStopSheet.txt", "Key,Type,Desc,English [en],French [fr]\npsp_congratulations,Text,,You earned # wrenches!,Tu gagnes # cl\u00e9s !\n");
 			global::Localization.LocalizationSource.SetLocSource(sheet);
 			var pit = new PitScene();
@@ -76,7 +79,7 @@ namespace Host
 				var laneObject = Inactive("Lane" + i, root);
 				var animator = Add<Animator>(laneObject);
 				animator.AddBehaviour<CarAnimateStateMachineReporterBehaviour>("Gone");
-				var icons = kinds.Skip(1).Select(k =>
+				var icons = kinds.Skip(1).Concat(kinds.Skip(1)).Select(k =>
 				{
 					var iconObject = Inactive(k + "Need", laneObject);
 					return Add<CarRepairIconBehaviour>(iconObject, "_image", Add<Image>(iconObject), "_repairType", k, "_animator", Add<Animator>(iconObject));
@@ -269,6 +272,79 @@ namespace Host
 			var expected = new[] { "PitStopPanicGameStartEventBehaviour", "PitStopPanicComboAppliedEventBehaviour", "PitStopPanicWrongRepairEventBehaviour",
 				"LMQRepairedWithTimerRemainingEventBehaviour", "PitStopPanicGameWinEventBehaviour" };
 			return expected.All(triggered.Contains) && !triggered.Contains("PitStopPanicGameFailEventBehaviour") ? 0 : 1;
+		}
+
+		public static int RacePit(string[] args)
+		{
+			var race = RaceJobs.BuildRace(4);
+			var pitCall = Add<SendReportBehaviour>(race.Root);
+			race.Root.SetActive(true);
+			EngineLoop.Frame();
+			race.Race.SetTrackData(race.Track);
+			race.Race.StartGame();
+			RaceJobs.DriveOn(1f, 0.5f);
+			Console.WriteLine("two bumps");
+			CoreStub.Push("collision");
+			RaceJobs.DriveOn(0.5f, 0.5f);
+			CoreStub.Push("collision");
+			RaceJobs.DriveOn(0.5f, 0.5f);
+			var pit = Build(1, false);
+			var go = Inactive("PitFromRace");
+			Add<StartPitStopStrategyFromRaceOnReported>(go, "_monitor", pitCall, "_driveSceneContainer", UnityEngine.Object.FindObjectOfType<Cars.UI.DriveScene.DriveSceneDataContainerBehaviour>(),
+				"_gameManager", pit.Game, "_collisionRepairs", Items(typeof(StartPitStopStrategyFromRaceOnReported), "RepairTypeAmmount", new object[] { "RepairType", RepairType.Tire, "NumberOfRepairs", 2 }),
+				"_drivingDistanceRepairs", Items(typeof(StartPitStopStrategyFromRaceOnReported), "RepairTypeAmmount", new object[] { "RepairType", RepairType.Oil, "NumberOfRepairs", 1 }));
+			go.SetActive(true);
+			var lane = pit.Lanes.CarLanes[0];
+			Console.WriteLine("the pit crew is called after {0} collisions", race.Race.PlayerCollisionCount);
+			var start = Time.time;
+			pitCall.SendReport();
+			Run(pit, 5f, () => !lane.Vacant);
+			Console.WriteLine("the car is in the pit after {0:F1} s: {1}", Time.time - start, Describe(pit));
+			pit.Game.Pause(true);
+			var racePaused = race.Race.IsPaused;
+			pit.Game.Pause(false);
+			Console.WriteLine("pausing the pit game pauses the race: {0}; unpaused again: {1}", racePaused, !race.Race.IsPaused);
+			var needs = lane.GetAllActiveIcons().Select(i => i.RepairType).ToList();
+			return needs.Count(n => n == RepairType.Tire) == 2 && Time.time - start >= 2f && racePaused && !race.Race.IsPaused ? 0 : 1;
+		}
+
+		public static int Tutorial(string[] args)
+		{
+			SdkJobs.StartScene();
+			var pages = new[] { "Cars come in", "Each needs parts", "Tap a part and then the car", "Same parts join up", "Up to four", "Beat the timer", "Wrong parts cost you", "A blank block is useless" };
+			global::Localization.LocalizationSource.SetLocSource(SdkServiceJobs.WriteFile("PitTutorialSheet.txt", "Key,Type,Desc,English [en]\n" +
+				string.Concat(pages.Select((p, i) => "PitTutorial/" + (i + 1) + ",Text,," + p + "\n"))));
+			var go = Inactive("PitTutorial");
+			var next = Add<SendReportBehaviour>(go);
+			var prev = Add<SendReportBehaviour>(go);
+			var step = Add<Text>(Inactive("Step", go));
+			var description = Add<Text>(Inactive("Description", go));
+			var tutorial = Add<Cars.TutorialSystem.TutorialControllerBehaviour>(go, "_tutorialAnimator", Add<Animator>(go), "_nextReporter", next, "_prevReporter", prev,
+				"_headerText", Add<Text>(Inactive("Header", go)), "_descriptionText", description, "_stepNumber", step);
+			var laneAnimator = Add<Animator>(Inactive("Lane", go));
+			var parts = new[] { "SinglePart", "DoublePart", "NullBlock" }.Select(n => Inactive(n, go)).ToArray();
+			Add<PitStopTutorialControllerBehaviour>(go, "_tutorialController", tutorial, "_valneRenKey", BaseJobs.Pref(ValneRen.SytavanPrefKeyCategory.Tutorial, "PitStop"),
+				"_tutorialType", Cars.TutorialSystem.TutorialType.pitstop, "_numberOfSteps", pages.Length, "_tutorialKeys", pages.Select((p, i) => "PitTutorial/" + (i + 1)).ToList(),
+				"_laneAnimator", laneAnimator, "_singlePart", parts[0], "_doublePart", parts[1], "_nullBlock", parts[2]);
+			tutorial.TutorialStopped += (s, e) => Console.WriteLine("the tutorial ends");
+			ValneRen.PlayerPrefsAdapter.SetBool(ValneRen.Tutorial.PitStop, false);
+			go.SetActive(true);
+			Func<string> shown = () => step.text + ": " + description.text + " [" + string.Join(" ", parts.Where(p => p.activeSelf).Select(p => p.name)) + "]";
+			Console.WriteLine(shown());
+			var seen = new List<string>();
+			for (var i = 1; i < pages.Length; i++)
+			{
+				next.SendReport();
+				seen.Add(shown());
+				Console.WriteLine(seen.Last());
+			}
+			prev.SendReport();
+			Console.WriteLine("back: " + shown());
+			next.SendReport();
+			next.SendReport();
+			var done = ValneRen.PlayerPrefsAdapter.GetBool(ValneRen.Tutorial.PitStop);
+			Console.WriteLine("remembered: " + done);
+			return done && seen[1].EndsWith("[SinglePart]") && seen[2].EndsWith("[DoublePart]") && seen[6].EndsWith("[NullBlock]") ? 0 : 1;
 		}
 
 		/// <summary>A tap on an icon of the tray: the finger goes down and up.</summary>

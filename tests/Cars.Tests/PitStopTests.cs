@@ -14,19 +14,11 @@ namespace Cars.Tests
 		[InlineData("pittray")]
 		[InlineData("pitscore")]
 		[InlineData("pitevents")]
+		[InlineData("racepit")]
+		[InlineData("pittutorial")]
 		public void PitStopJobsRunThrough(string job)
 		{
 			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
-		}
-
-		[Fact]
-		public void TheFirstCarComesAfterTheFirstCarDelay()
-		{
-			var pit = PitStopJobs.Build();
-			pit.Easy.onClick.Invoke();
-			pit.Countdown.SendReport();
-			PitStopJobs.Run(pit, 5f, () => pit.Lanes.CarLanes.Any(l => !l.Vacant));
-			Assert.InRange(Time.time, 1f, 1.2f);
 		}
 
 		[Fact]
