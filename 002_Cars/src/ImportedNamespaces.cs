@@ -23,3 +23,11 @@ namespace ScratchBehaviour
 namespace Cars.ToyUpdate
 {
 }
+
+namespace ModulePresentationV2.Game
+{
+}
+
+namespace Sytavan.Utility
+{
+}

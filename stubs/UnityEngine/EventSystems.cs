@@ -52,6 +52,11 @@ namespace UnityEngine.EventSystems
 	{
 	}
 
+	/// <summary>Passes pointer events on to what the scene wires to it; here only switched on and off.</summary>
+	public class EventTrigger : MonoBehaviour
+	{
+	}
+
 	public class PointerEventData : BaseEventData
 	{
 		public int pointerId { get; set; }
@@ -75,6 +80,12 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		private static Camera _main;
+
+		/// <summary>Screen and world coincide, as on an overlay canvas.</summary>
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			return position;
+		}
 
 		/// <summary>The camera rendering now: here, the main one.</summary>
 		public static Camera current

@@ -21,6 +21,9 @@ namespace UnityEngine
 		private static readonly HashSet<KeyCode> _pendingDown = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> _pendingUp = new HashSet<KeyCode>();
 
+		/// <summary>Where the pointer is on the screen; the host moves it.</summary>
+		public static Vector3 mousePosition { get; set; }
+
 		public static void PressKey(KeyCode key)
 		{
 			_pendingDown.Add(key);

@@ -499,6 +499,12 @@ namespace UnityEngine
 			set { localPosition = _parent == null ? value : value - _parent.position; }
 		}
 
+		/// <summary>A point of this transform's space in the world (no rotation here).</summary>
+		public Vector3 TransformPoint(Vector3 point)
+		{
+			return position + new Vector3(point.x * localScale.x, point.y * localScale.y, point.z * localScale.z);
+		}
+
 		public Transform parent
 		{
 			get { return _parent; }

@@ -24,6 +24,12 @@ namespace UnityEngine
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
 	}
+
+	/// <summary>The surface UI is drawn on; an overlay canvas has no camera.</summary>
+	public class Canvas : Behaviour
+	{
+		public Camera worldCamera { get; set; }
+	}
 }
 
 namespace UnityEngine.UI
@@ -31,6 +37,11 @@ namespace UnityEngine.UI
 	public class Graphic : MonoBehaviour
 	{
 		public Color color { get; set; } = Color.white;
+
+		/// <summary>Fills the mesh the graphic draws; nothing is drawn here.</summary>
+		protected virtual void OnPopulateMesh(VertexHelper vh)
+		{
+		}
 
 		public RectTransform rectTransform
 		{
@@ -102,6 +113,18 @@ namespace UnityEngine.UI
 	public class ToggleGroup : MonoBehaviour
 	{
 		public bool allowSwitchOff { get; set; }
+
+		/// <summary>The toggles of this group that are on.</summary>
+		public IEnumerable<Toggle> ActiveToggles()
+		{
+			return Array.FindAll(FindObjectsOfType<Toggle>(), t => t.group == this && t.isOn);
+		}
+
+		public void SetAllTogglesOff()
+		{
+			foreach (var toggle in ActiveToggles())
+				toggle.isOn = false;
+		}
 	}
 
 	/// <summary>A switch; turning one on turns the others of its group off.</summary>
@@ -178,6 +201,23 @@ namespace UnityEngine.UI
 		{
 			if (captionText != null && _value >= 0 && _value < options.Count)
 				captionText.text = options[_value].text;
+		}
+	}
+
+	/// <summary>A scrolling view; 1 is the top.</summary>
+	public class ScrollRect : MonoBehaviour
+	{
+		public float verticalNormalizedPosition { get; set; } = 1f;
+	}
+
+	/// <summary>The vertices a graphic fills.</summary>
+	public class VertexHelper
+	{
+		public int currentVertCount { get; private set; }
+
+		public void Clear()
+		{
+			currentVertCount = 0;
 		}
 	}
 }
