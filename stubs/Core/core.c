@@ -418,7 +418,7 @@ static int command(void *toy, const sistr *s)
         send_text(toy, "a:getanimationversionasync(crc=%s;)", value("animationcrc"));
     else if (strcmp(n, "fwconfigwrite") == 0)
         send_text(toy, "r:fwconfigwritecomplete()");
-    else if (strcmp(n, "execanimationprofile") == 0)
+    else if (strcmp(n, "execanimationprofile") == 0 && strcmp(value("execanimationprofile.id"), value("unknownbundle")) != 0)
         send_text(toy, "a:execanimationbundledone(id=%s;)", value("execanimationprofile.id"));
     else if (strcmp(n, "animupload") == 0) {
         int ok;

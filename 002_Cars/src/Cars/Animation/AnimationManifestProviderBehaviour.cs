@@ -110,8 +110,7 @@ namespace Cars.Animation
 		}
 		
 		/// <summary>
-		/// Returns null when the file does not exist, and FilterCategories then reads Data from
-		/// that null manifest.
+		/// Returns an empty catalogue when the file does not exist yet.
 		/// </summary>
 		AnimationManifest LoadManifest()
 		{
@@ -126,7 +125,7 @@ namespace Cars.Animation
 				return manifest;
 			}
 			
-			return null;
+			return new AnimationManifest { Data = new List<AnimationManifestData>() };
 		}
 
 		/// <summary>

@@ -154,17 +154,13 @@ namespace Cars.Animation
 			{
 				Unsubscribe();
 				AnimationComplete.Raise(this, new UShortEventArgs(_currentBundleId));
+				_isPlaying = false;
 
-				// The next bundle is started while _isPlaying is still true, so PlayAnimation
-				// queues it back instead of playing it; _isPlaying then stays true.
+				// Cleared first, so the next bundle plays rather than being dropped.
 				if(_pendingBundleIds.Count > 0 && !_isStopped)
 				{
 					var bundleID = _pendingBundleIds.Dequeue();
 					PlayAnimation(bundleID);
-				}
-				else
-				{
-					_isPlaying = false;
 				}
 			}
 
