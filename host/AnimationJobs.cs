@@ -5,6 +5,7 @@ using System.Linq;
 using AssemblyCSharp;
 using Cars.Animation;
 using Cars.GameEvent;
+using Cars.SMConditions;
 using Cars.ToyAdapter;
 using ModulePresentationV2;
 using UnityEngine;
@@ -23,6 +24,8 @@ namespace Host
 			{
 				yield return new Job("animcatalogue", "load the catalogue of car animations by category", Catalogue);
 				yield return new Job("animqueue", "play animation bundles on the car one at a time, queued, with a timeout", Queue);
+				yield return new Job("randomanims", "a random animation of a category on a report, a callback, a bump, a touch on the car and at start; a sound on a report", RandomAnimations);
+				yield return new Job("animpack", "pack animation files, edit their keys, categories and bundles, save, load, unpack with a check, write the manifest", Pack);
 				yield return new Job("gameeventanim", "a car animation of a category for a game event, one at a time", GameEventAnimation);
 			}
 		}
@@ -106,6 +109,93 @@ namespace Host
 			SdkJobs.Settle(mark);
 			Console.WriteLine("playing: " + controller.IsPlaying);
 			return completed.SequenceEqual(new ushort[] { 11, 12, 21, 99, 12 }) && !controller.IsPlaying ? 0 : 1;
+		}
+
+		public static int RandomAnimations(string[] args)
+		{
+			LMQToyAdapterContainerBehaviour car;
+			var controller = Controller(out car);
+			WriteManifest();
+			var go = Inactive("Reactions");
+			var onStart = Add<Cars.Studio.PlayRandomBundleIDOnStartBehaviour>(go, "_manifestKey", "Idle", "_toyAdapter", car);
+			var provider = Provider(go, "Happy", "Sad", "Idle");
+			Set(onStart, "_animationManifestProvider", provider);
+			var button = Add<SendReportBehaviour>(go);
+			var callback = Add<SendReportBehaviour>(Inactive("Callback", go));
+			var bump = Add<Cars.Driving.ManeuverDetectors.CollisionManeuverDetectorBehaviour>(go, "_maneuverType", Cars.Driving.ManeuverDetectors.ManeuverType.Collision, "_toyContainer", car);
+			Add<PlayRandomAnimationOnReportedBehaviour>(go, "_animationController", controller, "_animationManifest", provider, "_manifestCategory", "Happy", "_monitor", button);
+			Add<PlayRandomAnimationOnCallbackBehaviour>(go, "_animationController", controller, "_animationManifest", provider, "_manifestCategory", "Sad",
+				"_eventWrapper", Add<EventHandlerWrapperBehaviour>(callback.gameObject, "_targetObject", callback.gameObject, "_targetType", new TypeReferences.ClassTypeReference(typeof(SendReportBehaviour)), "_eventName", "Reported"));
+			Add<PlayRandomAnimationOnManeuverDetectedBehaviour>(go, "_animationController", controller, "_animationManifest", provider, "_manifestCategory", "Sad",
+				"_maneuverDetectors", new Cars.Driving.ManeuverDetectors.AbstractManeuverDetectorBehaviour[] { bump });
+			Add<PlayRandomAnimationOnCapacitiveTouchResponseBehaviour>(go, "_toyAdapter", car, "_animationController", controller, "_manifestProvider", provider, "_enableCapTouch", true,
+				"_animationData", Items(typeof(PlayRandomAnimationOnCapacitiveTouchResponseBehaviour), "CapTouchAnimationData", new object[] { "_touchLocation", Sytavan.CapacitiveTouchLocation.Roof, "_manifestCategory", "Idle" }));
+			Add<ExecuteAudioClipOnReportedBehaviour>(go, "_toyAdapter", car, "_monitor", button, "_startingSector", (ushort)40);
+			var lamp = Add<Animator>(go);
+			Add<SetBoolOnStartBehaviour>(go, "_animator", lamp);
+			var mark = CoreStub.Count;
+			go.SetActive(true);
+			EngineLoop.Frames(2);
+			Console.WriteLine("at start");
+			SdkJobs.Settle(mark);
+			Action<string, Action> step = (what, act) =>
+			{
+				Console.WriteLine(what);
+				var from = CoreStub.Count;
+				act();
+				SdkJobs.Settle(from);
+			};
+			step("the button", () => button.SendReport());
+			step("a callback", () => callback.SendReport());
+			car.EnableCollisionDetection();
+			step("a bump", () => CoreStub.Push("collision"));
+			step("a touch on the roof", () => CoreStub.Push("captouch", "roof"));
+			var sent = CoreStub.Received(mark).Where(t => t.StartsWith("c:execanimationprofile")).ToList();
+			return sent.Count == 5 && sent[0].Contains("id=31;") && sent[4].Contains("id=31;") && lamp.GetBool("on")
+				&& CoreStub.Received(mark).Any(t => t.StartsWith("c:playaudiofile")) ? 0 : 1;
+		}
+
+		public static int Pack(string[] args)
+		{
+			SdkJobs.StartScene();
+			var source = Path.Combine(Application.temporaryCachePath, "studio-animations");
+			Directory.CreateDirectory(source);
+			foreach (var name in new[] { "wave", "honk", "spin" })
+				File.WriteAllBytes(Path.Combine(source, name + ".bin"), System.Text.Encoding.ASCII.GetBytes(name + " frames"));
+			File.WriteAllText(Path.Combine(source, "notes.txt"), "not an animation");
+			var packer = new RobotAnimationPacker();
+			packer.AddAnimationsFromDirectory(source);
+			Console.WriteLine("packed {0} animations; adding wave again: {1}", packer.AnimationCount, packer.AddAnimationFile(Path.Combine(source, "wave.bin")));
+			for (var i = 0; i < packer.AnimationCount; i++)
+			{
+				packer.SetKey(i, Path.GetFileNameWithoutExtension(packer.GetAnimationFilename(i)));
+				packer.SetBundleId(i, 40 + i);
+				packer.AddCategory(i, "Studio");
+				packer.AddCategory(i, "Draft");
+			}
+			packer.SetCategory(0, 1, "Greeting");
+			packer.RemoveCategory(1, 1);
+			packer.RemoveAnimation(2);
+			var pack = Path.Combine(Application.temporaryCachePath, "pack", "Animations.pack");
+			Directory.CreateDirectory(Path.GetDirectoryName(pack));
+			packer.SaveAnimationPack(pack);
+			Console.WriteLine("data map:\n" + File.ReadAllText(Path.Combine(Path.GetDirectoryName(pack), "AnimationDataMap.txt")).TrimEnd());
+			var loaded = new RobotAnimationPacker();
+			loaded.LoadAnimationPack(pack);
+			for (var i = 0; i < loaded.AnimationCount; i++)
+				Console.WriteLine("{0}: bundle {1}, {2}", loaded.GetKey(i), loaded.GetBundleId((ushort)i), string.Join(", ", loaded.GetCategories(i)));
+			var unpacked = Path.Combine(Application.temporaryCachePath, "unpacked");
+			var verified = loaded.UnPack(unpacked);
+			Console.WriteLine("unpacked and checked: {0} ({1})", verified, string.Join(", ", Directory.GetFiles(unpacked).Select(Path.GetFileName).OrderBy(f => f)));
+			Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "LMQ_Animation"));
+			loaded.GenerateManifest(Path.Combine(Application.persistentDataPath, "LMQ_Animation", "AnimationManifest.bin"));
+			PlayerPrefsAdapter.SetString(ValneRen.DataPath.AnimationManifest, Path.Combine("LMQ_Animation", "AnimationManifest.bin"));
+			var go = Inactive("Studio");
+			var provider = Provider(go, "Greeting", "Studio");
+			go.SetActive(true);
+			Console.WriteLine("greetings in the manifest: " + string.Join(", ", provider.GetAnimationsByCategory("Greeting").Select(a => a.Key)));
+			return verified && loaded.AnimationCount == 2 && provider.GetAnimationsByCategory("Studio").Count == 2
+				&& File.ReadAllText(Path.Combine(unpacked, loaded.GetAnimationFilename(0))).EndsWith(" frames") ? 0 : 1;
 		}
 
 		public static int GameEventAnimation(string[] args)

@@ -13,6 +13,8 @@ namespace Cars.Tests
 		[InlineData("animcatalogue")]
 		[InlineData("animqueue")]
 		[InlineData("gameeventanim")]
+		[InlineData("randomanims")]
+		[InlineData("animpack")]
 		public void AnimationJobsRunThrough(string job)
 		{
 			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
