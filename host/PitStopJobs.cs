@@ -47,7 +47,7 @@ namespace Host
 		public static PitStopPanicGameStrategy Level(int index)
 		{
 			var kinds = Enum.GetValues(typeof(RepairType)).Cast<RepairType>().Skip(1).Take(2 + index / 5).ToList();
-			return new PitStopPanicGameStrategy(2 + index / 4, 2, 1f, 2f, 1f, 0.05f + index * 0.005f, 1.5f, 0, kinds);
+			return new PitStopPanicGameStrategy(2 + index / 4, 2, 1f, 2f, 1f, 0.025f + index * 0.005f, 1.5f, 0, kinds);
 		}
 
 		public static PitScene Build(int laneCount = 2, bool newScene = true)
@@ -169,7 +169,7 @@ namespace Host
 			pit.UnPaused.SendReport();
 			var over = false;
 			pit.Game.GameFinished += (s, e) => over = true;
-			Run(pit, 60f, () => over);
+			Run(pit, 90f, () => over);
 			Console.WriteLine("menu on: {0}", pit.MenuAnimator.GetBool("on"));
 			Console.WriteLine("new game");
 			pit.NewGame.onClick.Invoke();
@@ -197,7 +197,7 @@ namespace Host
 			};
 			pit.Easy.onClick.Invoke();
 			pit.Countdown.SendReport();
-			for (var i = 0; i < 4; i++)
+			for (var i = 0; i < 6; i++)
 			{
 				Run(pit, 5f);
 				Console.WriteLine("{0:F0} s: {1}", Time.time, Describe(pit));
@@ -358,7 +358,7 @@ namespace Host
 		public static bool Repair(PitScene pit, CarLaneBehaviour lane, RepairType kind)
 		{
 			Func<TappableRepairIconBehaviour> find = () => pit.Tray.SpawnedRepairIcons.FirstOrDefault(i => i.RepairType == kind && !i.IsApplied);
-			if (!Run(pit, 10f, () => find() != null))
+			if (!Run(pit, 20f, () => find() != null))
 				return false;
 			Tap(find());
 			lane.GetComponent<SendReportBehaviour>().SendReport();

@@ -32,8 +32,8 @@ namespace Cars.Tests
 			var wrong = 0;
 			lane.InncorrectRepairAttemped += (s, e) => wrong++;
 			var need = lane.GetAllActiveIcons()[0].RepairType;
-			PitStopJobs.Repair(pit, lane, need);
-			PitStopJobs.Repair(pit, lane, need);
+			Assert.True(PitStopJobs.Repair(pit, lane, need));
+			Assert.True(PitStopJobs.Repair(pit, lane, need));
 			Assert.Equal(1, wrong);
 			Assert.True(PitStopJobs.Run(pit, 5f, () => pit.Tray.SpawnedRepairIcons.Any(i => i.RepairType == RepairType.None)));
 		}
