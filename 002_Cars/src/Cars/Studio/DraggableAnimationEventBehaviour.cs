@@ -142,8 +142,8 @@ namespace Cars.Studio
             {
                 string[] wordArray = text.Split(delimiterChars);
                 string str = string.Empty;
-                // A single long word is cut hard at the limit instead.
-                if (wordArray.Length <= 1 && text.Length >= _maxCharCount)
+                // A first word too long for the limit is cut hard at the limit instead.
+                if (wordArray[0].Length >= _maxCharCount)
                 {
                     return text.Substring(0, _maxCharCount) + "...";
                 }

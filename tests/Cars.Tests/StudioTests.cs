@@ -1,0 +1,16 @@
+using System.Linq;
+using Host;
+using Xunit;
+
+namespace Cars.Tests
+{
+	public class StudioTests
+	{
+		[Theory]
+		[InlineData("studiotiles")]
+		public void StudioJobsRunThrough(string job)
+		{
+			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
+		}
+	}
+}
