@@ -19,6 +19,7 @@ namespace Host
 		{
 			get
 			{
+				yield return new Job("studiopreview", "tap a tile to preview its animation on the car; other taps wait until it ends", Preview);
 				yield return new Job("studiotiles", "browse the car's animations by category as tiles with their localized names", Tiles);
 			}
 		}
@@ -30,6 +31,11 @@ namespace Host
 			public DraggableObjectContainerListBehaviour Source;
 			public Cars.Animation.AnimationManifestProviderBehaviour Provider;
 			public GameObject Root;
+			public CategoryDisplayManagerBehaviour Categories;
+			public Animator CategoryAnimator;
+			public SendReportBehaviour RefreshEnded;
+			public List<Toggle> Toggles;
+			public Text Title;
 		}
 
 		/// <summary>The animations' names in the app's language sheet.</summary>
@@ -41,9 +47,10 @@ namespace Host
 		}
 
 		/// <summary>The tiles' list and the prefab a tile is made from, as the studio scene holds them.</summary>
-		public static Studio Build(string firstCategory)
+		public static Studio Build(string firstCategory, bool newScene = true)
 		{
-			SdkJobs.StartScene();
+			if (newScene)
+				SdkJobs.StartScene();
 			AnimationJobs.WriteManifest();
 			LoadNames();
 			var studio = new Studio();
@@ -65,6 +72,19 @@ namespace Host
 			studio.Populator = Add<CategoryContentPopulatorBehaviour>(root, "_manifestKey", firstCategory, "_draggableSourceContainer", studio.Source,
 				"_draggableEventPrefab", tile.GetComponent<DraggableAnimationEventBehaviour>(), "_animationManifestProvider", studio.Provider, "_contentRect", contentRect,
 				"_scrollRect", Add<ScrollRect>(root), "_canvas", canvas, "_draggableSpace", space);
+			var animator = studio.CategoryAnimator = Add<Animator>(root);
+			animator.AddBehaviour<ReportStateEnterAndExitStateMachineBehaviour>("BeginRefresh");
+			var states = Add<AnimatorStateChangedReporterBehaviour>(root, "_animator", animator);
+			studio.RefreshEnded = Add<SendReportBehaviour>(root);
+			studio.Title = Add<Text>(Inactive("Title", root));
+			var toggles = studio.Toggles = new[] { "Happy", "Sad" }.Select(c => Add<Toggle>(Inactive(c + "Toggle", root))).ToList();
+			var senders = toggles.Select((t, i) => Add<SendManifestKeyOnToggledOnBehaviour>(t.gameObject, "_manifestKey", i == 0 ? "Happy" : "Sad", "_toggle", t)).ToList();
+			studio.Categories = Add<CategoryDisplayManagerBehaviour>(root, "_contentPopulator", studio.Populator, "_animator", animator, "_toggles", senders,
+				"_beginRefreshExited", Add<ReportOnAnimatorStateExitedBehaviour>(root, "_animatorStateChangedReporter", states, "_stateName", "BeginRefresh"),
+				"_endRefreshExited", studio.RefreshEnded, "_animationManifest", studio.Provider, "_titleField", studio.Title, "_categoryToggles", toggles,
+				"_keyPairs", new List<CategoryKeyTitleKeyPair> { new CategoryKeyTitleKeyPair { _categopryLocalizationKey = "Studio/Happy", _categoryManifestKey = "Happy" },
+					new CategoryKeyTitleKeyPair { _categopryLocalizationKey = "Studio/Sad", _categoryManifestKey = "Sad" } },
+				"_currentManifestKey", firstCategory);
 			return studio;
 		}
 
@@ -77,19 +97,10 @@ namespace Host
 		{
 			var studio = Build("Happy");
 			var root = studio.Root;
-			var animator = Add<Animator>(root);
-			animator.AddBehaviour<ReportStateEnterAndExitStateMachineBehaviour>("BeginRefresh");
-			var states = Add<AnimatorStateChangedReporterBehaviour>(root, "_animator", animator);
-			var refreshEnded = Add<SendReportBehaviour>(root);
-			var title = Add<Text>(Inactive("Title", root));
-			var toggles = new[] { "Happy", "Sad" }.Select(c => Add<Toggle>(Inactive(c + "Toggle", root))).ToList();
-			var senders = toggles.Select((t, i) => Add<SendManifestKeyOnToggledOnBehaviour>(t.gameObject, "_manifestKey", i == 0 ? "Happy" : "Sad", "_toggle", t)).ToList();
-			var manager = Add<CategoryDisplayManagerBehaviour>(root, "_contentPopulator", studio.Populator, "_animator", animator, "_toggles", senders,
-				"_beginRefreshExited", Add<ReportOnAnimatorStateExitedBehaviour>(root, "_animatorStateChangedReporter", states, "_stateName", "BeginRefresh"),
-				"_endRefreshExited", refreshEnded, "_animationManifest", studio.Provider, "_titleField", title, "_categoryToggles", toggles,
-				"_keyPairs", new List<CategoryKeyTitleKeyPair> { new CategoryKeyTitleKeyPair { _categopryLocalizationKey = "Studio/Happy", _categoryManifestKey = "Happy" },
-					new CategoryKeyTitleKeyPair { _categopryLocalizationKey = "Studio/Sad", _categoryManifestKey = "Sad" } },
-				"_currentManifestKey", "Happy");
+			var animator = studio.CategoryAnimator;
+			var toggles = studio.Toggles;
+			var title = studio.Title;
+			var refreshEnded = studio.RefreshEnded;
 			root.SetActive(true);
 			EngineLoop.Frames(2);
 			Console.WriteLine("Happy: " + Tiles(studio));
@@ -103,6 +114,39 @@ namespace Host
 			EngineLoop.Frames(2);
 			Console.WriteLine("{0}: {1}; toggles usable again: {2}", title.text, Tiles(studio), toggles.All(t => t.interactable));
 			return happyTiles == 2 && title.text == "Sad" && Tiles(studio).EndsWith("...") && toggles.All(t => t.interactable) ? 0 : 1;
+		}
+	
+		public static int Preview(string[] args)
+		{
+			Cars.ToyAdapter.LMQToyAdapterContainerBehaviour car;
+			var controller = AnimationJobs.Controller(out car);
+			var studio = Build("Happy", false);
+			var root = studio.Root;
+			var script = Inactive("Script", root);
+			var scriptList = Add<DraggableObjectContainerReorderableListBehaviour>(script, "_maxObjectCount", 8, "_layout", ContentLayout.Vertical,
+				"_contentRect", script.AddComponent<RectTransform>(), "_droppableRectArea", script.GetComponent<RectTransform>(), "_canvas", root.GetComponent<Canvas>(),
+				"_contentContainer", studio.Source);
+			var blackboard = new NodeCanvas.Framework.Blackboard();
+			blackboard.SetValue("Playing", false);
+			var preview = Add<ClickToPreviewAnimationBehaviour>(root, "_animationController", controller, "_categoryPopulator", studio.Populator,
+				"_backfiller", Add<ContainerDraggableBackfillBehaviour>(root, "_draggableContentContainer", studio.Source), "_categoryDisplay", studio.Categories,
+				"_sourceContainer", studio.Source, "_scriptContainer", scriptList, "_toyAdapter", car, "_blackboard", blackboard, "_blackboardPlayingBoolName", "Playing");
+			preview.PreviewStarted += (s, e) => Console.WriteLine("  preview started at {0:F1} s", Time.time);
+			preview.PreviewFinished += (s, e) => Console.WriteLine("  preview finished at {0:F1} s", Time.time);
+			root.SetActive(true);
+			EngineLoop.Frames(2);
+			var tiles = studio.Source.DraggableObjects.Cast<DraggableAnimationEventBehaviour>().ToList();
+			Console.WriteLine("tiles: " + Tiles(studio));
+			var mark = CoreStub.Count;
+			Console.WriteLine("tap " + tiles[0].ButtonText + ", then at once " + tiles[1].ButtonText);
+			tiles[0].GetComponent<SendReportBehaviour>().SendReport();
+			var during = tiles[0].Animator.GetBool("playing") && !tiles[0].DraggingAllowed;
+			tiles[1].GetComponent<SendReportBehaviour>().SendReport();
+			EngineLoop.Frames(3);
+			Console.WriteLine("tap " + tiles[1].ButtonText + " again");
+			tiles[1].GetComponent<SendReportBehaviour>().SendReport();
+			var sent = SdkJobs.Settle(mark).Where(t => t.StartsWith("c:execanimationprofile")).ToList();
+			return during && sent.Count == 2 && sent[0].Contains("id=" + tiles[0].BundleID + ";") && sent[1].Contains("id=" + tiles[1].BundleID + ";") && tiles[0].DraggingAllowed ? 0 : 1;
 		}
 	}
 }
