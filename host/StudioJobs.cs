@@ -20,6 +20,7 @@ namespace Host
 			get
 			{
 				yield return new Job("studiopreview", "tap a tile to preview its animation on the car; other taps wait until it ends", Preview);
+				yield return new Job("studiodrag", "build a script by dragging tiles into it, reorder it, drag a tile out, drop one nowhere", DragAndDrop);
 				yield return new Job("studiotiles", "browse the car's animations by category as tiles with their localized names", Tiles);
 			}
 		}
@@ -62,12 +63,10 @@ namespace Host
 			var content = Inactive("Content", root);
 			var contentRect = content.AddComponent<RectTransform>();
 			studio.Source = Add<DraggableObjectContainerListBehaviour>(content);
-			var tile = EngineLoop.Prefab("Tile");
-			var tileRect = tile.AddComponent<RectTransform>();
-			var label = Inactive("Label", tile);
-			Add<DraggableAnimationEventBehaviour>(tile, "_buttonTextField", Add<Text>(label), "_animator", Add<Animator>(tile), "_blackboard", new NodeCanvas.Framework.Blackboard(),
-				"_buttonClickReport", Add<SendReportBehaviour>(tile), "_button", Add<Button>(tile), "_draggablePassthrough", Add<DraggablePassthroughBehaviour>(tile),
-				"_rectTransform", tileRect, "_draggingAllowed", true);
+			// The tile refers to itself as the source of the copy that fills a dragged tile's place;
+			// each tile made from it refers to that tile.
+			var tile = TilePrefab("Tile");
+			tile.GetComponent<DraggableAnimationEventBehaviour>().Prefab = tile.GetComponent<DraggableAnimationEventBehaviour>();
 			studio.Provider = AnimationJobs.Provider(root, "Happy", "Sad", "Idle");
 			studio.Populator = Add<CategoryContentPopulatorBehaviour>(root, "_manifestKey", firstCategory, "_draggableSourceContainer", studio.Source,
 				"_draggableEventPrefab", tile.GetComponent<DraggableAnimationEventBehaviour>(), "_animationManifestProvider", studio.Provider, "_contentRect", contentRect,
@@ -86,6 +85,17 @@ namespace Host
 					new CategoryKeyTitleKeyPair { _categopryLocalizationKey = "Studio/Sad", _categoryManifestKey = "Sad" } },
 				"_currentManifestKey", firstCategory);
 			return studio;
+		}
+
+		private static GameObject TilePrefab(string name)
+		{
+			var tile = EngineLoop.Prefab(name);
+			var tileRect = tile.AddComponent<RectTransform>();
+			tileRect.sizeDelta = new Vector2(180f, 40f);
+			Add<DraggableAnimationEventBehaviour>(tile, "_buttonTextField", Add<Text>(Inactive("Label", tile)), "_animator", Add<Animator>(tile), "_blackboard", new NodeCanvas.Framework.Blackboard(),
+				"_buttonClickReport", Add<SendReportBehaviour>(tile), "_button", Add<Button>(tile), "_draggablePassthrough", Add<DraggablePassthroughBehaviour>(tile),
+				"_rectTransform", tileRect, "_draggingAllowed", true);
+			return tile;
 		}
 
 		public static string Tiles(Studio studio)
@@ -147,6 +157,60 @@ namespace Host
 			tiles[1].GetComponent<SendReportBehaviour>().SendReport();
 			var sent = SdkJobs.Settle(mark).Where(t => t.StartsWith("c:execanimationprofile")).ToList();
 			return during && sent.Count == 2 && sent[0].Contains("id=" + tiles[0].BundleID + ";") && sent[1].Contains("id=" + tiles[1].BundleID + ";") && tiles[0].DraggingAllowed ? 0 : 1;
+		}
+	
+		/// <summary>A finger takes the tile where it lies, moves it to a point of the screen and lets go.</summary>
+		public static void Drag(AbstractDraggableObjectBehaviour tile, Vector2 to)
+		{
+			var passthrough = tile.GetComponent<DraggablePassthroughBehaviour>();
+			Input.mousePosition = tile.RectTransform.position;
+			passthrough.OnPointerDown(null);
+			Input.mousePosition = to;
+			passthrough.OnDrag(null);
+			passthrough.OnPointerUp(null);
+			EngineLoop.Frames(2);
+		}
+
+		/// <summary>The script area of the studio: a list that takes dropped tiles, ordered top to bottom.</summary>
+		public static DraggableObjectContainerReorderableListBehaviour ScriptList(Studio studio)
+		{
+			var root = studio.Root;
+			var camera = Add<Camera>(root);
+			root.GetComponent<Canvas>().worldCamera = camera;
+			var script = Inactive("Script", root);
+			var area = script.AddComponent<RectTransform>();
+			area.sizeDelta = new Vector2(200f, 400f);
+			area.position = new Vector3(600f, 300f, 0f);
+			return Add<DraggableObjectContainerReorderableListBehaviour>(script, "_maxObjectCount", 8, "_layout", ContentLayout.Vertical,
+				"_contentRect", area, "_droppableRectArea", area, "_canvas", root.GetComponent<Canvas>(), "_contentContainer", studio.Source);
+		}
+
+		public static int DragAndDrop(string[] args)
+		{
+			var studio = Build("Happy");
+			var script = ScriptList(studio);
+			Add<ContainerDraggableBackfillBehaviour>(studio.Root, "_draggableContentContainer", studio.Source);
+			studio.Root.SetActive(true);
+			EngineLoop.Frames(2);
+			Func<string, DraggableAnimationEventBehaviour> source = name => studio.Source.DraggableObjects.Cast<DraggableAnimationEventBehaviour>().First(t => t.ButtonText.StartsWith(name));
+			Func<string> show = () => "script: [" + string.Join(", ", script.DraggableObjects.Cast<DraggableAnimationEventBehaviour>().Select(t => t.ButtonText)) + "], source: " + studio.Source.DraggableObjects.Count + " tiles";
+			Console.WriteLine("Cheer into the script");
+			Drag(source("Cheer"), new Vector2(600f, 300f));
+			Console.WriteLine(show());
+			Console.WriteLine("the giggle above it");
+			Drag(source("Super"), new Vector2(600f, 450f));
+			Console.WriteLine(show());
+			var order = show();
+			Console.WriteLine("Cheer moved to the top");
+			Drag(script.DraggableObjects.Cast<DraggableAnimationEventBehaviour>().First(t => t.ButtonText == "Cheer"), new Vector2(600f, 480f));
+			Console.WriteLine(show());
+			var reordered = script.DraggableObjects.Cast<DraggableAnimationEventBehaviour>().First().ButtonText == "Cheer";
+			Console.WriteLine("the giggle dragged out of the script, a Cheer dropped nowhere");
+			Drag(script.DraggableObjects.Cast<DraggableAnimationEventBehaviour>().Last(), new Vector2(100f, 100f));
+			Drag(source("Cheer"), new Vector2(100f, 600f));
+			EngineLoop.Frames(2);
+			Console.WriteLine(show());
+			return order.StartsWith("script: [Super") && reordered && script.DraggableObjects.Count == 1 && studio.Source.DraggableObjects.Count == 2 ? 0 : 1;
 		}
 	}
 }

@@ -9,6 +9,7 @@ namespace Cars.Tests
 		[Theory]
 		[InlineData("studiotiles")]
 		[InlineData("studiopreview")]
+		[InlineData("studiodrag")]
 		public void StudioJobsRunThrough(string job)
 		{
 			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
