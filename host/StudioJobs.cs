@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AssemblyCSharp;
+using Cars.Animation;
 using Cars.AnimatorUtilities;
 using Cars.Studio;
 using Cars.UI.Draggable;
@@ -21,6 +22,7 @@ namespace Host
 			{
 				yield return new Job("studiopreview", "tap a tile to preview its animation on the car; other taps wait until it ends", Preview);
 				yield return new Job("studiodrag", "build a script by dragging tiles into it, reorder it, drag a tile out, drop one nowhere", DragAndDrop);
+				yield return new Job("studioplay", "play the built script on the car line by line, showing the playing line; stop it midway", PlayScript);
 				yield return new Job("studiotiles", "browse the car's animations by category as tiles with their localized names", Tiles);
 			}
 		}
@@ -211,6 +213,87 @@ namespace Host
 			EngineLoop.Frames(2);
 			Console.WriteLine(show());
 			return order.StartsWith("script: [Super") && reordered && script.DraggableObjects.Count == 1 && studio.Source.DraggableObjects.Count == 2 ? 0 : 1;
+		}
+	
+		/// <summary>The studio with the car and an empty script.</summary>
+		public static DraggableObjectContainerReorderableListBehaviour BuildScript(out Studio studio, out LMQToyAnimationControllerContainerBehaviour controller,
+			out Cars.ToyAdapter.LMQToyAdapterContainerBehaviour car)
+		{
+			controller = AnimationJobs.Controller(out car);
+			studio = Build("Happy", false);
+			var script = ScriptList(studio);
+			Add<ContainerDraggableBackfillBehaviour>(studio.Root, "_draggableContentContainer", studio.Source);
+			return script;
+		}
+
+		/// <summary>Drags the tiles named into the script, top to bottom.</summary>
+		public static void Fill(Studio studio, params string[] lines)
+		{
+			for (var i = 0; i < lines.Length; i++)
+			{
+				var tile = studio.Source.DraggableObjects.Cast<DraggableAnimationEventBehaviour>().First(t => t.ButtonText.StartsWith(lines[i]));
+				Drag(tile, new Vector2(600f, 450f - 60f * i));
+			}
+		}
+
+		/// <summary>The script's graph: each line is played once the one before it finished, until the
+		/// script ends or the stop is asked for.</summary>
+		public static void RunScript(BundleIDSequencePlayerBehaviour player, NodeCanvas.Framework.Blackboard blackboard)
+		{
+			var finished = false;
+			var stepDone = false;
+			EventHandler<EventArgs> onFinished = (s, e) => finished = true;
+			EventHandler<EventArgs> onStep = (s, e) => stepDone = true;
+			player.ScriptFinished += onFinished;
+			player.AnimationFinished += onStep;
+			player.GenerateCompiledSequence();
+			while (!finished && !blackboard.GetValue<bool>("Stop"))
+			{
+				stepDone = false;
+				player.PlayAnimationSequence();
+				EngineLoop.RunUntil(() => stepDone, 5f);
+			}
+			player.ScriptFinished -= onFinished;
+			player.AnimationFinished -= onStep;
+		}
+
+		public static int PlayScript(string[] args)
+		{
+			Studio studio;
+			LMQToyAnimationControllerContainerBehaviour controller;
+			Cars.ToyAdapter.LMQToyAdapterContainerBehaviour car;
+			var script = BuildScript(out studio, out controller, out car);
+			var root = studio.Root;
+			var blackboard = new NodeCanvas.Framework.Blackboard();
+			var player = Add<BundleIDSequencePlayerBehaviour>(root, "_animationController", controller, "_contentPopulators", new List<CategoryContentPopulatorBehaviour> { studio.Populator },
+				"_draggablesContainer", script, "_lmqToyAdapterContainer", car, "_contentRect", script.GetComponent<RectTransform>(), "_canvas", root.GetComponent<Canvas>(),
+				"_blackboard", blackboard, "_scriptFinishedBoolName", "Finished");
+			var stop = Add<SendReportBehaviour>(root);
+			Add<CurrentlyPlayingLineVisualizerBehaviour>(root, "_bundleSequencePlayer", player, "_scriptList", script, "_stopButton", stop);
+			var spinner = Add<Animator>(Inactive("Spinner", root));
+			Add<StopPlayingScriptBehaviour>(root, "_blackboard", blackboard, "_blackboardStopBoolName", "Stop", "_blackboardPlayBoolName", "Play", "_animator", spinner,
+				"_animatorSpinnerBoolName", "spinning", "_bundlePlayer", player, "_stopButton", stop);
+			root.SetActive(true);
+			EngineLoop.Frames(2);
+			var lines = new List<string>();
+			player.PlayingAnimations += (s, e) =>
+			{
+				var playing = script.DraggableObjects.Cast<DraggableAnimationEventBehaviour>().Select((t, i) => t.Animator.GetBool("playing") ? (i + 1).ToString() : null);
+				lines.Add(string.Join(",", playing.Where(p => p != null)));
+				Console.WriteLine("  line {0} plays at {1:F1} s", lines.Last(), Time.time);
+			};
+			Fill(studio, "Cheer", "Super", "Cheer");
+			Console.WriteLine("script: " + string.Join(", ", script.DraggableObjects.Cast<DraggableAnimationEventBehaviour>().Select(t => t.BundleID)));
+			var mark = CoreStub.Count;
+			RunScript(player, blackboard);
+			Console.WriteLine("finished: " + blackboard.GetValue<bool>("Finished"));
+			var sent = SdkJobs.Settle(mark).Count(t => t.StartsWith("c:execanimationprofile"));
+			Console.WriteLine("again, stopped while the first line plays");
+			blackboard.SetValue("Finished", false);
+			player.PlayingAnimations += (s, e) => { if (!blackboard.GetValue<bool>("Stop")) stop.SendReport(); };
+			RunScript(player, blackboard);
+			Console.WriteLine("spinner after the stop: {0}; finished: {1}", spinner.GetBool("spinning"), blackboard.GetValue<bool>("Finished"));
+			return sent == 3 && lines.Take(3).SequenceEqual(new[] { "1", "2", "3" }) && lines.Count == 4 && blackboard.GetValue<bool>("Stop") && !spinner.GetBool("spinning") ? 0 : 1;
 		}
 	}
 }

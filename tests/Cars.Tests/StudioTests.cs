@@ -10,6 +10,7 @@ namespace Cars.Tests
 		[InlineData("studiotiles")]
 		[InlineData("studiopreview")]
 		[InlineData("studiodrag")]
+		[InlineData("studioplay")]
 		public void StudioJobsRunThrough(string job)
 		{
 			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
