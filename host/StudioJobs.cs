@@ -23,6 +23,7 @@ namespace Host
 				yield return new Job("studiopreview", "tap a tile to preview its animation on the car; other taps wait until it ends", Preview);
 				yield return new Job("studiodrag", "build a script by dragging tiles into it, reorder it, drag a tile out, drop one nowhere", DragAndDrop);
 				yield return new Job("studioplay", "play the built script on the car line by line, showing the playing line; stop it midway", PlayScript);
+				yield return new Job("studioscripts", "save scripts in slots, asking before one is overwritten, and load one back after the app starts again", SaveAndLoad);
 				yield return new Job("studiotiles", "browse the car's animations by category as tiles with their localized names", Tiles);
 			}
 		}
@@ -294,6 +295,82 @@ namespace Host
 			RunScript(player, blackboard);
 			Console.WriteLine("spinner after the stop: {0}; finished: {1}", spinner.GetBool("spinning"), blackboard.GetValue<bool>("Finished"));
 			return sent == 3 && lines.Take(3).SequenceEqual(new[] { "1", "2", "3" }) && lines.Count == 4 && blackboard.GetValue<bool>("Stop") && !spinner.GetBool("spinning") ? 0 : 1;
+		}
+	
+		/// <summary>The save and load panel: three slots, the save and load buttons and the overwrite question.</summary>
+		public class SlotsPanel
+		{
+			public SendReportBehaviour Save, Load, Continue, Cancel, Saved;
+			public List<SendReportBehaviour> Slots;
+			public GameObject OverwritePanel;
+			public DraggableObjectContainerReorderableListBehaviour Script;
+			public Studio Studio;
+		}
+
+		public static SlotsPanel BuildSlots()
+		{
+			var panel = new SlotsPanel();
+			Studio studio;
+			LMQToyAnimationControllerContainerBehaviour controller;
+			Cars.ToyAdapter.LMQToyAdapterContainerBehaviour car;
+			var script = panel.Script = BuildScript(out studio, out controller, out car);
+			panel.Studio = studio;
+			var root = studio.Root;
+			var player = Add<BundleIDSequencePlayerBehaviour>(root, "_animationController", controller, "_contentPopulators", new List<CategoryContentPopulatorBehaviour> { studio.Populator },
+				"_draggablesContainer", script, "_lmqToyAdapterContainer", car, "_contentRect", script.GetComponent<RectTransform>(), "_canvas", root.GetComponent<Canvas>(),
+				"_blackboard", new NodeCanvas.Framework.Blackboard(), "_scriptFinishedBoolName", "Finished");
+			var slots = Inactive("Slots", root);
+			Func<string, SendReportBehaviour> button = name =>
+			{
+				var go = Inactive(name, slots);
+				Add<Button>(go);
+				Add<UnityEngine.EventSystems.EventTrigger>(go);
+				return Add<SendReportBehaviour>(go);
+			};
+			panel.Slots = new[] { "Slot1", "Slot2", "Slot3" }.Select(button).ToList();
+			panel.Save = button("Save");
+			panel.Load = button("Load");
+			panel.Continue = button("Continue");
+			panel.Cancel = button("Cancel");
+			panel.Saved = Add<SendReportBehaviour>(slots);
+			panel.OverwritePanel = Inactive("Overwrite", slots);
+			Add<ScriptsSerializationBehaviour>(root, "_fileManager", Add<IO.PersistentDataFileManager>(slots, "_dataPath", IO.DataPath.PersistentDataPath),
+				"_bundleIDSequencePlayer", player, "_saveButton", panel.Save, "_loadButton", panel.Load, "_scriptButtons", panel.Slots.Cast<ModulePresentationV2.AbstractMonitorBehaviour>().ToList(),
+				"_contentPopulator", studio.Populator, "_scriptContainer", script, "_scriptScrollRect", root.GetComponent<ScrollRect>(), "_overwriteSavePanel", panel.OverwritePanel,
+				"_continueButton", panel.Continue, "_cancelButton", panel.Cancel, "_overwritePanelAnimator", Add<Animator>(panel.OverwritePanel), "_scriptSavedReporter", panel.Saved);
+			panel.OverwritePanel.SetActive(false);
+			root.SetActive(true);
+			EngineLoop.Frames(2);
+			return panel;
+		}
+
+		public static string Lines(DraggableObjectContainerReorderableListBehaviour script)
+		{
+			return string.Join(", ", script.DraggableObjects.Cast<DraggableAnimationEventBehaviour>().Select(t => t.BundleID));
+		}
+
+		public static int SaveAndLoad(string[] args)
+		{
+			var panel = BuildSlots();
+			panel.Saved.Reported += (s, e) => Console.WriteLine("  saved");
+			Fill(panel.Studio, "Cheer", "Super");
+			Console.WriteLine("save [{0}] in slot 1", Lines(panel.Script));
+			panel.Save.SendReport();
+			panel.Slots[0].SendReport();
+			Fill(panel.Studio, "Cheer");
+			Console.WriteLine("save [{0}] in slot 1 again", Lines(panel.Script));
+			panel.Save.SendReport();
+			panel.Slots[0].SendReport();
+			var asked = panel.OverwritePanel.activeSelf;
+			Console.WriteLine("  asked before overwriting: " + asked);
+			panel.Continue.SendReport();
+			Console.WriteLine("the app closes and starts again");
+			panel = BuildSlots();
+			panel.Load.SendReport();
+			Console.WriteLine("  slots to load: " + string.Join(", ", panel.Slots.Select(b => b.name + " " + b.GetComponent<Button>().interactable)));
+			panel.Slots[0].SendReport();
+			Console.WriteLine("  loaded from slot 1: [{0}]", Lines(panel.Script));
+			return asked && Lines(panel.Script) == "12, 12, 11" && !panel.Slots[1].GetComponent<Button>().interactable ? 0 : 1;
 		}
 	}
 }

@@ -11,6 +11,7 @@ namespace Cars.Tests
 		[InlineData("studiopreview")]
 		[InlineData("studiodrag")]
 		[InlineData("studioplay")]
+		[InlineData("studioscripts")]
 		public void StudioJobsRunThrough(string job)
 		{
 			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
