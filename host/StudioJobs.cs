@@ -24,6 +24,7 @@ namespace Host
 				yield return new Job("studiodrag", "build a script by dragging tiles into it, reorder it, drag a tile out, drop one nowhere", DragAndDrop);
 				yield return new Job("studioplay", "play the built script on the car line by line, showing the playing line; stop it midway", PlayScript);
 				yield return new Job("studioscripts", "save scripts in slots, asking before one is overwritten, and load one back after the app starts again", SaveAndLoad);
+				yield return new Job("playsaved", "play a saved script on the car from its toggle, and stop one by switching it off", PlaySaved);
 				yield return new Job("studiotiles", "browse the car's animations by category as tiles with their localized names", Tiles);
 			}
 		}
@@ -371,6 +372,52 @@ namespace Host
 			panel.Slots[0].SendReport();
 			Console.WriteLine("  loaded from slot 1: [{0}]", Lines(panel.Script));
 			return asked && Lines(panel.Script) == "12, 12, 11" && !panel.Slots[1].GetComponent<Button>().interactable ? 0 : 1;
+		}
+	
+		public static int PlaySaved(string[] args)
+		{
+			var panel = BuildSlots();
+			Fill(panel.Studio, "Cheer", "Super", "Cheer");
+			panel.Save.SendReport();
+			panel.Slots[1].SendReport();
+			Console.WriteLine("saved in slot 2: [{0}]; the drive screen opens", Lines(panel.Script));
+			Cars.ToyAdapter.LMQToyAdapterContainerBehaviour car;
+			var controller = AnimationJobs.Controller(out car);
+			var go = Inactive("SavedScripts");
+			var group = Add<ToggleGroup>(go);
+			var toggles = new[] { "Slot1", "Slot2", "Slot3" }.Select(n =>
+			{
+				var toggleObject = Inactive(n, go);
+				Add<UnityEngine.EventSystems.EventTrigger>(toggleObject);
+				var toggle = Add<Toggle>(toggleObject);
+				toggle.group = group;
+				return toggle;
+			}).ToList();
+			var nav = Inactive("Back", go);
+			Add<Button>(nav);
+			Add<UnityEngine.EventSystems.EventTrigger>(nav);
+			var player = Add<PlaySavedScriptBehaviour>(go, "_buttonList", toggles, "_navButtons", new List<ModulePresentationV2.AbstractMonitorBehaviour> { Add<SendReportBehaviour>(nav) },
+				"_toggleGroup", group, "_lmqToyAdapterContainer", car, "_fileManager", Add<IO.PersistentDataFileManager>(go, "_dataPath", IO.DataPath.PersistentDataPath),
+				"_animationController", controller);
+			player.ScriptStarted += (s, e) => Console.WriteLine("  script started at {0:F1} s", Time.time);
+			player.ScriptFinished += (s, e) => Console.WriteLine("  script finished at {0:F1} s", Time.time);
+			go.SetActive(true);
+			EngineLoop.Frame();
+			Console.WriteLine("slots that can play: " + string.Join(", ", toggles.Where(t => t.interactable).Select(t => t.name)));
+			var mark = CoreStub.Count;
+			Console.WriteLine("slot 2 on");
+			toggles[1].isOn = true;
+			EngineLoop.Frames(6);
+			var played = SdkJobs.Settle(mark).Count(t => t.StartsWith("c:execanimationprofile"));
+			Console.WriteLine("slot 2 on again, then off while the car is at the first line");
+			CoreStub.Set("unknownbundle", "12");
+			toggles[1].isOn = true;
+			var from = CoreStub.Count;
+			toggles[1].isOn = false;
+			EngineLoop.RunFor(4f);
+			var afterStop = SdkJobs.Settle(from).Count(t => t.StartsWith("c:execanimationprofile"));
+			Console.WriteLine("slot 2 is {0}; usable slots: {1}", toggles[1].isOn ? "on" : "off", string.Join(", ", toggles.Where(t => t.interactable).Select(t => t.name)));
+			return played == 3 && afterStop == 0 && !toggles[1].isOn && toggles[1].interactable ? 0 : 1;
 		}
 	}
 }

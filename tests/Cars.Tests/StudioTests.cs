@@ -12,6 +12,7 @@ namespace Cars.Tests
 		[InlineData("studiodrag")]
 		[InlineData("studioplay")]
 		[InlineData("studioscripts")]
+		[InlineData("playsaved")]
 		public void StudioJobsRunThrough(string job)
 		{
 			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
