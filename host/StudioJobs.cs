@@ -25,6 +25,7 @@ namespace Host
 				yield return new Job("studioplay", "play the built script on the car line by line, showing the playing line; stop it midway", PlayScript);
 				yield return new Job("studioscripts", "save scripts in slots, asking before one is overwritten, and load one back after the app starts again", SaveAndLoad);
 				yield return new Job("playsaved", "play a saved script on the car from its toggle, and stop one by switching it off", PlaySaved);
+				yield return new Job("studiotutorial", "the studio's tutorial on its first opening, the help button, a saved setting on a report, the audio bank for a language", Tutorial);
 				yield return new Job("studiotiles", "browse the car's animations by category as tiles with their localized names", Tiles);
 			}
 		}
@@ -418,6 +419,64 @@ namespace Host
 			var afterStop = SdkJobs.Settle(from).Count(t => t.StartsWith("c:execanimationprofile"));
 			Console.WriteLine("slot 2 is {0}; usable slots: {1}", toggles[1].isOn ? "on" : "off", string.Join(", ", toggles.Where(t => t.interactable).Select(t => t.name)));
 			return played == 3 && afterStop == 0 && !toggles[1].isOn && toggles[1].interactable ? 0 : 1;
+		}
+	
+		public static int Tutorial(string[] args)
+		{
+			SdkJobs.StartScene();
+			var pages = new[] { "Welcome", "Pick a category", "Drag a tile", "Edit the script", "Save it", "Play it", "Load it" };
+			global::Localization.LocalizationSource.SetLocSource(SdkServiceJobs.WriteFile("StudioTutorialSheet.txt", "Key,Type,Desc,English [en]\n" +
+				string.Concat(pages.Select((p, i) => "StudioTutorial/" + (i + 1) + ",Text,," + p + "\n"))));
+			ValneRen.PlayerPrefsAdapter.SetBool(ValneRen.Tutorial.ActingStudio, false);
+			var go = Inactive("StudioTutorial");
+			var next = Add<SendReportBehaviour>(Inactive("Next", go));
+			var prev = Add<SendReportBehaviour>(Inactive("Prev", go));
+			var help = Add<SendReportBehaviour>(go);
+			var animatedIn = Add<SendReportBehaviour>(go);
+			var finished = Add<SendReportBehaviour>(go);
+			var body = Add<Text>(Inactive("Body", go));
+			var page = Add<Text>(Inactive("Page", go));
+			var controlPanel = Add<Animator>(Inactive("ControlPanel", go));
+			var controls = new[] { "Play", "Save", "Load", "Edit" }.Select(n => Add<Button>(Inactive(n, go))).ToList();
+			controls[2].interactable = false;
+			Add<ActingStudioTutorialFlowBehaviour>(go, "_animator", Add<Animator>(go), "_controlPanelAnimator", controlPanel, "_studioTrigger", "studio",
+				"_valneRenKey", BaseJobs.Pref(ValneRen.SytavanPrefKeyCategory.Tutorial, "ActingStudio"), "_helpButton", help, "_nextButton", next, "_prevButton", prev,
+				"_titleText", Add<Text>(Inactive("Title", go)), "_bodyText", body, "_pageNumber", page, "_bodyTextKeys", pages.Select((p, i) => "StudioTutorial/" + (i + 1)).ToList(),
+				"_controlButtons", controls, "_tutorialFinishedReporter", finished, "_sceneAnimatedInReporter", animatedIn);
+			var skip = Add<SendReportBehaviour>(go);
+			Add<Cars.Utils.SetBoolSytavanPrefOnReported>(go, "_monitor", skip, "_sytavanPrefKey", "Tutorial.ActingStudio", "_valueToSet", true);
+			go.SetActive(true);
+			Func<string> shown = () => page.text + ": " + body.text + " [" + string.Join(" ", controls.Where(c => c.interactable).Select(c => c.name)) + "]" + (controlPanel.GetBool("edit") ? " editing" : "");
+			Console.WriteLine("the studio opens for the first time");
+			animatedIn.SendReport();
+			Console.WriteLine(shown());
+			var seen = new List<string>();
+			for (var i = 1; i < pages.Length; i++)
+			{
+				next.SendReport();
+				seen.Add(shown());
+				Console.WriteLine(seen.Last());
+			}
+			next.SendReport();
+			var done = ValneRen.PlayerPrefsAdapter.GetBool(ValneRen.Tutorial.ActingStudio);
+			Console.WriteLine("done: {0}, controls back: [{1}]", done, string.Join(" ", controls.Where(c => c.interactable).Select(c => c.name)));
+			Console.WriteLine("the studio opens again");
+			body.text = "";
+			animatedIn.SendReport();
+			var quiet = body.text == "";
+			help.SendReport();
+			Console.WriteLine("help: " + shown());
+			ValneRen.PlayerPrefsAdapter.SetBool(ValneRen.Tutorial.ActingStudio, false);
+			skip.SendReport();
+			Console.WriteLine("skipped, saved as seen: " + ValneRen.PlayerPrefsAdapter.GetBool(ValneRen.Tutorial.ActingStudio));
+			var languages = ScriptableObject.CreateInstance<Cars.App.SupportedLanguageScriptableObject>();
+			Set(languages, "_supportedLanguages", new[] { SystemLanguage.English, SystemLanguage.French, SystemLanguage.ChineseSimplified });
+			Set(languages, "_audioBankDirectory", "LMQ_AppAudio");
+			Set(languages, "_audioBankExtension", "_Soundbank.bnk");
+			foreach (var language in new[] { SystemLanguage.French, SystemLanguage.ChineseSimplified, SystemLanguage.Finnish })
+				Console.WriteLine("{0}: {1}", language, languages.GetAudioBankPath(language).Substring(Application.persistentDataPath.Length + 1));
+			return seen[2].EndsWith("editing") && seen[3].Contains("[Edit]") && done && controls.Count(c => c.interactable) == 3 && quiet && page.text == "1"
+				&& ValneRen.PlayerPrefsAdapter.GetBool(ValneRen.Tutorial.ActingStudio) && languages.GetAudioBankPath(SystemLanguage.Finnish).EndsWith("English_Soundbank.bnk") ? 0 : 1;
 		}
 	}
 }

@@ -13,6 +13,7 @@ namespace Cars.Tests
 		[InlineData("studioplay")]
 		[InlineData("studioscripts")]
 		[InlineData("playsaved")]
+		[InlineData("studiotutorial")]
 		public void StudioJobsRunThrough(string job)
 		{
 			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
