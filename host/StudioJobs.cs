@@ -26,6 +26,7 @@ namespace Host
 				yield return new Job("studioscripts", "save scripts in slots, asking before one is overwritten, and load one back after the app starts again", SaveAndLoad);
 				yield return new Job("playsaved", "play a saved script on the car from its toggle, and stop one by switching it off", PlaySaved);
 				yield return new Job("studiotutorial", "the studio's tutorial on its first opening, the help button, a saved setting on a report, the audio bank for a language", Tutorial);
+				yield return new Job("studioblocks", "one tile dragged at a time, placed tiles, the script's count, the edit bar, a release report, a dragged tile gone when the app goes away", Blocks);
 				yield return new Job("studiotiles", "browse the car's animations by category as tiles with their localized names", Tiles);
 			}
 		}
@@ -477,6 +478,56 @@ namespace Host
 				Console.WriteLine("{0}: {1}", language, languages.GetAudioBankPath(language).Substring(Application.persistentDataPath.Length + 1));
 			return seen[2].EndsWith("editing") && seen[3].Contains("[Edit]") && done && controls.Count(c => c.interactable) == 3 && quiet && page.text == "1"
 				&& ValneRen.PlayerPrefsAdapter.GetBool(ValneRen.Tutorial.ActingStudio) && languages.GetAudioBankPath(SystemLanguage.Finnish).EndsWith("English_Soundbank.bnk") ? 0 : 1;
+		}
+	
+		public static int Blocks(string[] args)
+		{
+			var studio = Build("Happy");
+			var root = studio.Root;
+			var script = ScriptList(studio);
+			var backfill = Add<ContainerDraggableBackfillBehaviour>(root, "_draggableContentContainer", studio.Source);
+			var oneAtATime = Add<DisableMultipleDragBehaviour>(root, "_categoryPopulator", studio.Populator, "_backfiller", backfill, "_categoryDisplay", studio.Categories,
+				"_sourceContainer", studio.Source, "_scriptContainer", script);
+			Add<DraggablePlacedSpriteSetterBehaviour>(root, "_scriptContainer", script);
+			var blackboard = new NodeCanvas.Framework.Blackboard();
+			Add<ScriptCountBehaviour>(root, "_blackboard", blackboard, "_blackboardScriptCountName", "ScriptCount", "_reorderableListContainer", script,
+				"_clearButton", Add<SendReportBehaviour>(root));
+			var editBar = Add<Animator>(Inactive("EditBar", root));
+			Add<ToggleEditBarDisplayBehaviour>(root, "_populator", studio.Populator, "_backfiller", backfill, "_animator", editBar, "_animatorBoolName", "on");
+			var app = Add<Cars.Utils.AppBackgroundingMonitorContainer>(root);
+			Add<DestroyDraggableOnAppBackgroundedBehaviour>(root, "_sourceDraggableContainer", studio.Source, "_reorderableDraggableContainer", script,
+				"_appBackgroundedContainer", app, "_multidragDisabler", oneAtATime);
+			root.SetActive(true);
+			EngineLoop.Frames(2);
+			var tiles = studio.Source.DraggableObjects.Cast<DraggableAnimationEventBehaviour>().ToList();
+			var released = Add<ReportOnDraggableReleasedBehaviour>(Inactive("Released"), "_draggable", tiles[0]);
+			released.gameObject.SetActive(true);
+			var releases = 0;
+			released.Reported += (s, e) => releases++;
+			Console.WriteLine("a finger on {0}", tiles[0].ButtonText);
+			Input.mousePosition = tiles[0].RectTransform.position;
+			tiles[0].GetComponent<DraggablePassthroughBehaviour>().OnPointerDown(null);
+			var others = tiles.Skip(1).All(t => !t.DraggingAllowed);
+			Console.WriteLine("  the other tiles can be dragged: {0}; edit bar shown: {1}", !others, editBar.GetBool("on"));
+			Input.mousePosition = new Vector2(600f, 300f);
+			tiles[0].GetComponent<DraggablePassthroughBehaviour>().OnDrag(null);
+			tiles[0].GetComponent<DraggablePassthroughBehaviour>().OnPointerUp(null);
+			EngineLoop.Frames(2);
+			var placed = script.DraggableObjects.Cast<DraggableAnimationEventBehaviour>().Select(t => t.Animator.GetBool("placed")).ToList();
+			Console.WriteLine("  released {0} time(s); in the script: {1} (placed: {2}); edit bar shown: {3}; all draggable again: {4}", releases, blackboard.GetValue<int>("ScriptCount"),
+				string.Join(",", placed), editBar.GetBool("on"), studio.Source.DraggableObjects.All(t => t.DraggingAllowed));
+			var afterDrop = blackboard.GetValue<int>("ScriptCount");
+			Console.WriteLine("a tile in the finger when the app goes away");
+			var second = studio.Source.DraggableObjects.Cast<DraggableAnimationEventBehaviour>().Last();
+			Input.mousePosition = second.RectTransform.position;
+			second.GetComponent<DraggablePassthroughBehaviour>().OnPointerDown(null);
+			EngineLoop.Pause(true);
+			EngineLoop.Frames(2);
+			EngineLoop.Pause(false);
+			EngineLoop.Frames(2);
+			var gone = second == null;
+			Console.WriteLine("  the dragged tile is gone: {0}; tiles left to drag: {1}", gone, studio.Source.DraggableObjects.Count(t => t != null && t.DraggingAllowed));
+			return others && releases == 1 && afterDrop == 1 && placed.All(p => p) && gone ? 0 : 1;
 		}
 	}
 }

@@ -14,6 +14,7 @@ namespace Cars.Tests
 		[InlineData("studioscripts")]
 		[InlineData("playsaved")]
 		[InlineData("studiotutorial")]
+		[InlineData("studioblocks")]
 		public void StudioJobsRunThrough(string job)
 		{
 			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
