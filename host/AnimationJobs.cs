@@ -48,9 +48,16 @@ namespace Host
 				packer.AddCategory(i, animations[i].Category);
 				packer.SetBundleId(i, animations[i].Bundle);
 			}
+			SaveManifest(packer);
+		}
+
+		/// <summary>Writes the pack's manifest where the app reads it and saves its place, as an update does.</summary>
+		public static void SaveManifest(RobotAnimationPacker packer)
+		{
+			var manifest = Path.Combine("LMQ_Animation", "AnimationManifest.bin");
 			Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "LMQ_Animation"));
-			packer.GenerateManifest(Path.Combine(Application.persistentDataPath, "LMQ_Animation", "AnimationManifest.bin"));
-			PlayerPrefsAdapter.SetString(ValneRen.DataPath.AnimationManifest, Path.Combine("LMQ_Animation", "AnimationManifest.bin"));
+			packer.GenerateManifest(Path.Combine(Application.persistentDataPath, manifest));
+			PlayerPrefsAdapter.SetString(ValneRen.DataPath.AnimationManifest, manifest);
 		}
 
 		/// <summary>The manifest provider of a scene, reading the given categories.</summary>
@@ -187,9 +194,7 @@ namespace Host
 			var unpacked = Path.Combine(Application.temporaryCachePath, "unpacked");
 			var verified = loaded.UnPack(unpacked);
 			Console.WriteLine("unpacked and checked: {0} ({1})", verified, string.Join(", ", Directory.GetFiles(unpacked).Select(Path.GetFileName).OrderBy(f => f)));
-			Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "LMQ_Animation"));
-			loaded.GenerateManifest(Path.Combine(Application.persistentDataPath, "LMQ_Animation", "AnimationManifest.bin"));
-			PlayerPrefsAdapter.SetString(ValneRen.DataPath.AnimationManifest, Path.Combine("LMQ_Animation", "AnimationManifest.bin"));
+			SaveManifest(loaded);
 			var go = Inactive("Studio");
 			var provider = Provider(go, "Greeting", "Studio");
 			go.SetActive(true);

@@ -153,11 +153,8 @@ namespace Host
 		public static void LoadSheet(string sheet = null)
 		{
 			if (sheet == null)
-			{
-				sheet = Path.Combine(Application.temporaryCachePath, "LocalizationSheet.txt");
-				File.WriteAllText(sheet, "Key,Type,Desc,English [en],French [fr],German [de]\n" +
+				sheet = SdkServiceJobs.WriteFile("LocalizationSheet.txt", "Key,Type,Desc,English [en],French [fr],German [de]\n" +
 					"Menu/Drive,Text,,Drive,Conduire,Fahren\nMenu/Race,Text,,\"Race, now\",Course,Rennen\n");
-			}
 			Localization.LocalizationSource.SetLocSource(sheet);
 		}
 

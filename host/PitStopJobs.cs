@@ -33,7 +33,6 @@ namespace Host
 		public class PitScene
 		{
 			public PitStopPanicGameManagerBehaviour Game;
-			public PitStopPanicMenu Menu;
 			public Animator MenuAnimator;
 			public Button Easy, NewGame;
 			public SendReportBehaviour Countdown, Paused, UnPaused;
@@ -55,7 +54,7 @@ namespace Host
 			if (newScene)
 				SdkJobs.StartScene();
 			var sheet = SdkServiceJobs.WriteFile("PitStopSheet.txt", "Key,Type,Desc,English [en],French [fr]\npsp_congratulations,Text,,You earned # wrenches!,Tu gagnes # cl\u00e9s !\n");
-			global::Localization.LocalizationSource.SetLocSource(sheet);
+			DataJobs.LoadSheet(sheet);
 			var pit = new PitScene();
 			var root = Inactive("PitStopPanic");
 			var kinds = Enum.GetValues(typeof(RepairType)).Cast<RepairType>().ToList();
@@ -108,7 +107,7 @@ namespace Host
 			pit.NewGame = Add<Button>(Inactive("NewGame", menuObject));
 			pit.Paused = Add<SendReportBehaviour>(menuObject);
 			pit.UnPaused = Add<SendReportBehaviour>(menuObject);
-			pit.Menu = Add<PitStopPanicMenu>(menuObject, "_gameManager", pit.Game, "_animator", pit.MenuAnimator, "_animatorOnBool", "on", "_easyButton", pit.Easy,
+			Add<PitStopPanicMenu>(menuObject, "_gameManager", pit.Game, "_animator", pit.MenuAnimator, "_animatorOnBool", "on", "_easyButton", pit.Easy,
 				"_mediumButton", Add<Button>(Inactive("Medium", menuObject)), "_hardButton", Add<Button>(Inactive("Hard", menuObject)), "_newGameButton", pit.NewGame,
 				"_pausedReporter", pit.Paused, "_unPausedReporter", pit.UnPaused, "_gameOverNewGameButton", Add<Button>(Inactive("GameOverNewGame", menuObject)));
 			root.SetActive(true);
@@ -125,7 +124,7 @@ namespace Host
 				foreach (var lane in pit.Lanes.CarLanes.Where(l => !l.Vacant))
 				{
 					var animator = lane.GetComponent<Animator>();
-					if (!animator.GetBool("on") && animator.GetCurrentAnimatorStateInfo(0).IsName("Gone") == false)
+					if (!animator.GetBool("on") && !animator.GetCurrentAnimatorStateInfo(0).IsName("Gone"))
 						animator.Play("Gone");
 					else if (animator.GetBool("on") && animator.GetCurrentAnimatorStateInfo(0).IsName("Gone"))
 						animator.Play("InPit");
@@ -312,7 +311,7 @@ namespace Host
 		{
 			SdkJobs.StartScene();
 			var pages = new[] { "Cars come in", "Each needs parts", "Tap a part and then the car", "Same parts join up", "Up to four", "Beat the timer", "Wrong parts cost you", "A blank block is useless" };
-			global::Localization.LocalizationSource.SetLocSource(SdkServiceJobs.WriteFile("PitTutorialSheet.txt", "Key,Type,Desc,English [en]\n" +
+			DataJobs.LoadSheet(SdkServiceJobs.WriteFile("PitTutorialSheet.txt", "Key,Type,Desc,English [en]\n" +
 				string.Concat(pages.Select((p, i) => "PitTutorial/" + (i + 1) + ",Text,," + p + "\n"))));
 			var go = Inactive("PitTutorial");
 			var next = Add<SendReportBehaviour>(go);

@@ -48,7 +48,7 @@ namespace Host
 		/// <summary>The animations' names in the app's language sheet.</summary>
 		public static void LoadNames()
 		{
-			global::Localization.LocalizationSource.SetLocSource(SdkServiceJobs.WriteFile("StudioSheet.txt", "Key,Type,Desc,English [en]\n" +
+			DataJobs.LoadSheet(SdkServiceJobs.WriteFile("StudioSheet.txt", "Key,Type,Desc,English [en]\n" +
 				"Giggle,Text,,Supercalifragilisticexpialidocious giggle\nCheer,Text,,Cheer\nSigh,Text,,A long sigh: the longest sigh anyone ever heard\nYawn,Text,,Yawn\n" +
 				"Studio/Happy,Text,,Happy\nStudio/Sad,Text,,Sad\n"));
 		}
@@ -426,7 +426,7 @@ namespace Host
 		{
 			SdkJobs.StartScene();
 			var pages = new[] { "Welcome", "Pick a category", "Drag a tile", "Edit the script", "Save it", "Play it", "Load it" };
-			global::Localization.LocalizationSource.SetLocSource(SdkServiceJobs.WriteFile("StudioTutorialSheet.txt", "Key,Type,Desc,English [en]\n" +
+			DataJobs.LoadSheet(SdkServiceJobs.WriteFile("StudioTutorialSheet.txt", "Key,Type,Desc,English [en]\n" +
 				string.Concat(pages.Select((p, i) => "StudioTutorial/" + (i + 1) + ",Text,," + p + "\n"))));
 			ValneRen.PlayerPrefsAdapter.SetBool(ValneRen.Tutorial.ActingStudio, false);
 			var go = Inactive("StudioTutorial");

@@ -529,10 +529,11 @@ static int upload(void *toy, const sistr *s)
             send_text(toy, "x:aufail(auid=%s;code=2;)", auid);
             return 0;
         }
+        char key[KEY_SIZE];
         arg(s, "destsec", field, sizeof field);
-        snprintf(path, sizeof path, "sector.%.32s", field);
+        snprintf(key, sizeof key, "sector.%.32s", field);
         snprintf(field, sizeof field, "%lu", crc);
-        set_value(path, field);
+        set_value(key, field);
         send_text(toy, "x:auprog(auid=%s;progress=0.5;)", auid);
         send_text(toy, "x:auprog(auid=%s;progress=1;)", auid);
         send_text(toy, "x:audone(auid=%s;)", auid);
