@@ -31,3 +31,23 @@ namespace ModulePresentationV2.Game
 namespace Sytavan.Utility
 {
 }
+
+namespace Cars.ContentManagement.Fetch.InspectorButtons
+{
+}
+
+namespace Cars.Misc
+{
+}
+
+namespace Cars.ConvoyCommon.Scripts.AbstractClasses
+{
+}
+
+namespace Cars.InputAbstraction
+{
+}
+
+namespace Cars.Health
+{
+}

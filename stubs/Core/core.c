@@ -437,29 +437,62 @@ static int command(void *toy, const sistr *s)
 
 /* ---- firmware updates ('f', addressed by the toy's name) ---- */
 
-/* Writes the firmware file to the named toy once it is no longer linked; with the phone's
- * Bluetooth off or the file missing the update fails. */
+/* The version an image carries on its first line ("version=2.180"), if any. */
+static void image_version(const char *path, char *buffer, size_t size)
+{
+    char line[VALUE_SIZE] = "";
+    FILE *file = fopen(path, "rb");
+    buffer[0] = '\0';
+    if (file == NULL)
+        return;
+    if (fgets(line, sizeof line, file) != NULL && strncmp(line, "version=", 8) == 0)
+        snprintf(buffer, size, "%.*s", (int)strcspn(line + 8, "\r\n"), line + 8);
+    fclose(file);
+}
+
+/* Writes an image to the named toy once it is no longer linked; with the phone's Bluetooth off or
+ * the file missing the write fails. The car takes a firmware or animation image's version from its
+ * first line. The audio image ("image=audio") goes over the car's Wi-Fi: the car waits until the
+ * phone says it joined (firmwareinterrupt), then writes from the starting block. */
 static int firmware(const sistr *s)
 {
-    char path[VALUE_SIZE], name[VALUE_SIZE], crc_text[32];
+    static const char *versions[][2] = { { "nordic", "nordicversion" }, { "st", "stversion" }, { "animationdata", "animationcrc" } };
+    char path[VALUE_SIZE], name[VALUE_SIZE], image[KEY_SIZE], version[VALUE_SIZE], crc_text[32];
     int ok;
     unsigned long crc;
-    if (strcmp(s->name, "firmwareupdate") != 0) {
+    if (strcmp(s->name, "firmwareinterrupt") == 0 && *value("audiowait")) {
+        snprintf(path, sizeof path, "%s", value("audiowait"));
+        set_value("audiowait", "");
+        snprintf(image, sizeof image, "audio");
+    } else if (strcmp(s->name, "firmwareupdate") == 0) {
+        arg(s, "filepath", path, sizeof path);
+        arg(s, "robotname", name, sizeof name);
+        arg(s, "image", image, sizeof image);
+        keep_args(s);
+        send_text(NULL, "f:firmwarestate(state=updating;)");
+        file_crc32(path, &ok);
+        if (!ok || strcmp(value("bluetooth"), "on") != 0 || strcmp(name, value("name")) != 0 || linked_toy != NULL) {
+            send_text(NULL, "f:firmwarestatus(status=fail;)");
+            return 0;
+        }
+        if (strcmp(image, "audio") == 0) {
+            set_value("audiowait", path);
+            send_text(NULL, "f:firmwarestate(state=waitinginterrupt;)");
+            return 0;
+        }
+    } else {
         keep_args(s);
         return 0;
     }
-    arg(s, "filepath", path, sizeof path);
-    arg(s, "robotname", name, sizeof name);
-    send_text(NULL, "f:firmwarestate(state=updating;)");
     crc = file_crc32(path, &ok);
-    if (!ok || strcmp(value("bluetooth"), "on") != 0 || strcmp(name, value("name")) != 0 || linked_toy != NULL) {
-        send_text(NULL, "f:firmwarestatus(status=fail;)");
-        return 0;
-    }
     for (int progress = 25; progress <= 100; progress += 25)
         send_text(NULL, "f:firmwareprogress(progress=%d;)", progress);
     snprintf(crc_text, sizeof crc_text, "%lu", crc);
-    set_value("firmwarecrc", crc_text);
+    set_value(strcmp(image, "audio") == 0 ? "audioimagecrc" : "firmwarecrc", crc_text);
+    image_version(path, version, sizeof version);
+    for (int i = 0; i < 3; i++)
+        if (strcmp(image, versions[i][0]) == 0 && *version)
+            set_value(versions[i][1], version);
     send_text(NULL, "f:firmwarestatus(status=complete;)");
     return 0;
 }

@@ -183,7 +183,22 @@ namespace UnityEngine
 	/// <summary>Work that finishes later (scene loads, requests); a routine waits until isDone.</summary>
 	public class AsyncOperation : YieldInstruction
 	{
-		public virtual bool isDone { get; internal set; }
+		private bool _isDone;
+
+		/// <summary>Raised on the main thread when the work is done.</summary>
+		public event Action<AsyncOperation> completed;
+
+		public virtual bool isDone
+		{
+			get { return _isDone; }
+			internal set
+			{
+				var finished = value && !_isDone;
+				_isDone = value;
+				if (finished && completed != null)
+					completed(this);
+			}
+		}
 
 		public virtual float progress
 		{

@@ -2,7 +2,8 @@
 // URLs (an Android package's assets, read from streamingAssetsPath) and http:// to this machine are
 // fetched for real on a background task; the data reaches the download handler on the main thread,
 // in the frame after it arrived. Any other host is reached only when CARS_HOST_MAP names it
-// ("name=127.0.0.1:port,..."); otherwise the request fails as it does offline.
+// ("name=127.0.0.1:port,..." or "name=/folder", served from that folder); otherwise the request
+// fails as it does offline.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -204,6 +205,7 @@ namespace UnityEngine.Networking
 			{
 				if (request._transfer.IsFaulted)
 				{
+					request.responseCode = StatusOf(request._transfer.Exception.GetBaseException());
 					request.Finish(request._transfer.Exception.GetBaseException().Message);
 					continue;
 				}
@@ -215,6 +217,16 @@ namespace UnityEngine.Networking
 				var delivered = handler == null || handler.Deliver(body, script != null ? script.ChunkSize : Math.Max(1, body.Length));
 				request.Finish(delivered ? null : "Request aborted by the download handler");
 			}
+		}
+
+		/// <summary>The HTTP status a failure stands for: a missing file is 404, a request the
+		/// server refused keeps its status, and no answer at all is 0.</summary>
+		private static long StatusOf(Exception failure)
+		{
+			var refused = failure as System.Net.Http.HttpRequestException;
+			if (refused != null && refused.StatusCode.HasValue)
+				return (long)refused.StatusCode.Value;
+			return failure is FileNotFoundException || failure is DirectoryNotFoundException ? 404 : 0;
 		}
 
 		/// <summary>The body of a URL, read on a background task.</summary>
@@ -235,6 +247,8 @@ namespace UnityEngine.Networking
 			var mapped = MapHost(uri);
 			if (mapped == null)
 				return Task.FromException<byte[]>(new IOException("Cannot resolve destination host"));
+			if (mapped.IsFile)
+				return Task.Run(() => File.ReadAllBytes(mapped.LocalPath));
 			return Task.Run(async () =>
 			{
 				using (var client = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(10) })
@@ -253,6 +267,8 @@ namespace UnityEngine.Networking
 			foreach (var entry in Application.Setting("CARS_HOST_MAP", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				var parts = entry.Split('=');
+				if (parts.Length == 2 && parts[0].Trim() == uri.Host && Path.IsPathRooted(parts[1].Trim()))
+					return new Uri(Path.Combine(parts[1].Trim(), Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/')));
 				if (parts.Length == 2 && parts[0].Trim() == uri.Host)
 				{
 					var target = new UriBuilder(uri) { Scheme = "http" };
