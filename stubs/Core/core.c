@@ -89,8 +89,10 @@ static void load_defaults(void)
     set_default("audiocrc", "CARS_TOY_AUDIO_CRC", "0");
     set_default("animationcrc", "CARS_TOY_ANIMATION_CRC", "0");
     set_default("lastfile", "CARS_TOY_LAST_FILE", "0");
+    set_default("audioheadercrc", "CARS_TOY_AUDIO_HEADER_CRC", "0");
     set_default("fail", "CARS_TOY_FAIL", "");
     set_default("bluetooth", "CARS_PHONE_BLUETOOTH", "on");
+    set_default("handshake", "CARS_TOY_HANDSHAKE", "");
     set_value("tempc", "31.5");
     set_value("tempf", "88.7");
     set_value("voltage", "3.9");
@@ -304,6 +306,8 @@ static int bridge(void *toy, const sistr *s, char **out, int *out_length)
             linked_toy = toy;
             set_value("scanning", "0");
             send_text(toy, "b:toychangedstate(state=connected;)");
+            if (*value("handshake"))
+                send_text(toy, "b:toychangedstate(state=%s;)", value("handshake"));
         }
     } else if (strcmp(s->name, "disconnecttoy") == 0) {
         if (toy == NULL || toy != linked_toy)
@@ -395,7 +399,7 @@ static int command(void *toy, const sistr *s)
     else if (strcmp(n, "getaudiocrc") == 0)
         send_text(toy, "r:getaudiocrc(crc=%s;)", value("audiocrc"));
     else if (strcmp(n, "getlastintactfile") == 0)
-        send_text(toy, "r:reportlastintactfile(lastfile=%s;crc=%s;)", value("lastfile"), value("audiocrc"));
+        send_text(toy, "r:reportlastintactfile(lastfile=%s;crc=%s;)", value("lastfile"), value("audioheadercrc"));
     else if (strcmp(n, "wifigetmac") == 0)
         send_text(toy, "r:wifigetmac(mac=%s;)", value("wifimac"));
     else if (strcmp(n, "getmacaddr") == 0)
@@ -450,13 +454,59 @@ static void image_version(const char *path, char *buffer, size_t size)
     fclose(file);
 }
 
+/* Where the last sound of an audio image starts, and the CRC of the sounds' headers: the first
+ * 128 KB block is the image's own header; each sound starts a block with a 28-byte header whose
+ * bytes 8-11 hold its size, and takes whole blocks for that size and a 32-byte header. */
+static void audio_image_blocks(const char *path)
+{
+    const unsigned long block = 128 * 1024;
+    unsigned char head[28];
+    unsigned long blocks = 1, last = 1, crc = 0xFFFFFFFFul, size;
+    char text[32];
+    long length;
+    FILE *file = fopen(path, "rb");
+    if (file == NULL)
+        return;
+    fseek(file, 0, SEEK_END);
+    length = ftell(file);
+    while ((long)(blocks * block) < length && fseek(file, (long)(blocks * block), SEEK_SET) == 0 && fread(head, 1, 28, file) == 28) {
+        size = head[8] | (unsigned long)head[9] << 8 | (unsigned long)head[10] << 16 | (unsigned long)head[11] << 24;
+        for (int i = 0; i < 28; i++) {
+            crc ^= head[i];
+            for (int k = 0; k < 8; k++)
+                crc = (crc >> 1) ^ (0xEDB88320ul & (0ul - (crc & 1ul)));
+        }
+        last = blocks;
+        blocks += (size + 32 + block - 1) / block;
+    }
+    fclose(file);
+    snprintf(text, sizeof text, "%lu", last);
+    set_value("lastfile", text);
+    snprintf(text, sizeof text, "%lu", crc ^ 0xFFFFFFFFul);
+    set_value("audioheadercrc", text);
+}
+
+/* Drops one name from the car's pending update flags ("nordic,animations"); none left is "none". */
+static void clear_flag(const char *flag)
+{
+    char flags[VALUE_SIZE], kept[VALUE_SIZE] = "";
+    snprintf(flags, sizeof flags, "%s", value("pendingupdates"));
+    for (char *name = strtok(flags, ","); name != NULL; name = strtok(NULL, ","))
+        if (strcmp(name, flag) != 0 && strcmp(name, "none") != 0)
+            snprintf(kept + strlen(kept), sizeof kept - strlen(kept), "%s%s", *kept ? "," : "", name);
+    set_value("pendingupdates", *kept ? kept : "none");
+}
+
 /* Writes an image to the named toy once it is no longer linked; with the phone's Bluetooth off or
  * the file missing the write fails. The car takes a firmware or animation image's version from its
- * first line. The audio image ("image=audio") goes over the car's Wi-Fi: the car waits until the
- * phone says it joined (firmwareinterrupt), then writes from the starting block. */
+ * first line, and drops the image's pending update flag. The audio image ("image=audio") goes
+ * over the car's Wi-Fi: the car waits until the phone says it joined (firmwareinterrupt), then
+ * writes from the starting block and keeps where its last sound starts and the CRC of the sounds'
+ * headers. */
 static int firmware(const sistr *s)
 {
-    static const char *versions[][2] = { { "nordic", "nordicversion" }, { "st", "stversion" }, { "animationdata", "animationcrc" } };
+    static const char *versions[][3] = { { "nordic", "nordicversion", "nordic" }, { "st", "stversion", "st" },
+                                         { "animationdata", "animationcrc", "animations" }, { "audio", "", "audio" } };
     char path[VALUE_SIZE], name[VALUE_SIZE], image[KEY_SIZE], version[VALUE_SIZE], crc_text[32];
     int ok;
     unsigned long crc;
@@ -489,10 +539,15 @@ static int firmware(const sistr *s)
         send_text(NULL, "f:firmwareprogress(progress=%d;)", progress);
     snprintf(crc_text, sizeof crc_text, "%lu", crc);
     set_value(strcmp(image, "audio") == 0 ? "audioimagecrc" : "firmwarecrc", crc_text);
+    if (strcmp(image, "audio") == 0)
+        audio_image_blocks(path);
     image_version(path, version, sizeof version);
-    for (int i = 0; i < 3; i++)
-        if (strcmp(image, versions[i][0]) == 0 && *version)
-            set_value(versions[i][1], version);
+    for (int i = 0; i < 4; i++)
+        if (strcmp(image, versions[i][0]) == 0) {
+            clear_flag(versions[i][2]);
+            if (*version && *versions[i][1])
+                set_value(versions[i][1], version);
+        }
     send_text(NULL, "f:firmwarestatus(status=complete;)");
     return 0;
 }

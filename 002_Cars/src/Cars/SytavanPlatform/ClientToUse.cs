@@ -13,8 +13,8 @@ namespace Cars.SytavanPlatform
 
 	public static class ClientToUseExtensions
 	{
-		private const string PRODUCTION_URL = "https://content.sytavan.example/bundles";
-		private const string STAGING_URL = "https://content-staging.sytavan.example/bundles";
+		private const string PRODUCTION_URL = "https://content.sytavan.example";
+		private const string STAGING_URL = "https://content-staging.sytavan.example";
 
 		public static ContentClient ContentClient(this ClientToUse client)
 		{

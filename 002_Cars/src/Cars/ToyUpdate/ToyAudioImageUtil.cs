@@ -130,8 +130,7 @@ namespace Cars.ToyUpdate
                 if (!File.Exists(binPath) || !IOUtils.CheckFileMD5(binPath, binMD5))
                 {
                     DeleteFile(binPath);
-                    // Invoked directly, so this throws if no handler is subscribed.
-                    AudioProcessingFailed(this, EventArgs.Empty);
+                    AudioProcessingFailed.Raise(this, EventArgs.Empty);
                     yield break;
                 }
 
@@ -183,7 +182,7 @@ namespace Cars.ToyUpdate
                 // dropped.
                 File.WriteAllBytes(files[i], clear);
                 File.Delete(files[i]);
-                _assetManager.DeleteAsset(files[i]);
+                _assetManager.DeleteAsset(name);
                 yield return null;
             }
 

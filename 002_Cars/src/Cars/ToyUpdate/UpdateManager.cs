@@ -250,6 +250,7 @@ namespace Cars.ToyUpdate
                 if (_connectionEvent.ToyConnected && _toyDataCollected && _state == UpdateManagerState.Complete)
                 {
                     // already updated and running on startup
+                    _connectingToToy = false;
                     UpdateToy();
                     yield break;
                 }

@@ -78,7 +78,7 @@ namespace Cars.ToyData.Updaters
 
             // An update only starts once the toy is disconnected. Otherwise it disconnects first
             // and waits for the put-away event.
-            if (_toyAdapter.State == Sytavan.ToyState.None)
+            if (_toyAdapter.State == Sytavan.ToyState.NotConnected)
             {
                 // Toy is already disconnected, lets go ahead and start the process.
                 StartFirmwareUpdater();

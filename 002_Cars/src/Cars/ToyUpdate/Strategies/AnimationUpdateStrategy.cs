@@ -106,9 +106,7 @@ namespace Cars.ToyUpdate.Strategies
 
                 if (IsToyAnimationsValid())
                 {
-                    // Once versions match, the coroutine ends here, so the Cleanup and
-                    // UpdateComplete after the loop run only if the loop ends another way.
-                    yield break;
+                    break;
                 }
                 // A failed upload leaves the complete flag false, so the loop reconnects, checks
                 // the plug-in state and compares versions again.

@@ -1,0 +1,126 @@
+using System;
+using System.IO;
+using Cars.ContentManagement;
+using Cars.SytavanPlatform;
+using Cars.ToyUpdate;
+using Host;
+using UnityEngine;
+using Xunit;
+using static Host.SceneBuilder;
+
+namespace Cars.Tests
+{
+	public class UpdateTests
+	{
+		[Fact]
+		public void ContentFetchJobKeepsWhatIsMissingForThisCarAndPhone()
+		{
+			Assert.Equal(0, ContentJobs.Fetch(new string[0]));
+		}
+
+		[Fact]
+		public void ContentDownloadJobFillsTheLookupAndFailsOffline()
+		{
+			Assert.Equal(0, ContentJobs.Download(new string[0]));
+		}
+
+		[Fact]
+		public void UploadSessionJobWritesToALinkedOrPutAwayCarAndFailsWithBluetoothOff()
+		{
+			Assert.Equal(0, UpdateJobs.UploadSession(new string[0]));
+		}
+
+		[Fact]
+		public void FirmwareUpdateJobBringsBothChipsToTheDownloadedVersions()
+		{
+			Assert.Equal(0, UpdateJobs.FirmwareUpdate(new string[0]));
+		}
+
+		[Fact]
+		public void AnimationUpdateJobCompletesAlsoWhenTheAnimationsAreCurrent()
+		{
+			Assert.Equal(0, UpdateJobs.AnimationUpdate(new string[0]));
+		}
+
+		[Fact]
+		public void AudioImageJobWritesTheVoiceAfterTheWifiWaitAndProcessesAgain()
+		{
+			Assert.Equal(0, UpdateJobs.AudioImage(new string[0]));
+		}
+
+		[Fact]
+		public void UpdatesJobWaitsForTheNetworkAppliesEachUpdateAndSearchesAfterEachDrop()
+		{
+			Assert.Equal(0, UpdateJobs.Updates(new string[0]));
+		}
+
+		[Fact]
+		public void ABundleTheServiceDoesNotHoldFailsAsNotFound()
+		{
+			EngineLoop.Reset();
+			ContentJobs.Service();
+			var handler = new ContentFetchHandler();
+			BundleFetchErrorEventArgs failure = null;
+			handler.OnFailedManifestFetch += (s, e) => failure = e;
+			ClientToUse.Production.ContentClient().FetchBundle("LMQ_Missing", handler);
+			EngineLoop.RunUntil(() => failure != null, 5f);
+			Assert.Equal(FetchFailureType.NotFound, failure.FailureType);
+		}
+
+		[Fact]
+		public void AFileThatDoesNotMatchItsManifestFailsTheDownloadAndIsNotKept()
+		{
+			ContentJobs.Service();
+			var scene = ContentJobs.Build();
+			ContentJobs.PublishAll(77);
+			ContentJobs.PublishVoice("English", 1234);
+			File.WriteAllText(Path.Combine(Application.temporaryCachePath, "content-service", "LMQ_App", "AkEventLocalizationData.txt"), "changed");
+			var outcome = "";
+			scene.FetchAndDownload.Completed += (s, e) => outcome = "completed";
+			scene.FetchAndDownload.NetworkError += (s, e) => outcome = "network error";
+			scene.FetchAndDownload.FetchAndDownload();
+			EngineLoop.RunUntil(() => outcome != "", 30f);
+			Assert.Equal("network error", outcome);
+			Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "LMQ_App", "AkEventLocalizationData.txt")));
+		}
+
+		[Fact]
+		public void TheCarsVoiceIsNotFetchedWhenTheCarHoldsItAlready()
+		{
+			ContentJobs.Service();
+			var scene = ContentJobs.Build();
+			ContentJobs.PublishAll(77);
+			var image = Path.Combine(Application.temporaryCachePath, "AudioImage.bin");
+			File.WriteAllBytes(image, ContentJobs.PublishVoice("English", 1234));
+			var util = Add<ToyAudioImageUtil>(scene.Root);
+			var lastBlock = util.GetLastBlock(image);
+			CoreStub.Set("lastfile", lastBlock.ToString());
+			CoreStub.Set("audioheadercrc", util.GenerateBlocksHeaderCRC(image, lastBlock).ToString());
+			System.Collections.Generic.List<Sytavan.Platform.Content.Bundle> fetched = null;
+			scene.FetchManager.ContentFetchComplete += (s, e) => fetched = e.ReceivedBundles;
+			scene.FetchManager.StartFetch(scene.Fetchers);
+			EngineLoop.RunUntil(() => fetched != null, 30f);
+			Assert.DoesNotContain(fetched, b => b.Name == "LMQ_ToyAudio_English");
+			Assert.Equal("1234", CoreStub.Get("audiocrc"));
+			Assert.True(string.IsNullOrEmpty(scene.Data.PendingLanguage));
+		}
+
+		[Fact]
+		public void AVoiceImageThatFailsItsCheckIsReportedWithoutThrowingAsTheStrategyListens()
+		{
+			var scene = UpdateJobs.Downloaded("2.180", "1.8.150", "audio");
+			var data = scene.Assets.AssetData("AudioImage01");
+			var meta = new System.Collections.Generic.Dictionary<string, string> { { "BinMD5", "0" }, { "ZipMD5", data.MetaDataValue("ZipMD5") }, { "Audio Image Version", "1234" } };
+			scene.Assets.AddAsset(new AssetData(data.FilePath, data.MD5, meta));
+			var util = Add<ToyAudioImageUtil>(scene.Root, "_assetManager", scene.Assets);
+			var complete = false;
+			util.AudioProcessingComplete += (s, e) => complete = true;
+			var errors = EngineLoop.Errors.Count;
+			util.StartCoroutine(util.ProcessImageFiles("English"));
+			EngineLoop.RunFor(3f);
+			Assert.False(complete);
+			Assert.Equal(errors, EngineLoop.Errors.Count);
+			Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "AudioImage.bin")));
+		}
+	}
+}
