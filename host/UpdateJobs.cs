@@ -173,6 +173,8 @@ namespace Host
 			var strategies = new AbstractUpdateStrategy[] { Strategy<FirmwareUpdateStrategy>(scene), Strategy<AnimationUpdateStrategy>(scene) };
 			var manager = Add<UpdateManager>(go, "_connectionStrategy", Add<ClosestToyConnectionStrategy>(go), "_toyData", scene.Data, "_fetchDownload", scene.FetchAndDownload,
 				"_updateStrategies", strategies, "_connectionEvent", scene.ConnectionEvent, "_supportedLanguageData", scene.Languages);
+			Add<Analytics.SytavanStats.LogLMQCarDataOnUpdateCompleteBehaviour>(go, "_flurryContainer", Add<Analytics.SytavanStats.FlurryContainerBehavior>(go), "_updateManager", manager,
+				"_toyDataVersionProvider", scene.Data);
 			go.SetActive(true);
 			var events = new List<string>();
 			Action<string> tell = e => { events.Add(e); ConnectionJobs.Print(e); };
