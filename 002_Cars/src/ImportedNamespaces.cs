@@ -51,3 +51,27 @@ namespace Cars.InputAbstraction
 namespace Cars.Health
 {
 }
+
+namespace Cars.Utils.SceneAssistance
+{
+}
+
+namespace Sytavan.LMQ
+{
+}
+
+namespace Cars.Configuration
+{
+}
+
+namespace Common
+{
+}
+
+namespace Cars.Persistence.Entities.ControlEntity.Preferences
+{
+}
+
+namespace Cars.Microphone.Abstraction
+{
+}

@@ -488,6 +488,9 @@ namespace UnityEngine
 
 		public Vector3 localScale { get; set; } = Vector3.one;
 
+		/// <summary>The rotation in degrees about each axis, as kept; nothing here turns by it.</summary>
+		public Vector3 eulerAngles { get; set; }
+
 		public Vector3 forward
 		{
 			get { return new Vector3(0f, 0f, 1f); }

@@ -56,7 +56,16 @@ namespace UnityEngine.UI
 
 	public class Image : Graphic
 	{
+		private Sprite _overrideSprite;
+
 		public Sprite sprite { get; set; }
+
+		/// <summary>Shown instead of the sprite while set; reads the sprite shown.</summary>
+		public Sprite overrideSprite
+		{
+			get { return _overrideSprite != null ? _overrideSprite : sprite; }
+			set { _overrideSprite = value; }
+		}
 		public float fillAmount { get; set; } = 1f;
 	}
 
@@ -204,10 +213,41 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary>A scrolling view; 1 is the top.</summary>
-	public class ScrollRect : MonoBehaviour
+	/// <summary>A scrolling view; 1 is the top, 0 the left. A drag moves it by the pointer's
+	/// movement in pixels over the content's size, and it stops when the drag ends.</summary>
+	public class ScrollRect : MonoBehaviour, UnityEngine.EventSystems.IBeginDragHandler, UnityEngine.EventSystems.IDragHandler, UnityEngine.EventSystems.IEndDragHandler
 	{
+		public class ScrollRectEvent : UnityEngine.Events.UnityEvent<Vector2>
+		{
+		}
+
 		public float verticalNormalizedPosition { get; set; } = 1f;
+
+		public float horizontalNormalizedPosition { get; set; }
+
+		public Vector2 contentSize { get; set; } = new Vector2(1000f, 1000f);
+
+		public Vector2 velocity { get; set; }
+
+		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+
+		public void OnBeginDrag(UnityEngine.EventSystems.PointerEventData eventData)
+		{
+			velocity = Vector2.zero;
+		}
+
+		public void OnDrag(UnityEngine.EventSystems.PointerEventData eventData)
+		{
+			horizontalNormalizedPosition = Mathf.Clamp01(horizontalNormalizedPosition - eventData.delta.x / contentSize.x);
+			verticalNormalizedPosition = Mathf.Clamp01(verticalNormalizedPosition - eventData.delta.y / contentSize.y);
+			velocity = Time.deltaTime > 0f ? eventData.delta / Time.deltaTime : eventData.delta;
+			onValueChanged.Invoke(new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition));
+		}
+
+		public void OnEndDrag(UnityEngine.EventSystems.PointerEventData eventData)
+		{
+			velocity = Vector2.zero;
+		}
 	}
 
 	/// <summary>The vertices a graphic fills.</summary>

@@ -17,7 +17,7 @@ namespace Cars.UI
         private void Start()
         {
             // Checked once; a later switch to Free does not play the sound.
-            if (_driveSceneStateManager.DriveSceneState == DriveSceneState.Free)
+            if (_driveSceneStateManager.DriveSceneState == DriveState.FreeDrive)
             {
                 PlaySound();
             }

@@ -255,7 +255,7 @@ namespace Cars.UI.ConnectionUI
             SetButtonToState(ConnectionButtonState.Yellow);
             // A corrupt app on the toy shows the critical-error caption instead of the normal
             // checking text.
-            if (_toyAdapter.State == Sytavan.ToyState.NordicAppCorrupt)
+            if (_toyAdapter.State == Sytavan.ToyState.MainAppCorrupt)
             {
                 SetButtonDescription(_criticalErrorFetchLocKey);
             }
@@ -322,7 +322,7 @@ namespace Cars.UI.ConnectionUI
         {
             // The download caption is shown only in these two states, so a download started during
             // another phase does not overwrite that phase's caption.
-            if (_updateManager.State == UpdateManager.UpdateManagerState.Ready ||
+            if (_updateManager.State == UpdateManager.UpdateManagerState.Connecting ||
                 _updateManager.State == UpdateManager.UpdateManagerState.CheckingForUpdates)
             {
                 _animatorController.GoToState(ConnectionButtonState.Yellow);

@@ -26,7 +26,7 @@ namespace Cars.UI.DriveScene {
             _transitioner.TransitioningToDrive += _transitioner_TransitioningToDrive;
             // Outside the Performance drive state, and unless the map is on its clock tab, the
             // scene opens straight on the map view.
-            if((_driveSceneStateManager.DriveSceneState != DriveState.Performance) && (_driveSceneStateManager.GpsState != GpsState.clock)) {
+            if((_driveSceneStateManager.DriveSceneState != DriveState.Performance) && (_driveSceneStateManager.GpsState != GpsState.Home)) {
                 _transitioner.TransitionToGPSImmediate();
             }
             for(int i = 0; i < _driveStateObjects.Length; i++) {

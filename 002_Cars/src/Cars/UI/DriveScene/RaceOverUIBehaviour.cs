@@ -1,4 +1,5 @@
 using Cars.Racing;
+using Racer = Cars.Racing.Racer;
 using Cars.UI.DriveScene;
 using I2.Loc;
 using UnityEngine;

@@ -32,4 +32,15 @@ namespace Cars.Utils
 	public class VersionUtils : Cars.ConvoyCommon.Scripts.Version.VersionUtils
 	{
 	}
+
+	/// <summary>
+	/// The zero check as a method of the version, for code that reads it that way.
+	/// </summary>
+	public static class SemverExtensions
+	{
+		public static bool IsSemverZero(this Semver version)
+		{
+			return VersionUtils.IsSemverZero(version);
+		}
+	}
 }
