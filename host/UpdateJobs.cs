@@ -22,7 +22,7 @@ namespace Host
 				yield return new Job("uploadsession", "write an image to the car: put it away, pause the bridge, write, resume", UploadSession);
 				yield return new Job("firmwareupdate", "update the car's Nordic and ST firmware from the downloaded images", FirmwareUpdate);
 				yield return new Job("animupdate", "update the car's animations; again when only its flag asks", AnimationUpdate);
-				yield return new Job("audioimage", "the car's voice: merge the downloaded parts, check, unzip, then write it over the car's Wi-Fi from its last block", AudioImage);
+				yield return new Job("audioupdate", "the car's voice: merge the downloaded parts, check, unzip, then write it over the car's Wi-Fi from its last block", AudioUpdate);
 				yield return new Job("updates", "after connecting: check for updates offline, fetch when back online, apply each update, reconnect, done; a later drop", Updates);
 			}
 		}
@@ -204,7 +204,7 @@ namespace Host
 			return events.Contains("critical updates need the network") && manager.State == UpdateManager.UpdateManagerState.Complete && again == 2 ? 0 : 1;
 		}
 	
-		public static int AudioImage(string[] args)
+		public static int AudioUpdate(string[] args)
 		{
 			var scene = Downloaded("2.180", "1.8.150", "audio");
 			var util = Add<ToyAudioImageUtil>(scene.Root, "_assetManager", scene.Assets);
@@ -217,33 +217,27 @@ namespace Host
 			var image = scene.Assets.AssetData("AudioImage");
 			Console.WriteLine("processing {0}: {1}, matching: {2}; parts left in the lookup: {3}", processed, image.FilePath.Replace(Application.persistentDataPath, "<phone>"),
 				image.DoesAssetExist(), scene.Assets.AssetData("AudioImage01") != null);
+			var partsGone = scene.Assets.AssetData("AudioImage01") == null;
 			var lastBlock = util.GetLastBlock(image.FilePath);
 			var headerCrc = util.GenerateBlocksHeaderCRC(image.FilePath, lastBlock);
-			Console.WriteLine("last sound at block {0}, header CRC {1}; the car has block {2}, CRC {3}", lastBlock, headerCrc, CoreStub.Get("lastfile"), CoreStub.Get("audioheadercrc"));
-			var outcome = "";
-			using (var updater = new ToyUpdater())
-			{
-				updater.ProgressUpdated += (s, e) => ConnectionJobs.Print(string.Format("written {0:P0}", e.Value));
-				updater.UpdateComplete += (s, e) => outcome = "complete";
-				updater.UpdateFailed += (s, e) => outcome = "failed";
-				updater.WaitingForInterrupt += (s, e) =>
-				{
-					Console.WriteLine("the car waits for the phone on its network {0} (password {1}); the phone joins it", scene.Data.NetworkName, scene.Data.Password);
-					Environment.SetEnvironmentVariable("CARS_WIFI_SSID", scene.Data.NetworkName);
-					updater.WaitforInterrupt();
-				};
-				updater.StartUpload(scene.Assets.AssetData("Firmware_AudioNordic").FilePath, null, null, null, 0, image.FilePath);
-				EngineLoop.RunUntil(() => outcome != "", 10f);
-			}
+			Console.WriteLine("last sound at block {0}, header CRC {1}; the car's voice needs writing: {2}", lastBlock, headerCrc, scene.Data.PendingLanguage);
+			var strategy = Strategy<ToyAudioUpdateStrategy>(scene, "_imageUtil", util);
+			Console.WriteLine("update required: {0}; the phone is on the car's network {1}", strategy.IsUpdateRequired(), scene.Data.NetworkName);
+			Environment.SetEnvironmentVariable("CARS_WIFI_SSID", scene.Data.NetworkName);
+			var waited = false;
+			strategy.UpdateStateChanged += (s, e) => waited |= e.UpdateType == UpdateState.WaitingForInterrupt;
+			strategy.StartUpdate();
+			EngineLoop.Frames(3);
+			Console.WriteLine("the car reports the last audio block it holds");
+			CoreStub.Push("text", "r:reportlastintactfile(lastfile=" + CoreStub.Get("lastfile") + ";crc=" + CoreStub.Get("audioheadercrc") + ";)");
+			var complete = false;
+			strategy.UpdateComplete += (s, e) => complete = true;
+			EngineLoop.RunUntil(() => complete, 30f);
 			Environment.SetEnvironmentVariable("CARS_WIFI_SSID", null);
-			Console.WriteLine("upload {0}; the car: Nordic {1}, last sound at block {2}, header CRC {3}, update flags {4}", outcome, CoreStub.Get("nordicversion"),
-				CoreStub.Get("lastfile"), CoreStub.Get("audioheadercrc"), CoreStub.Get("pendingupdates"));
-			Console.WriteLine("processing again finds the image ready");
-			processed = "";
-			util.StartCoroutine(util.ProcessImageFiles("English"));
-			EngineLoop.RunUntil(() => processed != "", 10f);
-			Console.WriteLine("processing " + processed);
-			return outcome == "complete" && processed == "complete" && CoreStub.Get("audioheadercrc") == headerCrc.ToString() && CoreStub.Get("lastfile") == lastBlock.ToString() ? 0 : 1;
+			Console.WriteLine("update complete: {0}; asked the user to join the car's network: {1}", complete, waited);
+			Console.WriteLine("the car: Nordic {0}, last sound at block {1}, header CRC {2}; pending voice: '{3}'", CoreStub.Get("nordicversion"),
+				CoreStub.Get("lastfile"), CoreStub.Get("audioheadercrc"), scene.Data.PendingLanguage);
+			return complete && !waited && partsGone && CoreStub.Get("audioheadercrc") == headerCrc.ToString() && CoreStub.Get("lastfile") == lastBlock.ToString() ? 0 : 1;
 		}
 	}
 }

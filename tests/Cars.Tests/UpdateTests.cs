@@ -43,9 +43,9 @@ namespace Cars.Tests
 		}
 
 		[Fact]
-		public void AudioImageJobWritesTheVoiceAfterTheWifiWaitAndProcessesAgain()
+		public void AudioUpdateJobWritesTheVoiceWithoutAskingWhenThePhoneIsOnTheCarsNetwork()
 		{
-			Assert.Equal(0, UpdateJobs.AudioImage(new string[0]));
+			Assert.Equal(0, UpdateJobs.AudioUpdate(new string[0]));
 		}
 
 		[Fact]

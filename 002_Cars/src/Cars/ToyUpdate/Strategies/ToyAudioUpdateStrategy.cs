@@ -497,7 +497,7 @@ namespace Cars.ToyUpdate.Strategies
         {
             // When the phone's Wi-Fi SSID matches the toy's network name, the interrupt wait
             // starts at once. Otherwise the UI is told to show the waiting state.
-            if(WifiHelper.GetWifiSSID() == _toyData.NetworkName)
+            if(WifiHelper.GetWifiSSID().Trim('"') == _toyData.NetworkName)
             {
                  WaitForInterrupt();
             }
