@@ -87,6 +87,12 @@ namespace Host
 		/// collected; the car takes the given values ("key", "value", ...) first.</summary>
 		public static UpdateScene Build(params string[] car)
 		{
+			return Build(true, car);
+		}
+
+		/// <summary>The same scene; the car is connected only when asked.</summary>
+		public static UpdateScene Build(bool connect, params string[] car)
+		{
 			var scene = new UpdateScene { Car = ConnectionJobs.BuildApp() };
 			CoreStub.Set("stversion", "1.8.140");
 			CoreStub.Set("handshake", "handshook");
@@ -118,11 +124,20 @@ namespace Host
 			var collected = false;
 			scene.Data.VersionsCollected += (s, e) => collected = true;
 			EngineLoop.Frame();
+			if (!connect)
+				return scene;
 			ConnectionJobs.Connect(scene.Car);
 			EngineLoop.RunUntil(() => collected, 20f);
 			Console.WriteLine("car {0}: Nordic {1}, ST {2}, animations {3}, language {4}", scene.Data.ToyName, scene.Data.NordicVersion, scene.Data.StVersion, scene.Data.AnimationVersion, scene.Data.ToyLanguage);
 			return scene;
 		}
+
+		/// <summary>The app's texts as the service holds them.</summary>
+		public const string Sheet = "Key,Type,Desc,English [en]\nconnect_looking,Text,,Looking for your car\nconnect_checking,Text,,Checking for updates\n" +
+			"connect_downloading,Text,,Downloading\nconnect_firmware,Text,,Updating the car\nconnect_animations,Text,,Updating animations\n" +
+			"connect_audio_setup,Text,,Getting ready for the voice\nconnect_audio,Text,,Updating the voice\nconnect_disconnected,Text,,Car lost\n" +
+			"connect_network,Text,,No network\nconnect_wifi_header,Text,,Join the car's Wi-Fi\nconnect_wifi_message,Text,,Join ##### with the password #####\n" +
+			"gen_ok,Text,,OK\nconnect_open_settings,Text,,Open settings\nupdate_ready,Text,,Ready to drive\n";
 
 		/// <summary>The bundles the service holds: the car's animations in two languages, the app's
 		/// sounds for both phones in two languages, the app's texts and the car's firmware.</summary>
@@ -134,7 +149,7 @@ namespace Host
 				"AnimationManifest.bin", "manifest", "");
 			Publish("LMQ_AppAudio", "Android/English_Soundbank.bnk", "bank en", "Language=English", "IOS/English_Soundbank.bnk", "bank en ios", "Language=English",
 				"Android/French_Soundbank.bnk", "bank fr", "Language=French");
-			Publish("LMQ_App", "LocalizationSheet.txt", "Key,English\nMenu/Drive,Drive\n", "", "AkEventLocalizationData.txt", "events", "");
+			Publish("LMQ_App", "LocalizationSheet.txt", Sheet, "", "AkEventLocalizationData.txt", "events", "");
 			Publish("LMQ_Firmware", "Firmware_Nordic.bin", "version=2.180\nnordic", "Version=2.180", "Firmware_ST.bin", "version=1.8.150\nst", "Version=8.150",
 				"Firmware_AudioNordic.bin", "version=3.172\naudio nordic", "Version=3.172");
 		}
@@ -184,7 +199,7 @@ namespace Host
 			Console.WriteLine("on the phone already: the app's texts, and French animations");
 			var sheet = Path.Combine(Application.persistentDataPath, "LMQ_App", "LocalizationSheet.txt");
 			Directory.CreateDirectory(Path.GetDirectoryName(sheet));
-			File.WriteAllText(sheet, "Key,English\nMenu/Drive,Drive\n");
+			File.WriteAllText(sheet, Sheet);
 			var french = Path.Combine(Application.persistentDataPath, "LMQ_Animation", "French");
 			Directory.CreateDirectory(french);
 			File.WriteAllText(Path.Combine(french, "AnimationData.bin"), "old");

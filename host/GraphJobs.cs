@@ -270,13 +270,9 @@ namespace Host
 			return graph.blackboard.GetValue<int>("Ended_ResolutionCode") == (int)ConditionsV2.ConditionResolution.ClickedOption2 ? 0 : 1;
 		}
 
-		public static int Popups(string[] args)
+		/// <summary>The general popup's scene: header, message and three buttons.</summary>
+		public static void RegisterPopupScene()
 		{
-			var car = ConnectionJobs.BuildApp();
-			DataJobs.LoadSheet();
-			var managerObject = Inactive("SceneManager");
-			Add<SceneManagerBehaviour>(managerObject);
-			managerObject.SetActive(true);
 			SceneManager.RegisterBuilder("PopupGeneral", () =>
 			{
 				var root = Inactive("Popup");
@@ -286,6 +282,16 @@ namespace Host
 					"_closeButton", Add<Button>(Inactive("Close", root)), "_continueButtonText", Add<Text>(Inactive("ContinueText", root)), "_cancelButtonText", Add<Text>(Inactive("CancelText", root)));
 				root.SetActive(true);
 			});
+		}
+
+		public static int Popups(string[] args)
+		{
+			var car = ConnectionJobs.BuildApp();
+			DataJobs.LoadSheet();
+			var managerObject = Inactive("SceneManager");
+			Add<SceneManagerBehaviour>(managerObject);
+			managerObject.SetActive(true);
+			RegisterPopupScene();
 			var go = Inactive("Flow");
 			var factory = Add<Cars.ModulePresentation.SceneModules.PopupGeneralSceneModuleFactoryBehaviour>(go, "_sceneName", "PopupGeneral", "HeaderLocKey", "Menu/Drive", "MessageLocKey", "Menu/Race",
 				"ContinueButtonActive", true, "CancelButtonActive", true, "ContinueLocKey", "Menu/Drive", "CancelLocKey", "Menu/Race");

@@ -76,6 +76,9 @@ namespace Cars.UI.ConnectionUI
         [SerializeField]
         private Text _percentageText;
 
+        [SerializeField]
+        private ModulePresentationV2.AbstractMonitorBehaviour _buttonReporter;
+
 
         private ILMQToyAdapter _toyAdapter;
         private IToyBoxAdapter _toyBoxAdapter;
@@ -135,6 +138,7 @@ namespace Cars.UI.ConnectionUI
 
             _fetchManager.ContentBundleFetchFailed += _fetchManager_ContentBundleFetchFailed;
             _fetchManager.ContentFetchComplete += _fetchManager_ContentFetchComplete;
+            _buttonReporter.Reported += _buttonReporter_Reported;
         }
 
         /// <summary>
@@ -174,6 +178,10 @@ namespace Cars.UI.ConnectionUI
             {
                 _fetchManager.ContentBundleFetchFailed -= _fetchManager_ContentBundleFetchFailed;
                 _fetchManager.ContentFetchComplete -= _fetchManager_ContentFetchComplete;
+            }
+            if(_buttonReporter != null)
+            {
+                _buttonReporter.Reported -= _buttonReporter_Reported;
             }
         }
 

@@ -1,0 +1,20 @@
+using Host;
+using Xunit;
+
+namespace Cars.Tests
+{
+	public class ScreenTests
+	{
+		[Fact]
+		public void ConnectScreenJobGatesOnTheTermsUpdatesTheCarAndGoesToTheDriveScreen()
+		{
+			Assert.Equal(0, ScreenJobs.ConnectScreen(new string[0]));
+		}
+
+		[Fact]
+		public void ConnectButtonJobShowsEachStepAndResetsWhenStartIsTapped()
+		{
+			Assert.Equal(0, ScreenJobs.ConnectButton(new string[0]));
+		}
+	}
+}
