@@ -376,18 +376,13 @@ namespace Host
 			return asked && Lines(panel.Script) == "12, 12, 11" && !panel.Slots[1].GetComponent<Button>().interactable ? 0 : 1;
 		}
 	
-		public static int PlaySaved(string[] args)
+		/// <summary>The drive screen's saved scripts: a toggle a slot, over the car.</summary>
+		public static PlaySavedScriptBehaviour SavedScripts(out List<Toggle> toggles, out Cars.ToyAdapter.LMQToyAdapterContainerBehaviour car)
 		{
-			var panel = BuildSlots();
-			Fill(panel.Studio, "Cheer", "Super", "Cheer");
-			panel.Save.SendReport();
-			panel.Slots[1].SendReport();
-			Console.WriteLine("saved in slot 2: [{0}]; the drive screen opens", Lines(panel.Script));
-			Cars.ToyAdapter.LMQToyAdapterContainerBehaviour car;
 			var controller = AnimationJobs.Controller(out car);
 			var go = Inactive("SavedScripts");
 			var group = Add<ToggleGroup>(go);
-			var toggles = new[] { "Slot1", "Slot2", "Slot3" }.Select(n =>
+			toggles = new[] { "Slot1", "Slot2", "Slot3" }.Select(n =>
 			{
 				var toggleObject = Inactive(n, go);
 				Add<UnityEngine.EventSystems.EventTrigger>(toggleObject);
@@ -398,9 +393,22 @@ namespace Host
 			var nav = Inactive("Back", go);
 			Add<Button>(nav);
 			Add<UnityEngine.EventSystems.EventTrigger>(nav);
-			var player = Add<PlaySavedScriptBehaviour>(go, "_buttonList", toggles, "_navButtons", new List<ModulePresentationV2.AbstractMonitorBehaviour> { Add<SendReportBehaviour>(nav) },
+			return Add<PlaySavedScriptBehaviour>(go, "_buttonList", toggles, "_navButtons", new List<ModulePresentationV2.AbstractMonitorBehaviour> { Add<SendReportBehaviour>(nav) },
 				"_toggleGroup", group, "_lmqToyAdapterContainer", car, "_fileManager", Add<IO.PersistentDataFileManager>(go, "_dataPath", IO.DataPath.PersistentDataPath),
 				"_animationController", controller);
+		}
+
+		public static int PlaySaved(string[] args)
+		{
+			var panel = BuildSlots();
+			Fill(panel.Studio, "Cheer", "Super", "Cheer");
+			panel.Save.SendReport();
+			panel.Slots[1].SendReport();
+			Console.WriteLine("saved in slot 2: [{0}]; the drive screen opens", Lines(panel.Script));
+			Cars.ToyAdapter.LMQToyAdapterContainerBehaviour car;
+			List<Toggle> toggles;
+			var player = SavedScripts(out toggles, out car);
+			var go = player.gameObject;
 			player.ScriptStarted += (s, e) => Console.WriteLine("  script started at {0:F1} s", Time.time);
 			player.ScriptFinished += (s, e) => Console.WriteLine("  script finished at {0:F1} s", Time.time);
 			go.SetActive(true);

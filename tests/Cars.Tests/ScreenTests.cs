@@ -16,5 +16,17 @@ namespace Cars.Tests
 		{
 			Assert.Equal(0, ScreenJobs.ConnectButton(new string[0]));
 		}
+	
+		[Fact]
+		public void AchievementsJobShowsDetailsClosesThemOnAScrollAndSwitchesToTrophies()
+		{
+			Assert.Equal(0, AchievementJobs.Browse(new string[0]));
+		}
+
+		[Fact]
+		public void EarnAchievementsJobStoresEachKindOfProgress()
+		{
+			Assert.Equal(0, AchievementJobs.Earn(new string[0]));
+		}
 	}
 }

@@ -87,7 +87,7 @@ namespace Cars.AchievementRefactor
 
 			// Set before a scroll event can arrive, so the onValueChanged callback does not close
 			// the panel that was just opened.
-			this._selectedWhileScrolling = this._scrollRect.velocity.magnitude >= 0f;
+			this._selectedWhileScrolling = this._scrollRect.velocity.magnitude > 0f;
 
 			this._clickedAchievement = selectedAchievement;
 
