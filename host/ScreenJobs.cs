@@ -10,6 +10,8 @@ using Cars.ToyUpdate;
 using Cars.ToyUpdate.Strategies;
 using Cars.UI;
 using Cars.UI.ConnectionUI;
+using Cars.UI.DriveScene;
+using Cars.AnimatorUtilities;
 using ModulePresentationV2;
 using UnityEngine;
 using UnityEngine.Events;
@@ -28,6 +30,8 @@ namespace Host
 			get
 			{
 				yield return new Job("connectscreen", "the connection screen: terms first, then find the car, update it (the car's Wi-Fi popup), go to the drive screen", ConnectScreen);
+				yield return new Job("drivescreen", "the drive screen: its state's controls, the map and its tabs kept across visits, joystick or RC controls", DriveScreen);
+				yield return new Job("raceflow", "a track's race info panel, the countdown then the race, the result screen with its trophy", RaceFlow);
 				yield return new Job("connectbutton", "the connect button's colour, caption and progress through the updates; the update animation's colours", ConnectButton);
 			}
 		}
@@ -237,6 +241,193 @@ namespace Host
 			}
 			Console.WriteLine("the update animation: " + string.Join(", ", triggers));
 			return string.Join(",", triggers) == "Yellow \"Checking for updates\",Red \"Checking for updates\",Blue \"Checking for updates\",Start \"Ready to drive\"";
+		}
+	
+		/// <summary>The drive screen's scene: the controls of each drive state, the map with three tabs,
+		/// the race button and the controls setting.</summary>
+		private static void RegisterDriveScene(Dictionary<string, object> parts)
+		{
+			SceneManager.RegisterBuilder("Drive", () =>
+			{
+				var root = Inactive("DriveScreen");
+				var data = Add<DriveSceneDataContainerBehaviour>(root);
+				var toMap = Add<SendReportBehaviour>(Inactive("MapButton", root));
+				var toDrive = Add<SendReportBehaviour>(Inactive("BackButton", root));
+				var race = Add<SendReportBehaviour>(Inactive("RaceButton", root));
+				var animator = Add<Animator>(root);
+				var transition = Add<DriveToGPSTransitionBehaviour>(root, "_mainAnimator", animator, "_onBoolName", "on", "_gpsBoolName", "gps",
+					"_toGPSMonitors", new AbstractMonitorBehaviour[] { toMap }, "_toDriveMonitors", new AbstractMonitorBehaviour[] { toDrive });
+				Add<SetDriveSceneDriveStateOnReported>(root, "_monitor", race, "_driveStateManagerContainer", data, "_state", DriveState.Racing);
+				var controls = new[] { DriveState.FreeDrive, DriveState.Racing, DriveState.Performance }.Select(state => new object[] { "_state", state, "_objects", new[] { Inactive(state + "Controls", root) } }).ToArray();
+				Add<DriveSceneUISetupBehaviour>(root, "_driveSceneStateManager", data, "_transitioner", transition, "_driveStateObjects", Items(typeof(DriveSceneUISetupBehaviour), "DriveStateUI", controls));
+				var tabs = new[] { GpsState.Home, GpsState.Racing, GpsState.PitStop }.Select(state =>
+				{
+					var tab = Inactive(state + "Tab", root);
+					var tabAnimator = Add<Animator>(tab);
+					var onAnimator = Add<ToggleOnAnimatorBehaviour>(tab, "_animator", tabAnimator, "_stateChangedReporter", Add<AnimatorStateChangedReporterBehaviour>(tab, "_animator", tabAnimator),
+						"_onToggleParamName", "on", "_turnOnStateName", "On", "_turnOffStateName", "Off");
+					return new object[] { "_state", state, "_tab", Add<TabStateBehaviour>(tab, "_toggleButton", Add<Toggle>(tab), "_animatorControl", onAnimator) };
+				}).ToArray();
+				Add<GpsStateControllerBehaviour>(root, "_driveSceneStateManager", data, "_tabs", Items(typeof(GpsStateControllerBehaviour), "GpsTab", tabs));
+				var joystick = Inactive("Joystick", root);
+				var rc = Inactive("RcControls", root);
+				var setting = Add<Slider>(Inactive("ControlsSetting", root));
+				Add<DriveControlsSettingsBehaviour>(root, "_rcControlKey", "RcControls", "_settingsSlider", setting, "_sytavanJoystick", joystick, "_rcControls", rc);
+				parts["map"] = toMap;
+				parts["back"] = toDrive;
+				parts["race"] = race;
+				parts["animator"] = animator;
+				parts["setting"] = setting;
+				parts["root"] = root;
+				root.SetActive(true);
+			});
+		}
+
+		private static string DriveView(Dictionary<string, object> parts)
+		{
+			var root = (GameObject)parts["root"];
+			var animator = (Animator)parts["animator"];
+			var on = root.GetComponentsInChildren<Transform>().Select(t => t.gameObject).Where(g => g != root && g.activeSelf && (g.name.EndsWith("Controls") || g.name == "Joystick"))
+				.Select(g => g.name);
+			var tab = root.GetComponentsInChildren<TabStateBehaviour>().Where(t => t.Toggle.isOn).Select(t => t.name);
+			return string.Format("{0}; shown: {1}; tab on: {2}; map tab {3}", animator.GetBool("gps") ? "map" : "drive view", string.Join(", ", on), string.Join(", ", tab),
+				DriveSceneDataBehaviour.Instance.GpsState);
+		}
+
+		public static int DriveScreen(string[] args)
+		{
+			EngineLoop.Reset();
+			PlayerPrefsAdapter.SetBool("RcControls", false);
+			var parts = new Dictionary<string, object>();
+			RegisterDriveScene(parts);
+			Console.WriteLine("the drive screen opens");
+			SceneManager.LoadScene("Drive");
+			EngineLoop.Frames(2);
+			var first = DriveView(parts);
+			ConnectionJobs.Print(first);
+			Console.WriteLine("tap the map, then its racing tab");
+			((SendReportBehaviour)parts["map"]).SendReport();
+			EngineLoop.Frames(2);
+			((GameObject)parts["root"]).GetComponentsInChildren<TabStateBehaviour>().First(t => t.name == "RacingTab").Toggle.isOn = true;
+			EngineLoop.Frames(2);
+			ConnectionJobs.Print(DriveView(parts));
+			Console.WriteLine("start a race, and pick RC controls");
+			((SendReportBehaviour)parts["race"]).SendReport();
+			((Slider)parts["setting"]).value = 1f;
+			Console.WriteLine("back on the drive screen after the race");
+			SceneManager.LoadScene("Drive");
+			EngineLoop.Frames(2);
+			var back = DriveView(parts);
+			ConnectionJobs.Print(back);
+			Console.WriteLine("tap back to the drive view");
+			((SendReportBehaviour)parts["back"]).SendReport();
+			EngineLoop.Frames(2);
+			var drive = DriveView(parts);
+			ConnectionJobs.Print(drive);
+			return first == "drive view; shown: FreeDriveControls, Joystick; tab on: HomeTab; map tab Home" &&
+				back == "map; shown: RacingControls, RcControls; tab on: RacingTab; map tab Racing" && drive.StartsWith("drive view; shown: RacingControls, RcControls") ? 0 : 1;
+		}
+	
+		/// <summary>A tab of the map, as the drive screen holds it.</summary>
+		private static TabStateBehaviour Tab(GameObject parent, string name)
+		{
+			var tab = Inactive(name, parent);
+			var animator = Add<Animator>(tab);
+			var onAnimator = Add<ToggleOnAnimatorBehaviour>(tab, "_animator", animator, "_stateChangedReporter", Add<AnimatorStateChangedReporterBehaviour>(tab, "_animator", animator),
+				"_onToggleParamName", "on", "_turnOnStateName", "On", "_turnOffStateName", "Off");
+			return Add<TabStateBehaviour>(tab, "_toggleButton", Add<Toggle>(tab), "_animatorControl", onAnimator);
+		}
+
+		private static string Shown(GameObject root)
+		{
+			return string.Join(" / ", root.GetComponentsInChildren<Text>().Where(t => t.gameObject.activeInHierarchy && t.text != "").Select(t => t.text));
+		}
+
+		public static int RaceFlow(string[] args)
+		{
+			var race = RaceJobs.BuildRace();
+			DataJobs.LoadSheet(SdkServiceJobs.WriteFile("RaceSheet.txt", "Key,Type,Desc,English [en]\nnav_thomasville,Text,,Thomasville\ntrack_oval,Text,,Oval\n" +
+				"bonus_boost,Text,,Boost for a bonus\nrace_first,Text,,1st!\nrace_second,Text,,2nd\nrace_third,Text,,3rd\nrace_thomasville_won,Text,,Thomasville is yours\n"));
+			foreach (var field in new[] { "_trackImage", "_trophyImage" })
+				Set(race.Track, field, new Sprite());
+			Set(race.Track, "_trackName", "nav_thomasville");
+			Set(race.Track, "_trackShapeLocKey", "track_oval");
+			Set(race.Track, "_bonusDescriptionLocKey", "bonus_boost");
+			Set(race.Track, "_achievementKey", "ThomasvilleTrophy");
+			PlayerPrefsAdapter.SetFloat("ThomasvilleTrophy", 0f);
+			var go = race.Root;
+			var panel = Inactive("RaceInfo", go);
+			var panelAnimator = Add<Animator>(panel);
+			panelAnimator.AddBehaviour<ReportStateEnterAndExitStateMachineBehaviour>("TurningOn");
+			panelAnimator.AddBehaviour<ReportStateEnterAndExitStateMachineBehaviour>("TurningOff");
+			var panelStates = Add<AnimatorStateChangedReporterBehaviour>(panel, "_animator", panelAnimator);
+			var cancel = Add<SendReportBehaviour>(Inactive("Cancel", panel));
+			var homeTab = Add<SendReportBehaviour>(Inactive("HomeTabButton", panel));
+			var racingTab = Tab(go, "RacingTab");
+			var info = Add<RaceInfoUIBehaviour>(panel, "_animator", panelAnimator,
+				"_turnOnExitReporter", Add<ReportOnAnimatorStateExitedBehaviour>(panel, "_animatorStateChangedReporter", panelStates, "_stateName", "TurningOn"),
+				"_turnOffExitReporter", Add<ReportOnAnimatorStateExitedBehaviour>(panel, "_animatorStateChangedReporter", panelStates, "_stateName", "TurningOff"),
+				"_racingNavState", racingTab, "_raceTitleText", Add<Text>(Inactive("Title", panel)), "_trackTypeText", Add<Text>(Inactive("Type", panel)),
+				"_bonusText", Add<Text>(Inactive("Bonus", panel)), "_trackImage", Add<Image>(Inactive("Track", panel)),
+				"_opponentImages", Enumerable.Range(0, 3).Select(i => Add<Image>(Inactive("Opponent" + i, panel))).ToArray(),
+				"_maneuverImages", Enumerable.Range(0, 2).Select(i => Add<Image>(Inactive("Maneuver" + i, panel))).ToArray(),
+				"_raceButtonReporter", Add<SendReportBehaviour>(Inactive("Race", panel)), "_cancelButtonReporter", cancel, "_navTabReporters", new AbstractMonitorBehaviour[] { homeTab });
+			var data = go.GetComponent<DriveSceneDataContainerBehaviour>();
+			var raceButton = Add<SendReportBehaviour>(Inactive("RaceButton", go));
+			Add<SetDriveSceneDriveStateOnReported>(go, "_monitor", raceButton, "_driveStateManagerContainer", data, "_state", DriveState.Racing);
+			var driveAnimator = Add<Animator>(Inactive("DriveStates", go));
+			driveAnimator.AddBehaviour<ReportStateEnterAndExitStateMachineBehaviour>("Drive");
+			var countdown = EngineLoop.Prefab("Countdown");
+			Add<ModuleBehaviour>(countdown);
+			var countdownFactory = Add<ModuleFactoryBehaviour>(go, "_viewPrefab", countdown.GetComponent<ModuleBehaviour>());
+			Add<RacingCountdownControllerBehaviour>(go, "_countDownModuleFactory", countdownFactory, "_animatorDriveStateReporter",
+				Add<ReportOnAnimatorStateExitedBehaviour>(go, "_animatorStateChangedReporter", Add<AnimatorStateChangedReporterBehaviour>(go, "_animator", driveAnimator), "_stateName", "Drive"),
+				"_raceManager", race.Race, "_driveSceneManager", data);
+			go.SetActive(true);
+			EngineLoop.Frame();
+			race.Race.SetTrackData(race.Track);
+			Console.WriteLine("tap the track on the map");
+			info.SetTrackInfo(race.Track);
+			info.TurnOn();
+			var opened = string.Format("{0}: {1}; opponents {2}, maneuvers {3}", panelAnimator.GetBool("on") ? "on" : "off", Shown(panel),
+				panel.GetComponentsInChildren<Image>().Count(i => i.name.StartsWith("Opponent") && i.gameObject.activeSelf), panel.GetComponentsInChildren<Image>().Count(i => i.name.StartsWith("Maneuver") && i.gameObject.activeSelf));
+			ConnectionJobs.Print(opened);
+			Console.WriteLine("cancel, open again, then another map tab");
+			cancel.SendReport();
+			var cancelled = panelAnimator.GetBool("on");
+			var tabBack = racingTab.Toggle.isOn;
+			panelAnimator.Play("TurningOff");
+			panelAnimator.Play("Off");
+			info.TurnOn();
+			homeTab.SendReport();
+			ConnectionJobs.Print(string.Format("after cancel: {0}, racing tab {1}; after the tab: {2}", cancelled ? "on" : "off", tabBack ? "on" : "off", panelAnimator.GetBool("on") ? "on" : "off"));
+			Console.WriteLine("race: the drive screen leaves its drive state, the countdown shows");
+			raceButton.SendReport();
+			driveAnimator.Play("Drive");
+			driveAnimator.Play("Racing");
+			EngineLoop.Frame();
+			var counting = BaseJobs.Views().Contains("Countdown(Clone)") && !race.Race.IsRacing;
+			ConnectionJobs.Print("countdown shown, race not started: " + counting);
+			UnityEngine.Object.FindObjectOfType<ModuleBehaviour>().Dismiss();
+			EngineLoop.Frame();
+			ConnectionJobs.Print("countdown over, racing: " + race.Race.IsRacing);
+			var started = race.Race.IsRacing;
+			for (var i = 0; i < 80 && race.Race.IsRacing; i++)
+				RaceJobs.DriveOn(1f, 0.06f);
+			Console.WriteLine("the result screen");
+			var result = Inactive("RaceOver");
+			var texts = new[] { "Statement", "First", "Position" }.Select(n => { var t = Add<Text>(Inactive(n, result)); t.gameObject.SetActive(false); return t; }).ToArray();
+			var trophy = Add<Image>(Inactive("Trophy", result));
+			trophy.gameObject.SetActive(false);
+			Add<RaceOverUIBehaviour>(result, "_driveSceneData", Add<DriveSceneDataContainerBehaviour>(result), "_trophyImage", trophy, "_statementText", texts[0],
+				"_firstPositionText", texts[1], "_positionText", texts[2], "_firstLocKey", "race_first", "_secondLocKey", "race_second", "_thirdLocKey", "race_third",
+				"_thomasvilleLoc", "race_thomasville_won");
+			result.SetActive(true);
+			EngineLoop.Frame();
+			var shownResult = Shown(result);
+			ConnectionJobs.Print(string.Format("{0}; trophy shown: {1}; trophy stored: {2}", shownResult, trophy.gameObject.activeSelf, PlayerPrefsAdapter.GetFloat("ThomasvilleTrophy")));
+			return opened == "on: Thomasville / Oval / Boost for a bonus; opponents 2, maneuvers 1" && !cancelled && tabBack && counting && started &&
+				shownResult == "Thomasville is yours / 1st!" && trophy.gameObject.activeSelf && PlayerPrefsAdapter.GetFloat("ThomasvilleTrophy") == 1f ? 0 : 1;
 		}
 	}
 }

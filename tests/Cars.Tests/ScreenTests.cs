@@ -28,5 +28,17 @@ namespace Cars.Tests
 		{
 			Assert.Equal(0, AchievementJobs.Earn(new string[0]));
 		}
+	
+		[Fact]
+		public void DriveScreenJobKeepsTheMapTabAndTheControlsAcrossVisits()
+		{
+			Assert.Equal(0, ScreenJobs.DriveScreen(new string[0]));
+		}
+	
+		[Fact]
+		public void RaceFlowJobShowsTheTrackCountsDownRacesAndAwardsTheTrophy()
+		{
+			Assert.Equal(0, ScreenJobs.RaceFlow(new string[0]));
+		}
 	}
 }
