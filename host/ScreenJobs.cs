@@ -32,6 +32,8 @@ namespace Host
 				yield return new Job("connectscreen", "the connection screen: terms first, then find the car, update it (the car's Wi-Fi popup), go to the drive screen", ConnectScreen);
 				yield return new Job("drivescreen", "the drive screen: its state's controls, the map and its tabs kept across visits, joystick or RC controls", DriveScreen);
 				yield return new Job("raceflow", "a track's race info panel, the countdown then the race, the result screen with its trophy", RaceFlow);
+				yield return new Job("carstatus", "the steering wheel follows the finger, the battery slider, the car's versions and the app's", CarStatus);
+				yield return new Job("uiglue", "UI sounds, the screen kept awake, the main camera, and what the screens do on a report, a dropdown, a slider or a page", UiGlue);
 				yield return new Job("connectbutton", "the connect button's colour, caption and progress through the updates; the update animation's colours", ConnectButton);
 			}
 		}
@@ -428,6 +430,139 @@ namespace Host
 			ConnectionJobs.Print(string.Format("{0}; trophy shown: {1}; trophy stored: {2}", shownResult, trophy.gameObject.activeSelf, PlayerPrefsAdapter.GetFloat("ThomasvilleTrophy")));
 			return opened == "on: Thomasville / Oval / Boost for a bonus; opponents 2, maneuvers 1" && !cancelled && tabBack && counting && started &&
 				shownResult == "Thomasville is yours / 1st!" && trophy.gameObject.activeSelf && PlayerPrefsAdapter.GetFloat("ThomasvilleTrophy") == 1f ? 0 : 1;
+		}
+	
+		public static int CarStatus(string[] args)
+		{
+			Cars.ToyAdapter.LMQToyAdapterContainerBehaviour car;
+			DriveJobs.DriveScene(out car);
+			CoreStub.Set("stversion", "1.8.150");
+			DriveJobs.MainCamera();
+			var pad = DriveJobs.Widget("TouchPad", 500f, 300f, 200f);
+			var drag = Add<Drive.DragTouchBehaviour>(pad, "_cameraContainer", Add<MainCameraContainerBehaviour>(pad));
+			var wheel = Inactive("SteeringWheel", pad);
+			Add<RotateImageWithDragTouchBehaviour>(pad, "_objectToRotate", wheel, "_dragTouch", drag);
+			var status = Inactive("Status");
+			var provider = Add<Cars.ToyData.ToyDataVersionProviderBehaviour>(status, "_lastResponseTimeout", 5f);
+			var data = Add<Cars.ToyData.ToyDataVersionProviderBehaviourContainer>(status);
+			var battery = Add<Cars.Sensors.ToyBatteryPercentageBehaviour>(status, "_pollSeconds", 5f);
+			var slider = Add<Slider>(Inactive("Battery", status), "maxValue", 100f);
+			Add<SetSliderOnBatteryPercentageReceivedBehaviour>(status, "_batteryPercentage", battery, "_slider", slider);
+			var collected = false;
+			provider.VersionsCollectionComplete += (s, e) => collected = true;
+			pad.SetActive(true);
+			status.SetActive(true);
+			car.Disconnect();
+			EngineLoop.Frames(2);
+			ConnectionJobs.Connect(car);
+			EngineLoop.RunUntil(() => collected, 20f);
+			var angles = new List<float>();
+			Console.WriteLine("finger down right of the middle, further right, then up");
+			var touch = DriveJobs.Touch(550f, 300f);
+			drag.OnPointerDown(touch);
+			angles.Add(wheel.transform.eulerAngles.z);
+			touch.position = new Vector2(600f, 300f);
+			drag.OnDrag(touch);
+			EngineLoop.Frame();
+			angles.Add(wheel.transform.eulerAngles.z);
+			drag.OnPointerUp(touch);
+			EngineLoop.Frame();
+			angles.Add(wheel.transform.eulerAngles.z);
+			ConnectionJobs.Print("wheel turned: " + string.Join(", ", angles.Select(a => a.ToString("F0"))));
+			Console.WriteLine("the battery drops to 40%");
+			var before = slider.value;
+			CoreStub.Set("battery", "40");
+			EngineLoop.RunFor(6f);
+			ConnectionJobs.Print(string.Format("slider {0} then {1}", before, slider.value));
+			var texts = new[] { VersionType.Nordic, VersionType.ST, VersionType.MacAddress, VersionType.App }.Select(type =>
+			{
+				var text = Add<Text>(Inactive(type.ToString(), status));
+				Add<SetTextFromToyDataVersionBehaviour>(text.gameObject, "_toyDataVersion", data, "_text", text, "_versionType", type);
+				return text;
+			}).ToList();
+			EngineLoop.Frame();
+			var shown = string.Join(", ", texts.Select(t => t.name + " " + t.text));
+			ConnectionJobs.Print(shown);
+			return angles[0] < 0f && angles[1] < angles[0] && angles[2] == 0f && before == 87f && slider.value == 40f &&
+				shown == "Nordic 3.12.0, ST 8.150.0, MacAddress C0:FF:EE:00:1A:2B, App 1.0.0" ? 0 : 1;
+		}
+	
+		public static int UiGlue(string[] args)
+		{
+			ConnectionJobs.BuildApp();
+			AkSoundEngine.Posted.Clear();
+			Add<Cars.ToyData.ToyDataVersionProviderBehaviour>(Inactive("ToyData"), "_lastResponseTimeout", 5f).gameObject.SetActive(true);
+			var managerObject = Inactive("SceneManager");
+			Add<SceneManagerBehaviour>(managerObject);
+			managerObject.SetActive(true);
+			SceneManager.RegisterBuilder("Settings", () => new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>());
+			var go = Inactive("Screen");
+			new GameObject("OverlayCamera").AddComponent<Camera>();
+			new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+			Add<MainCameraSingletonBehaviour>(go);
+			var cameras = Add<MainCameraContainerBehaviour>(go);
+			Func<string, AkAmbient> sound = name => Add<AkAmbient>(Inactive(name, go), "eventID", name.Length * 100 + 1);
+			var data = Add<DriveSceneDataContainerBehaviour>(go);
+			DriveSceneDataBehaviour.Instance.DriveSceneState = DriveState.FreeDrive;
+			var button = Add<PlaySoundBehaviour>(go, "_sound", sound("Click"));
+			Add<PlaySoundOnStartBehaviour>(go, "_sound", sound("Opening"));
+			Add<PlaySoundOnStartIfFreeDriveModeBehaviour>(go, "_sound", sound("FreeRoam"), "_driveSceneStateManager", data);
+			var report = Add<SendReportBehaviour>(Inactive("Done", go));
+			var wrapper = Add<Cars.SMConditions.EventHandlerWrapperBehaviour>(go, "_targetObject", report.gameObject, "_targetType",
+				new TypeReferences.ClassTypeReference(typeof(SendReportBehaviour)), "_eventName", "Reported");
+			Add<PlaySoundOnEventBehaviour>(go, "_eventHandler", wrapper, "_sound", sound("Ding"));
+			var done = Add<Button>(Inactive("DoneButton", go));
+			Add<SetButtonInteractivityOnEventBehaviour>(go, "_eventHandler", wrapper, "_button", done, "_interactive", false);
+			var called = new List<string>();
+			var function = new UnityEvent();
+			function.AddListener(() => called.Add("method called"));
+			Add<CallMethodOnMonitorReported>(go, "_monitor", report, "_function", function);
+			var panel = Inactive("Panel", go);
+			panel.SetActive(false);
+			Add<SetGameObjectActiveOnReportedBehaviour>(go, "_monitor", report, "_object", panel, "_active", true);
+			var numeral = Add<NumeralInputReporterBehaviour>(go, "_reportNumber", 7, "_monitor", report);
+			numeral.Reported += (s, e) => called.Add("numeral " + e.Numeral);
+			var glow = Add<Image>(Inactive("Glow", go));
+			Add<PulseColorOnMonitorReportedBehaviour>(go, "_monitor", report, "_image", glow, "_fromColor", new Color(1f, 1f, 1f, 0f), "_toColor", Color.white, "_time", 1f);
+			var dropdown = Add<Dropdown>(Inactive("Language", go));
+			Add<ReportOnDropDownValueChangedBehaviour>(go, "_dropDown", dropdown).Reported += (s, e) => called.Add("dropdown changed");
+			var language = Add<Cars.Settings.SetToyLanguageFromDropDown>(go, "_dropDown", dropdown, "_toyDataVersionProvider", Add<Cars.ToyData.ToyDataVersionProviderBehaviourContainer>(go),
+				"_languages", new List<string> { "English", "French" });
+			Add<ReportOnLanguageSelectionBehaviour>(go, "_languageDropDown", language).Reported += (s, e) => called.Add("language chosen: " + Cars.ToyData.ToyDataVersionProviderBehaviour.Instance.PendingLanguage);
+			var speed = Add<Slider>(Inactive("Throttle", go));
+			var snap = Add<SnapSliderOnTouchEndedBehaviour>(go, "_slider", speed);
+			var pages = Add<ScrollRect>(Inactive("Pages", go));
+			var snapper = Add<Cars.UI.Layout.ScrollSnap>(pages.gameObject, "_scrollRect", pages, "_pageCount", 3);
+			var dot = Add<Image>(Inactive("PageDot", go));
+			Sprite on = new Sprite(), off = new Sprite();
+			Add<SpriteToggleOnScrollSnapAtPage>(go, "_scrollSnap", snapper, "_image", dot, "_onSprite", on, "_offSprite", off, "_page", 2);
+			Add<DisableScreenSleepBehaviour>(go);
+			var loader = Add<SendReportBehaviour>(Inactive("SettingsButton", go));
+			Add<LoadSceneOnReportedBehaviour>(go, "_monitor", loader, "_sceneManagerBehaviour", Add<SceneManagerContainerBehaviour>(go), "_sceneName", "Settings");
+			go.SetActive(true);
+			EngineLoop.Frame();
+			ConnectionJobs.Print("at start: sounds " + string.Join(", ", AkSoundEngine.Posted) + "; screen sleep " + Screen.sleepTimeout + "; main camera " + cameras.MainCamera.name);
+			button.PlaySound();
+			Console.WriteLine("a report");
+			report.SendReport();
+			EngineLoop.RunFor(0.5f);
+			var midPulse = glow.color.a;
+			EngineLoop.RunFor(2f);
+			ConnectionJobs.Print(string.Format("{0}; panel on: {1}; done button usable: {2}; glow {3:F1} then {4:F1}", string.Join(", ", called), panel.activeSelf, done.interactable, midPulse, glow.color.a));
+			Console.WriteLine("French in the dropdown, the throttle let go at 0.7, the pages dragged to the end");
+			dropdown.value = 1;
+			speed.value = 0.7f;
+			snap.OnPointerUp(null);
+			pages.OnDrag(new UnityEngine.EventSystems.PointerEventData { delta = new Vector2(-2000f, 0f) });
+			snapper.OnEndDrag(null);
+			ConnectionJobs.Print(string.Format("{0}; throttle {1}; page dot on: {2}", string.Join(", ", called.Skip(2)), speed.value, dot.sprite == on));
+			Console.WriteLine("the settings scene loads");
+			loader.SendReport();
+			EngineLoop.Frames(2);
+			var settings = UnityEngine.Object.FindObjectsOfType<Camera>().Count(c => c.gameObject.scene.name == "Settings");
+			ConnectionJobs.Print("scenes loaded: " + SceneManager.GetActiveScene().name + (settings > 0 ? " and Settings" : "") + "; main camera " + cameras.MainCamera.name + "; sounds " + string.Join(", ", AkSoundEngine.Posted));
+			return AkSoundEngine.Posted.Count == 4 && Screen.sleepTimeout == -1 && called.Contains("numeral 7") && called.Contains("language chosen: French") && panel.activeSelf &&
+				!done.interactable && midPulse > 0f && speed.value == 0f && dot.sprite == on && settings == 1 && cameras.MainCamera.tag == "MainCamera" ? 0 : 1;
 		}
 	}
 }

@@ -40,5 +40,17 @@ namespace Cars.Tests
 		{
 			Assert.Equal(0, ScreenJobs.RaceFlow(new string[0]));
 		}
+	
+		[Fact]
+		public void CarStatusJobTurnsTheWheelFollowsTheBatteryAndShowsTheVersions()
+		{
+			Assert.Equal(0, ScreenJobs.CarStatus(new string[0]));
+		}
+
+		[Fact]
+		public void UiGlueJobPlaysSoundsFindsTheMainCameraAndReactsToEachInput()
+		{
+			Assert.Equal(0, ScreenJobs.UiGlue(new string[0]));
+		}
 	}
 }

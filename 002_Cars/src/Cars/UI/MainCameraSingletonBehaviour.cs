@@ -30,9 +30,7 @@ namespace Cars.UI
                 // its scene is replaced here.
                 if (_mainCamera == null)
                 {
-                    // Camera.allCameras holds only enabled cameras; with none enabled, indexing it
-                    // throws.
-                    _mainCamera = Camera.allCameras[0];
+                    _mainCamera = Camera.main;
                 }
                 
                 return _mainCamera;
