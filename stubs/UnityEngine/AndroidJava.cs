@@ -1,15 +1,19 @@
 // Stand-in for the engine's Java bridge on Android: only the calls the project makes, answered from
 // settings (the Wi-Fi SSID from CARS_WIFI_SSID, as Android reports it, in quotes; the external
-// storage folder from CARS_EXTERNAL_STORAGE).
+// storage folder from CARS_EXTERNAL_STORAGE). An activity started (the app's settings page, a store
+// page) is written to the log.
 using System;
 
 namespace UnityEngine
 {
 	public class AndroidJavaObject : IDisposable
 	{
+		private readonly object[] _args;
+
 		public AndroidJavaObject(string className, params object[] args)
 		{
 			ClassName = className;
+			_args = args ?? new object[0];
 		}
 
 		public string ClassName { get; private set; }
@@ -39,10 +43,27 @@ namespace UnityEngine
 			Answer(ClassName + "." + methodName, args);
 		}
 
-		private static object Answer(string member, object[] args)
+		public override string ToString()
 		{
+			return ClassName + "(" + string.Join(", ", Array.ConvertAll(_args, a => a == null ? "null" : a.ToString())) + ")";
+		}
+
+		private object Answer(string member, object[] args)
+		{
+			if (member.EndsWith(".launchStorePageURL"))
+				return new AndroidJavaObject("android.content.Intent", "android.intent.action.VIEW", args[0]);
 			switch (member)
 			{
+				case "android.app.Activity.getPackageName":
+					return Application.identifier;
+				case "android.net.Uri.fromParts":
+					return new AndroidJavaObject("android.net.Uri", args);
+				case "android.content.Intent.addCategory":
+				case "android.content.Intent.setFlags":
+					return this;
+				case "android.app.Activity.startActivity":
+					Debug.Log("Android: start activity " + args[0]);
+					return null;
 				case "com.unity3d.player.UnityPlayer.currentActivity":
 					return new AndroidJavaObject("android.app.Activity");
 				case "android.app.Activity.getSystemService":

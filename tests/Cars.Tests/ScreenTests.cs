@@ -52,5 +52,17 @@ namespace Cars.Tests
 		{
 			Assert.Equal(0, ScreenJobs.UiGlue(new string[0]));
 		}
+	
+		[Fact]
+		public void PermissionsJobGrantsExplainsRetriesAndSendsToTheSettingsPage()
+		{
+			Assert.Equal(0, AppJobs.Permissions(new string[0]));
+		}
+
+		[Fact]
+		public void RateMeJobAsksOnTheRightLaunchesAndOpensTheStoreOnlyWhereThereIsOne()
+		{
+			Assert.Equal(0, AppJobs.RateMe(new string[0]));
+		}
 	}
 }

@@ -30,7 +30,11 @@ namespace RateMeDialog
 
         public void LaunchStore()
         {
-            _storeLauncher.LaunchStore(_launchString);
+            // A platform with no store has no launcher: the request is dropped.
+            if (_storeLauncher != null)
+            {
+                _storeLauncher.LaunchStore(_launchString);
+            }
         }
     }
 }
