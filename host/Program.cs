@@ -26,7 +26,7 @@ namespace Host
 	public static class Program
 	{
 		/// <summary>Every job, area by area.</summary>
-		public static readonly Job[] Jobs = SdkJobs.All.Concat(SdkServiceJobs.All).Concat(ToyKindJobs.All).Concat(BaseJobs.All).Concat(ConnectionJobs.All).Concat(DataJobs.All).Concat(DriveJobs.All).Concat(SoundJobs.All).Concat(RaceJobs.All).Concat(PitStopJobs.All).Concat(AnimationJobs.All).Concat(StudioJobs.All).Concat(GraphJobs.All).Concat(ContentJobs.All).Concat(UpdateJobs.All).Concat(ScreenJobs.All).Concat(AchievementJobs.All).Concat(AppJobs.All).ToArray();
+		public static readonly Job[] Jobs = SdkJobs.All.Concat(SdkServiceJobs.All).Concat(ToyKindJobs.All).Concat(BaseJobs.All).Concat(ConnectionJobs.All).Concat(DataJobs.All).Concat(DriveJobs.All).Concat(SoundJobs.All).Concat(RaceJobs.All).Concat(PitStopJobs.All).Concat(AnimationJobs.All).Concat(StudioJobs.All).Concat(GraphJobs.All).Concat(ContentJobs.All).Concat(UpdateJobs.All).Concat(ScreenJobs.All).Concat(AchievementJobs.All).Concat(AppJobs.All).Concat(FilmJobs.All).ToArray();
 
 		public static int Main(string[] args)
 		{

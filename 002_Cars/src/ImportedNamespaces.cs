@@ -75,3 +75,7 @@ namespace Cars.Persistence.Entities.ControlEntity.Preferences
 namespace Cars.Microphone.Abstraction
 {
 }
+
+namespace ModulePresentationV2.UX
+{
+}

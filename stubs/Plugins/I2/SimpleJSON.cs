@@ -66,6 +66,12 @@ namespace I2.Loc.SimpleJSON
 			yield break;
 		}
 
+		/// <summary>A node read where text is wanted gives its value.</summary>
+		public static implicit operator string(JSONNode node)
+		{
+			return node == null ? null : node.Value;
+		}
+
 		/// <summary>The node as JSON text: a string in quotes, a number as it is.</summary>
 		public override string ToString()
 		{

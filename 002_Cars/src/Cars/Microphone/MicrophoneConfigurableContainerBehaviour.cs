@@ -4,9 +4,10 @@ using UnityEngine;
 namespace Cars.Microphone
 {
 	/// <summary>
-	/// Scene-local front for the app's microphone: passes on its events and its initialization.
+	/// Scene-local front for the app's microphone: passes on its events, its initialization and its
+	/// configuration.
 	/// </summary>
-	public class MicrophoneConfigurableContainerBehaviour : MonoBehaviour
+	public class MicrophoneConfigurableContainerBehaviour : MonoBehaviour, IMicrophoneConfigurable
 	{
 		private MicrophoneConfigurableBehaviour _microphone;
 
@@ -23,6 +24,11 @@ namespace Cars.Microphone
 		public void InitializeMicrophone()
 		{
 			_microphone.Initialize();
+		}
+
+		public IntPtr GetMicrophoneConfiguration()
+		{
+			return _microphone.GetMicrophoneConfiguration();
 		}
 
 		private void Microphone_RequestPermission(object sender, EventArgs e)

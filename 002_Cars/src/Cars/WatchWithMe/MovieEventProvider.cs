@@ -71,14 +71,14 @@ namespace Cars.WatchWithMe
 
         private int GetRandomIndex(List<EventData> eventDataList, int maxRandomValue, int randomNumber)
         {
-            // Weights are subtracted in order until the draw reaches zero or below. Example:
+            // Weights are subtracted in order until the draw falls below zero. Example:
             // weights 2 and 3 with a draw of 3 give 1, then -2, so index 1 is picked.
             randomNumber = _randomInt.GetNext(maxRandomValue - 1);
 
             for (int i = 0; i < maxRandomValue; i++)
             {
                 randomNumber -= eventDataList[i].Weight;
-                if (randomNumber <= 0)
+                if (randomNumber < 0)
                 {
                     return i;
                 }

@@ -63,7 +63,7 @@ namespace Cars.WatchWithMe
             _timeout = timeout;
 
             var recordAudioPermission = AndroidBuddy.Instance.GetAndroidPermissionStatus("android.permission.RECORD_AUDIO");
-            _permissionGranted = recordAudioPermission == StatusResponse.PERMISSION_RESPONSE_GRANTED;
+            _permissionGranted = recordAudioPermission == StatusResponse.PERMISSION_RESPONSE_ALREADY_GRANTED;
 
             // On iOS the flag is forced true whatever the Android query returned. Elsewhere
             // StartListening does nothing unless RECORD_AUDIO was granted when this adapter was

@@ -63,10 +63,7 @@ namespace Cars.WatchWithMe
         private void Awake()
         {
             _nativeFingerprintManager = GetManagerForPlatform();
-            // Events from the adapter built here are not forwarded; only an adapter made by
-            // CreateListenerAdapter gets these handlers.
-            _movieListenerAdapter = new MovieListenerAdapter(_nativeFingerprintManager, _microphoneConfigurable, _minimumScore,
-                        _minimumRange, _absentFingerprintTimeout);
+            CreateListenerAdapter();
         }
 
         public void CreateListenerAdapter()

@@ -126,7 +126,7 @@ namespace Cars.WatchWithMe
 
             // Even a mapped language falls back to entry 0 when its folder is absent on disk;
             // entry 0 itself is not checked.
-            if (!Directory.Exists(_fileParamsList.BasePath)) // handles en-gb, fall back to global english tracks
+            if (!Directory.Exists(Path.Combine(Application.streamingAssetsPath, _fileParamsList.BasePath))) // handles en-gb, fall back to global english tracks
             {
                 _fileParamsList.BasePath = _dataPaths[0].DataPath;
                 _fileParamsList.FingerprintMismatchOffset = _dataPaths[0].MismatchOffset;
