@@ -262,14 +262,7 @@ namespace Host
 				Add<SetDriveSceneDriveStateOnReported>(root, "_monitor", race, "_driveStateManagerContainer", data, "_state", DriveState.Racing);
 				var controls = new[] { DriveState.FreeDrive, DriveState.Racing, DriveState.Performance }.Select(state => new object[] { "_state", state, "_objects", new[] { Inactive(state + "Controls", root) } }).ToArray();
 				Add<DriveSceneUISetupBehaviour>(root, "_driveSceneStateManager", data, "_transitioner", transition, "_driveStateObjects", Items(typeof(DriveSceneUISetupBehaviour), "DriveStateUI", controls));
-				var tabs = new[] { GpsState.Home, GpsState.Racing, GpsState.PitStop }.Select(state =>
-				{
-					var tab = Inactive(state + "Tab", root);
-					var tabAnimator = Add<Animator>(tab);
-					var onAnimator = Add<ToggleOnAnimatorBehaviour>(tab, "_animator", tabAnimator, "_stateChangedReporter", Add<AnimatorStateChangedReporterBehaviour>(tab, "_animator", tabAnimator),
-						"_onToggleParamName", "on", "_turnOnStateName", "On", "_turnOffStateName", "Off");
-					return new object[] { "_state", state, "_tab", Add<TabStateBehaviour>(tab, "_toggleButton", Add<Toggle>(tab), "_animatorControl", onAnimator) };
-				}).ToArray();
+				var tabs = new[] { GpsState.Home, GpsState.Racing, GpsState.PitStop }.Select(state => new object[] { "_state", state, "_tab", Tab(root, state + "Tab") }).ToArray();
 				Add<GpsStateControllerBehaviour>(root, "_driveSceneStateManager", data, "_tabs", Items(typeof(GpsStateControllerBehaviour), "GpsTab", tabs));
 				var joystick = Inactive("Joystick", root);
 				var rc = Inactive("RcControls", root);

@@ -34,5 +34,12 @@ namespace Cars.Tests
 		{
 			Assert.Equal(0, FilmJobs.Extras(new string[0]));
 		}
+	
+		[Fact]
+		public void AFilmWhoseTimelineAndEventsDifferInLengthIsRefused()
+		{
+			var importer = new Cars.WatchWithMe.MovieEventDataImporter();
+			Assert.Throws<Cars.WatchWithMe.JSONArrayMismatchException>(() => importer.GetMovieEventData("[{\"id\":\"" + FilmJobs.MomentId("English", 0).Substring(0, 36) + "\",\"timestamp\":3}]", "[]"));
+		}
 	}
 }
