@@ -40,7 +40,7 @@ namespace Host
 		}
 
 		/// <summary>What the phone shows: the popup's texts, answered by a tap on OK or on close.</summary>
-		private static string Popup(bool close)
+		public static string Popup(bool close)
 		{
 			EngineLoop.Frames(2);
 			var popup = UnityEngine.Object.FindObjectOfType<PopupGeneralSceneModuleBehaviour>();

@@ -42,7 +42,7 @@ namespace Host
 		/// <summary>A film's fingerprint codes in a language, one a second.</summary>
 		public static byte[] Codes(string film, string language)
 		{
-			var random = new System.Random(film.GetHashCode() ^ language.Length * 7919);
+			var random = new System.Random((film + language).Aggregate(17, (seed, c) => seed * 31 + c));
 			var codes = new byte[Interval * Files];
 			random.NextBytes(codes);
 			return codes;

@@ -114,7 +114,7 @@ namespace Host
 		/// <summary>Runs the screen as the phone and the car do: the car advertises while nothing is
 		/// linked and reports its last audio block once the voice update has looked for it, and the
 		/// description's fade ends; the user taps OK on a popup when asked.</summary>
-		public static bool Run(ConnectionScreen screen, Func<bool> until, float seconds, bool tapPopups = true)
+		public static bool Run(ConnectionScreen screen, Func<bool> until, float seconds)
 		{
 			for (var t = 0f; t < seconds; t += 0.1f)
 			{
@@ -126,17 +126,14 @@ namespace Host
 				{
 					screen.AudioWaiting = false;
 					EngineLoop.Frames(2);
-					CoreStub.Push("text", "r:reportlastintactfile(lastfile=" + CoreStub.Get("lastfile") + ";crc=" + CoreStub.Get("audioheadercrc") + ";)");
+					UpdateJobs.ReportLastAudioBlock();
 				}
 				if (!screen.DescriptionAnimator.GetBool("on"))
 					screen.DescriptionOff.SendReport();
-				var popup = UnityEngine.Object.FindObjectOfType<Cars.ModulePresentations.SceneModules.PopupGeneralSceneModuleBehaviour>();
-				if (popup != null && tapPopups)
+				if (UnityEngine.Object.FindObjectOfType<Cars.ModulePresentations.SceneModules.PopupGeneralSceneModuleBehaviour>() != null)
 				{
-					Console.WriteLine("  popup: " + string.Join(" / ", popup.GetComponentsInChildren<Text>().Select(x => x.text).Where(x => x != "")) + "; the user joins the car's Wi-Fi and taps OK");
 					Environment.SetEnvironmentVariable("CARS_WIFI_SSID", screen.Scene.Data.NetworkName);
-					popup.ContinueButton.onClick.Invoke();
-					popup.GetComponent<SendReportBehaviour>().SendReport();
+					Console.WriteLine("  popup: " + AppJobs.Popup(false) + "; the user joins the car's Wi-Fi and taps OK");
 				}
 				EngineLoop.RunFor(0.1f);
 			}

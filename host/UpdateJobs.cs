@@ -115,6 +115,12 @@ namespace Host
 			return complete;
 		}
 
+		/// <summary>The car reports on its own the last audio block it holds, and its header CRC.</summary>
+		public static void ReportLastAudioBlock()
+		{
+			CoreStub.Push("text", "r:reportlastintactfile(lastfile=" + CoreStub.Get("lastfile") + ";crc=" + CoreStub.Get("audioheadercrc") + ";)");
+		}
+
 		/// <summary>Connects the car again after an update and collects its data.</summary>
 		public static void Reconnect(ContentJobs.UpdateScene scene)
 		{
@@ -229,7 +235,7 @@ namespace Host
 			strategy.StartUpdate();
 			EngineLoop.Frames(3);
 			Console.WriteLine("the car reports the last audio block it holds");
-			CoreStub.Push("text", "r:reportlastintactfile(lastfile=" + CoreStub.Get("lastfile") + ";crc=" + CoreStub.Get("audioheadercrc") + ";)");
+			ReportLastAudioBlock();
 			var complete = false;
 			strategy.UpdateComplete += (s, e) => complete = true;
 			EngineLoop.RunUntil(() => complete, 30f);

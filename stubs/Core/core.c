@@ -248,6 +248,15 @@ static int passes_filter(const char *name)
     return 0;
 }
 
+/* One more byte into a CRC-32 that starts at 0xFFFFFFFF and ends inverted. */
+static unsigned long crc32_byte(unsigned long crc, unsigned char byte)
+{
+    crc ^= byte;
+    for (int k = 0; k < 8; k++)
+        crc = (crc >> 1) ^ (0xEDB88320ul & (0ul - (crc & 1ul)));
+    return crc;
+}
+
 static unsigned long file_crc32(const char *path, int *ok)
 {
     FILE *file = fopen(path, "rb");
@@ -256,11 +265,8 @@ static unsigned long file_crc32(const char *path, int *ok)
     *ok = file != NULL;
     if (file == NULL)
         return 0;
-    while ((c = fgetc(file)) != EOF) {
-        crc ^= (unsigned long)c;
-        for (int k = 0; k < 8; k++)
-            crc = (crc >> 1) ^ (0xEDB88320ul & (0ul - (crc & 1ul)));
-    }
+    while ((c = fgetc(file)) != EOF)
+        crc = crc32_byte(crc, (unsigned char)c);
     fclose(file);
     return crc ^ 0xFFFFFFFFul;
 }
@@ -471,11 +477,8 @@ static void audio_image_blocks(const char *path)
     length = ftell(file);
     while ((long)(blocks * block) < length && fseek(file, (long)(blocks * block), SEEK_SET) == 0 && fread(head, 1, 28, file) == 28) {
         size = head[8] | (unsigned long)head[9] << 8 | (unsigned long)head[10] << 16 | (unsigned long)head[11] << 24;
-        for (int i = 0; i < 28; i++) {
-            crc ^= head[i];
-            for (int k = 0; k < 8; k++)
-                crc = (crc >> 1) ^ (0xEDB88320ul & (0ul - (crc & 1ul)));
-        }
+        for (int i = 0; i < 28; i++)
+            crc = crc32_byte(crc, head[i]);
         last = blocks;
         blocks += (size + 32 + block - 1) / block;
     }
@@ -508,19 +511,20 @@ static int firmware(const sistr *s)
     static const char *versions[][3] = { { "nordic", "nordicversion", "nordic" }, { "st", "stversion", "st" },
                                          { "animationdata", "animationcrc", "animations" }, { "audio", "", "audio" } };
     char path[VALUE_SIZE], name[VALUE_SIZE], image[KEY_SIZE], version[VALUE_SIZE], crc_text[32];
-    int ok;
+    int ok, audio;
     unsigned long crc;
     if (strcmp(s->name, "firmwareinterrupt") == 0 && *value("audiowait")) {
         snprintf(path, sizeof path, "%s", value("audiowait"));
         set_value("audiowait", "");
         snprintf(image, sizeof image, "audio");
+        crc = file_crc32(path, &ok);
     } else if (strcmp(s->name, "firmwareupdate") == 0) {
         arg(s, "filepath", path, sizeof path);
         arg(s, "robotname", name, sizeof name);
         arg(s, "image", image, sizeof image);
         keep_args(s);
         send_text(NULL, "f:firmwarestate(state=updating;)");
-        file_crc32(path, &ok);
+        crc = file_crc32(path, &ok);
         if (!ok || strcmp(value("bluetooth"), "on") != 0 || strcmp(name, value("name")) != 0 || linked_toy != NULL) {
             send_text(NULL, "f:firmwarestatus(status=fail;)");
             return 0;
@@ -534,12 +538,12 @@ static int firmware(const sistr *s)
         keep_args(s);
         return 0;
     }
-    crc = file_crc32(path, &ok);
+    audio = strcmp(image, "audio") == 0;
     for (int progress = 25; progress <= 100; progress += 25)
         send_text(NULL, "f:firmwareprogress(progress=%d;)", progress);
     snprintf(crc_text, sizeof crc_text, "%lu", crc);
-    set_value(strcmp(image, "audio") == 0 ? "audioimagecrc" : "firmwarecrc", crc_text);
-    if (strcmp(image, "audio") == 0)
+    set_value(audio ? "audioimagecrc" : "firmwarecrc", crc_text);
+    if (audio)
         audio_image_blocks(path);
     image_version(path, version, sizeof version);
     for (int i = 0; i < 4; i++)

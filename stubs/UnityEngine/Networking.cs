@@ -205,8 +205,9 @@ namespace UnityEngine.Networking
 			{
 				if (request._transfer.IsFaulted)
 				{
-					request.responseCode = StatusOf(request._transfer.Exception.GetBaseException());
-					request.Finish(request._transfer.Exception.GetBaseException().Message);
+					var failure = request._transfer.Exception.GetBaseException();
+					request.responseCode = StatusOf(failure);
+					request.Finish(failure.Message);
 					continue;
 				}
 				var body = request._transfer.Result;
@@ -242,8 +243,6 @@ namespace UnityEngine.Networking
 			Uri uri;
 			if (!Uri.TryCreate(url, UriKind.Absolute, out uri))
 				return Task.Run(() => File.ReadAllBytes(url));
-			if (uri.IsFile)
-				return Task.Run(() => File.ReadAllBytes(uri.LocalPath));
 			var mapped = MapHost(uri);
 			if (mapped == null)
 				return Task.FromException<byte[]>(new IOException("Cannot resolve destination host"));
@@ -260,23 +259,25 @@ namespace UnityEngine.Networking
 			});
 		}
 
+		/// <summary>Where a URL leads: a file or this machine as it is; a host that CARS_HOST_MAP names
+		/// to its folder or to its address here; any other host nowhere.</summary>
 		private static Uri MapHost(Uri uri)
 		{
-			if (uri.IsLoopback)
+			if (uri.IsFile || uri.IsLoopback)
 				return uri;
 			foreach (var entry in Application.Setting("CARS_HOST_MAP", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				var parts = entry.Split('=');
-				if (parts.Length == 2 && parts[0].Trim() == uri.Host && Path.IsPathRooted(parts[1].Trim()))
-					return new Uri(Path.Combine(parts[1].Trim(), Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/')));
-				if (parts.Length == 2 && parts[0].Trim() == uri.Host)
-				{
-					var target = new UriBuilder(uri) { Scheme = "http" };
-					var hostPort = parts[1].Trim().Split(':');
-					target.Host = hostPort[0];
-					target.Port = hostPort.Length > 1 ? int.Parse(hostPort[1]) : 80;
-					return target.Uri;
-				}
+				if (parts.Length != 2 || parts[0].Trim() != uri.Host)
+					continue;
+				var place = parts[1].Trim();
+				if (Path.IsPathRooted(place))
+					return new Uri(Path.Combine(place, Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/')));
+				var target = new UriBuilder(uri) { Scheme = "http" };
+				var hostPort = place.Split(':');
+				target.Host = hostPort[0];
+				target.Port = hostPort.Length > 1 ? int.Parse(hostPort[1]) : 80;
+				return target.Uri;
 			}
 			return null;
 		}

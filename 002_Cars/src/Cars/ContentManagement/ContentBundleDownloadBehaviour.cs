@@ -49,11 +49,12 @@ namespace Cars.ContentManagement
 					using (var request = new UnityWebRequest(client.AssetUrl(bundle, asset)) { downloadHandler = handler })
 					{
 						yield return request.SendWebRequest();
-						if (!string.IsNullOrEmpty(request.error))
+						var failed = !string.IsNullOrEmpty(request.error);
+						if (failed)
 						{
 							handler.Cancel();
 						}
-						if (!string.IsNullOrEmpty(request.error) || !data.DoesAssetExist())
+						if (failed || !data.DoesAssetExist())
 						{
 							Debug.Log("DOWNLOAD FAILED: " + data.FilePath + " " + request.error);
 							File.Delete(data.FilePath);
