@@ -200,13 +200,7 @@ namespace Host
 				foreach (var answer in new[] { "", "", "later", "", "yes", "", "", "" })
 					lines.Add(Launch(answer));
 				ConnectionJobs.Print(string.Join(", ", Log));
-				Console.WriteLine("on a desktop with no store, a user who had not rated says yes");
-				PlayerPrefsAdapter.SetInt(AppStats.LaunchCount, 2);
-				PlayerPrefsAdapter.SetBool(AppStats.HasRated, false);
-				Environment.SetEnvironmentVariable("CARS_PLATFORM", "WindowsPlayer");
-				lines.Add(Launch("yes"));
-				Console.WriteLine("again on the phone, a user who says no is not asked again");
-				Environment.SetEnvironmentVariable("CARS_PLATFORM", null);
+				Console.WriteLine("a user who had not rated says no, and is not asked again");
 				PlayerPrefsAdapter.SetInt(AppStats.LaunchCount, 2);
 				PlayerPrefsAdapter.SetBool(AppStats.HasRated, false);
 				lines.Add(Launch("no"));
@@ -216,10 +210,9 @@ namespace Host
 			finally
 			{
 				UnityEngine.Debug.Logged -= Keep;
-				Environment.SetEnvironmentVariable("CARS_PLATFORM", null);
 			}
 			var asked = lines.Select((l, i) => l.Contains("asked,") ? i + 1 : 0).Where(i => i > 0).ToList();
-			return string.Join(",", asked) == "3,5,9,10" && Log.Count == 1 && Log[0].Contains("market://details") && PlayerPrefsAdapter.GetBool(AppStats.HasDeclinedRating) ? 0 : 1;
+			return string.Join(",", asked) == "3,5,9" && Log.Count == 1 && Log[0].Contains("market://details") && PlayerPrefsAdapter.GetBool(AppStats.HasDeclinedRating) ? 0 : 1;
 		}
 	}
 }

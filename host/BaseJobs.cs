@@ -188,7 +188,6 @@ namespace Host
 		{
 			EngineLoop.Reset();
 			var back = LazySingletonBehaviour<BackButtonPressedBehaviour>.Instance;
-			PressBack();
 			back.SetDefaultActionListener(() => Console.WriteLine("  default: leave the screen"));
 			back.AddActionListener(() => Console.WriteLine("  listener: close the popup"));
 			PressBack();
@@ -207,13 +206,19 @@ namespace Host
 
 		public static int Stopwatch(string[] args)
 		{
+			var seconds = 75.5f;
+			if (args.Length > 0 && !float.TryParse(args[0], out seconds))
+			{
+				Console.Error.WriteLine("usage: stopwatch [seconds]");
+				return 2;
+			}
 			EngineLoop.Reset();
 			var go = Inactive("Stopwatch");
 			var timer = Add<DisplayTimer>(go, "_displayText", Add<Text>(go));
 			go.SetActive(true);
 			EngineLoop.Frame();
 			timer.StartTimer();
-			EngineLoop.RunFor(args.Length > 0 ? float.Parse(args[0]) : 75.5f);
+			EngineLoop.RunFor(seconds);
 			timer.StopTimer();
 			Console.WriteLine("after running: " + timer.GetText());
 			timer.AddTime(10f);

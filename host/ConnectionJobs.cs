@@ -50,11 +50,12 @@ namespace Host
 			return car;
 		}
 
-		/// <summary>Looks for the car by its name prefix and runs frames until it is connected.</summary>
+		/// <summary>Looks for the car by its name prefix and runs frames until it is connected (or
+		/// linked, after its handshake).</summary>
 		public static bool Connect(LMQToyAdapterContainerBehaviour car)
 		{
 			UnityEngine.Object.FindObjectOfType<ToyBoxAdapterContainerBehaviour>().LookForToys("LM-");
-			return EngineLoop.RunUntil(() => car.State == ToyState.Connected, 2f);
+			return EngineLoop.RunUntil(() => car.State == ToyState.Connected || car.State == ToyState.Handshook || car.State == ToyState.ProtocolRevalidated, 2f);
 		}
 
 		public static void Print(string line)
@@ -145,7 +146,7 @@ namespace Host
 		{
 			var car = BuildApp();
 			if (!Connect(car))
-				return SdkJobs.Listen(car).Count + 1;
+				return SdkJobs.Fail("no car connected");
 			var events = SdkJobs.Listen(car);
 			var mark = CoreStub.Count;
 			car.DriveAckermann(15f, 0.5f);
@@ -160,7 +161,7 @@ namespace Host
 			car.RequestPowerOptions();
 			car.RequestNordicVersion();
 			car.RequestMacAddress();
-			car.RequestPluggedInState();
+			car.RequestBatteryState();
 			car.SaveConfiguration();
 			SdkJobs.Settle(mark);
 			CoreStub.Push("collision");

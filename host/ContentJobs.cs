@@ -238,6 +238,8 @@ namespace Host
 			scene.FetchAndDownload.FetchAndDownload();
 			EngineLoop.RunUntil(() => outcome != "", 30f);
 			Console.WriteLine(outcome);
+			if (outcome != "completed")
+				return SdkJobs.Fail("the content could not be downloaded");
 			var animation = scene.Assets.AssetData("AnimationData");
 			Console.WriteLine("AnimationData: {0}, version {1}, on disk and matching: {2}", animation.FilePath.Replace(Application.persistentDataPath, "<phone>"),
 				animation.MetaDataValue("Animation Version"), animation.DoesAssetExist());

@@ -214,9 +214,14 @@ namespace Host
 		public static int JsonByte(string[] args)
 		{
 			var node = JSON.Parse(args.Length > 0 ? args[0] : "{\"volume\":\"200\",\"brightness\":\"300\"}");
+			if (node == null)
+			{
+				Console.Error.WriteLine("usage: jsonbyte <json>");
+				return 2;
+			}
 			Console.WriteLine("volume {0}, brightness {1}", node["volume"].GetAsByte(), node["brightness"].GetAsByte());
 			node["volume"].SetAsByte(7);
-			Console.WriteLine("after setting the volume to 7: " + node);
+			Console.WriteLine("after setting the volume to 7: " + node.ToString());
 			return 0;
 		}
 	}

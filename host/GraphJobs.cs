@@ -190,14 +190,18 @@ namespace Host
 			var car = ConnectionJobs.BuildApp();
 			var bluetooth = Add<BluetoothStatusProviderContainerBehaviour>(Inactive("Bluetooth"));
 			bluetooth.gameObject.SetActive(true);
-			ConnectionJobs.Connect(car);
+			if (!ConnectionJobs.Connect(car))
+				return SdkJobs.Fail("no car connected");
 			var graph = NewGraph(car);
 			var mark = CoreStub.Count;
 			var collision = NewTask<AsyncMessageConditionTask>("TriggerMessageType", Sytavan.AsyncMessage.AsyncMessageType.CollisionDetected, "ToyAdapter", car);
 			Report("collision yet", graph.Check(collision));
 			var animation = NewTask<ExecuteAnimationProfileActionTask>("ToyAdapter", car, "AnimationBundleId", (byte)12);
 			Report("run animation 12", graph.Run(animation));
-			Report("play sound at sector 40", graph.Run(NewTask<PlayLMQAudioClipActionTask>("_toyAdapter", car, "_clipStartingSector", 40, "_playbackMode", Sytavan.AudioPlaybackMode.OneShot)));
+			var sound = NewTask<PlayLMQAudioClipActionTask>("_toyAdapter", car, "_clipStartingSector", 40, "_playbackMode", Sytavan.AudioPlaybackMode.OneShot);
+			Report("play sound at sector 40", graph.Run(sound));
+			sound.Stop();
+			Report("  its state left", sound.status);
 			var askBluetooth = NewTask<RequestBluetoothStatusActionTask>("_bluetoothStatusProvider", bluetooth);
 			for (var i = 1; i <= 2; i++)
 			{

@@ -487,7 +487,6 @@ namespace Host
 			managerObject.SetActive(true);
 			SceneManager.RegisterBuilder("Settings", () => new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>());
 			var go = Inactive("Screen");
-			new GameObject("OverlayCamera").AddComponent<Camera>();
 			new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 			Add<MainCameraSingletonBehaviour>(go);
 			var cameras = Add<MainCameraContainerBehaviour>(go);

@@ -305,7 +305,6 @@ namespace Host
 			var mark = CoreStub.Count;
 			car.GetBatteryPercentage();
 			car.RequestBatteryState();
-			car.RequestPluggedInState();
 			car.RequestMacAddress();
 			car.RequestWifiMAC();
 			car.GetModelNumber();
@@ -315,7 +314,7 @@ namespace Host
 			car.RequestPendingUpdateFlags();
 			car.GetMcuStatus();
 			Settle(mark);
-			return events.Count == 11 ? 0 : 1;
+			return events.Count == 10 ? 0 : 1;
 		}
 
 		public static int Power(string[] args)

@@ -84,7 +84,7 @@ namespace Host
 				bb9e.SetBluetoothName("Nine");
 				bb9e.GetBluetoothName();
 			});
-			var ok = events.Any(e => e.StartsWith("AnimationFinished")) && events.Any(e => e.Contains("Nine"));
+			var ok = events.Any(e => e.StartsWith("AnimationFinished")) && events.Any(e => e.Contains("Nine")) && events.Any(e => e.StartsWith("STVersionReceived"));
 			Console.WriteLine("an R2-D2 standing on two legs");
 			var r2 = SdkJobs.ConnectToy("D2-", "D2-0D2A") as R2D2Toy;
 			if (r2 == null)
@@ -99,9 +99,10 @@ namespace Host
 				r2.SetHoloLensBrightness(0.5f);
 				r2.PlayAudioFile(12, AudioPlaybackMode.OneShot);
 				r2.RequestVolume();
+				r2.RequestSTVersion();
 			});
 			ok &= CoreStub.Received(0).Last(t => t.StartsWith("c:aim") || t.StartsWith("c:driveheadingspeed")).StartsWith("c:aim");
-			ok &= events.Any(e => e.StartsWith("HeadRotationReceived"));
+			ok &= events.Any(e => e.StartsWith("HeadRotationReceived")) && events.Any(e => e.StartsWith("STVersionReceived"));
 			Console.WriteLine("a mini");
 			var mini = SdkJobs.ConnectToy("SM-", "SM-0M1N") as SytavanMiniToy;
 			if (mini == null)

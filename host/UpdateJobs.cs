@@ -218,7 +218,7 @@ namespace Host
 			util.AudioProcessingComplete += (s, e) => processed = "complete";
 			util.AudioProcessingFailed += (s, e) => processed = "failed";
 			Console.WriteLine("the voice's parts in the lookup: {0}", scene.Assets.AssetData("AudioImage01") != null);
-			util.StartCoroutine(util.ProcessImageFiles("English"));
+			util.StartCoroutine(util.ProcessImageFiles(scene.Data.PendingLanguage));
 			EngineLoop.RunUntil(() => processed != "", 10f);
 			var image = scene.Assets.AssetData("AudioImage");
 			Console.WriteLine("processing {0}: {1}, matching: {2}; parts left in the lookup: {3}", processed, image.FilePath.Replace(Application.persistentDataPath, "<phone>"),

@@ -20,10 +20,6 @@ namespace ScratchBehaviour
 {
 }
 
-namespace Cars.ToyUpdate
-{
-}
-
 namespace ModulePresentationV2.Game
 {
 }

@@ -293,7 +293,7 @@ static int bridge(void *toy, const sistr *s, char **out, int *out_length)
         set_value("filter", field);
     } else if (strcmp(s->name, "lookfortoys") == 0) {
         set_value("scanning", "1");
-        if (linked_toy == NULL && strcmp(value("away"), "1") != 0 && passes_filter(value("name")))
+        if (linked_toy == NULL && strcmp(value("away"), "1") != 0 && strcmp(value("bluetooth"), "on") == 0 && passes_filter(value("name")))
             send_text(NULL, "b:toyfound(ds=%s/%s/%s;)", value("name"), value("address"), value("rssi"));
     } else if (strcmp(s->name, "getbthstate") == 0) {
         send_text(NULL, "b:getbthstate(state=%s;)", value("bluetooth"));
@@ -304,7 +304,7 @@ static int bridge(void *toy, const sistr *s, char **out, int *out_length)
             return -1;
         ds_field(ds, 0, field, sizeof field);
         send_text(toy, "b:toychangedstate(state=connecting;)");
-        if (strcmp(field, value("name")) != 0 || linked_toy != NULL || strcmp(value("fail"), "connect") == 0) {
+        if (strcmp(field, value("name")) != 0 || linked_toy != NULL || strcmp(value("fail"), "connect") == 0 || strcmp(value("bluetooth"), "on") != 0) {
             send_text(toy, "b:toychangedstate(state=failedconnect;)");
         } else if (strcmp(value("fail"), "corrupt") == 0) {
             send_text(toy, "b:toychangedstate(state=mainappcorrupt;)");
@@ -414,14 +414,14 @@ static int command(void *toy, const sistr *s)
         send_text(toy, "r:getpendingupdates(flg=%s;)", value("pendingupdates"));
     else if (strcmp(n, "getbattstate") == 0 || strcmp(n, "getusbstate") == 0)
         send_text(toy, "r:%s(state=%s;)", n, value("batterystate"));
-    else if (strcmp(n, "getpoweroptions") == 0)
-        send_text(toy, "r:getpoweroptions(flg=%s;)", value("setpoweroptions.flg"));
+    else if (strcmp(n, "getpoweroptions") == 0) /* the flags' number: sleep while charging 1, double tap to wake 2 */
+        send_text(toy, "r:getpoweroptions(flg=%d;)", (strstr(value("setpoweroptions.flg"), "slpwhilechrg") != NULL) | (strstr(value("setpoweroptions.flg"), "dbltapwake") != NULL) << 1);
     else if (strcmp(n, "setpoweroptions") == 0 && arg(s, "flg", field, sizeof field) != 0)
         set_value("setpoweroptions.flg", "");
     else if (strcmp(n, "fwgetversmainapp") == 0)
         send_text(toy, "r:fwgetversmainapp(vers=%s;mdlnum=%s;appver=%s;)", value("nordicversion"), value("model"), value("stversion"));
     else if (strcmp(n, "getsecondarymcuversion") == 0)
-        send_text(toy, "r:getsecondarymcuversiondone(vers=%s;)", value("stversion"));
+        send_text(toy, "a:getsecondarymcuversiondone(vers=%s;)", value("stversion"));
     else if (strcmp(n, "getsecondarymcustatus") == 0)
         send_text(toy, "r:getsecondarymcustatus(msrp=0;status=%s;)", value("mcustatus"));
     else if (strcmp(n, "getanimationversion") == 0)

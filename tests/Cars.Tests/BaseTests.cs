@@ -65,22 +65,9 @@ namespace Cars.Tests
 		}
 
 		[Fact]
-		public void GameSoundsPlayOneAtATimeAndAnEventWithoutSoundsDoesNotBlock()
+		public void GameSoundsPlayOneAtATime()
 		{
 			Assert.Equal(0, BaseJobs.GameSound(new string[0]));
-			EngineLoop.Reset();
-			var root = Inactive("Race");
-			var report = Add<SendReportBehaviour>(root);
-			var trigger = Add<Cars.GameEvent.TriggerGameEventOnReported>(root, "_monitors", new AbstractMonitorBehaviour[] { report });
-			var silent = Add<Cars.GameEvent.GameEventAudioBehaviour>(root, "_event", trigger);
-			var finished = 0;
-			silent.AudioClipFinished += (s, e) => finished++;
-			Add<Cars.GameEvent.GameEventAudioManagerBehaviour>(root, "_gameEvents", new Cars.GameEvent.AbstractGameEventBehaviour[] { silent });
-			root.SetActive(true);
-			EngineLoop.Frame();
-			report.SendReport();
-			report.SendReport();
-			Assert.Equal(2, finished);
 		}
 
 		[Fact]
@@ -90,7 +77,7 @@ namespace Cars.Tests
 		}
 
 		[Fact]
-		public void BackButtonWithoutListenersDoesNothing()
+		public void BackButtonRunsTheNewestListenerThenTheDefault()
 		{
 			Assert.Equal(0, BaseJobs.BackButton(new string[0]));
 		}

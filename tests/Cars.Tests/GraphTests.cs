@@ -89,13 +89,13 @@ namespace Cars.Tests
 		}
 
 		[Fact]
-		public void PlayingACarSoundSendsItsSectorAndEnds()
+		public void PlayingACarSoundSendsItsSectorAndRunsUntilItsStateIsLeft()
 		{
 			var car = ConnectionJobs.BuildApp();
 			ConnectionJobs.Connect(car);
 			var mark = CoreStub.Count;
 			var play = NewTask<PlayLMQAudioClipActionTask>("_toyAdapter", car, "_clipStartingSector", 40, "_playbackMode", Sytavan.AudioPlaybackMode.OneShot);
-			Assert.Equal(NodeCanvas.Status.Success, GraphJobs.NewGraph(car).Run(play));
+			Assert.Equal(NodeCanvas.Status.Running, GraphJobs.NewGraph(car).Run(play));
 			SdkJobs.Settle(mark);
 			Assert.Contains(CoreStub.Received(mark), c => c.Contains("40"));
 		}

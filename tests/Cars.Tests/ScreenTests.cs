@@ -60,7 +60,7 @@ namespace Cars.Tests
 		}
 
 		[Fact]
-		public void RateMeJobAsksOnTheRightLaunchesAndOpensTheStoreOnlyWhereThereIsOne()
+		public void RateMeJobAsksOnTheRightLaunchesAndOpensTheStore()
 		{
 			Assert.Equal(0, AppJobs.RateMe(new string[0]));
 		}

@@ -252,7 +252,7 @@ namespace Cars.Tests
 			{
 				car.GetNordicVersion();
 				car.GetStVersion();
-				car.RequestPluggedInState();
+				car.RequestBatteryState();
 			});
 			Assert.Equal(new[] { "3.12", "5.9" }, versions);
 			Assert.Equal(new[] { true }, pluggedIn);

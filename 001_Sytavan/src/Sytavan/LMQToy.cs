@@ -531,7 +531,7 @@ namespace Sytavan
 				var macAdrr = sistr.DataDictionary ["addr"];
 				MacAddressReceived (this, new MacAddressEventArgs (macAdrr));
 			}
-			else if ((sistr.Name.Equals("getbattstate") || sistr.Name.Equals("getusbstate")) && PluggedInStateReceived != null)
+			else if (sistr.Name.Equals("getbattstate") && PluggedInStateReceived != null)
 			{
 				// Both "charging" and "charged" count as plugged in; every other state counts as
 				// unplugged.
@@ -542,11 +542,10 @@ namespace Sytavan
 			else if (sistr.Name.Equals("getpoweroptions") && PowerOptionsReceived != null)
 			{
 				var flagsString = sistr.DataDictionary ["flg"];
-				// The car echoes the tokens SetPowerOptions sends; the result is then cast to
-				// LMQPowerOptions by its numeric value.
-				var flags = PowerOptions.None;
-				foreach (var token in flagsString.Split(','))
-					flags |= token == "slpwhilechrg" ? PowerOptions.SleepWhileCharging : token == "dbltapwake" ? PowerOptions.DoubleTapToWake : PowerOptions.None;
+				// Enum.Parse accepts a number or comma-separated member names of PowerOptions and
+				// throws on anything else; the result is then cast to LMQPowerOptions by its
+				// numeric value.
+				var flags  = (PowerOptions)Enum.Parse (typeof(PowerOptions), flagsString);
 				PowerOptionsReceived (this, new PowerOptionEventArgs((LMQPowerOptions) flags));
 			}
 			else if (sistr.Name.Equals("getanimationversionasync") && AnimationVersionReceived != null)

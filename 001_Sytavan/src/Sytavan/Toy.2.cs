@@ -15,7 +15,6 @@ namespace Sytavan
 		FailedConnect,
 		Disconnecting,
 		MainAppCorrupt,
-		None,
 		NotConnected,
 		Initialized,
 		Handshook,

@@ -1,7 +1,6 @@
-// The analytics service behind this adapter cannot be had: this stand-in writes each call to the log.
 using System.Collections.Generic;
-using System.Linq;
 using Analytics.SytavanStats;
+using FlurrySDK;
 using UnityEngine;
 
 namespace Analytics
@@ -15,34 +14,29 @@ namespace Analytics
 
 		public bool LogCrashes { get; set; }
 
-		private static void Send(string line)
-		{
-			Debug.Log("Analytics: " + line);
-		}
-
 		public void StartSession()
 		{
-			Send("session started");
+			Flurry.StartSession(ApiKey, LogCrashes);
 		}
 
 		public void LogEvent(string name, bool isTimed)
 		{
-			Send((isTimed ? "timed event " : "event ") + name);
+			Flurry.LogEvent(name, null, isTimed);
 		}
 
 		public void EndTimedEvent(string name)
 		{
-			Send("end of timed event " + name);
+			Flurry.EndTimedEvent(name);
 		}
 
 		public void LogParameterizedEvent(string name, Dictionary<string, string> parameters, bool isTimed)
 		{
-			Send((isTimed ? "timed event " : "event ") + name + " (" + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value)) + ")");
+			Flurry.LogEvent(name, parameters, isTimed);
 		}
 
 		public void SetUserId(string userId)
 		{
-			Send("user " + userId);
+			Flurry.SetUserId(userId);
 		}
 	}
 

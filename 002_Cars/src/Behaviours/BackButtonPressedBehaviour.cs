@@ -25,13 +25,13 @@ namespace Behaviours
             else if (Input.GetKeyUp(KeyCode.Escape) && _backKeyPressed)
             {
                 // Pushed listeners are one-shot: the most recent is popped and run. The default
-                // listener, if one was set, runs only when the stack is empty.
+                // listener runs only when the stack is empty, and it must have been set.
                 if (_consumers.Count > 0)
                 {
                     Action action = _consumers.Pop();
                     action();
                 }
-                else if (_defaultListener != null)
+                else
                 {
                     _defaultListener();
                 }

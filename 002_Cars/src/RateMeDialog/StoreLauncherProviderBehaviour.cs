@@ -30,11 +30,7 @@ namespace RateMeDialog
 
         public void LaunchStore()
         {
-            // A platform with no store has no launcher: the request is dropped.
-            if (_storeLauncher != null)
-            {
-                _storeLauncher.LaunchStore(_launchString);
-            }
+            _storeLauncher.LaunchStore(_launchString);
         }
     }
 }

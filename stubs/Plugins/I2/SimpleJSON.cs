@@ -173,7 +173,7 @@ namespace I2.Loc.SimpleJSON
 
 		public override string ToString()
 		{
-			return "{" + string.Join(",", _members.Select(m => JsonSerializer.Serialize(m.Key) + ":" + m.Value)) + "}";
+			return "{" + string.Join(",", _members.Select(m => JsonSerializer.Serialize(m.Key) + ":" + m.Value.ToString())) + "}";
 		}
 	}
 

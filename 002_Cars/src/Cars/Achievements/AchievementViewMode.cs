@@ -1,11 +1,11 @@
 namespace Cars.Achievements
 {
-	/// <summary>
-	/// Which list the achievements screen shows.
-	/// </summary>
-	public enum AchievementViewMode
-	{
-		Achievements,
-		Trophies
-	}
+    /// <summary>
+    /// Which list the achievements screen shows.
+    /// </summary>
+    public enum AchievementViewMode
+    {
+        Achievements,
+        Trophies
+    }
 }

@@ -37,7 +37,7 @@ namespace Cars.GameEvent
 		}
 		
 		/// <summary>
-		/// With no sounds assigned nothing plays and AudioClipFinished is raised at once.
+		/// With no sounds assigned nothing plays and AudioClipFinished is never raised.
 		/// </summary>
 		public void	PlayAudio()
 		{
@@ -47,10 +47,6 @@ namespace Cars.GameEvent
 				// Asks for an end-of-event callback so that listeners learn when the sound is
 				// done.
 				AkSoundEngine.PostEvent( (uint)_sounds[random].eventID, this.gameObject, (uint)AkCallbackType.AK_EndOfEvent, ClipFinished, this.gameObject);
-			}
-			else
-			{
-				AudioClipFinished.Raise(this, EventArgs.Empty);
 			}
 		}
 

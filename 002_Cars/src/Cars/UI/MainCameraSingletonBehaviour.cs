@@ -30,7 +30,9 @@ namespace Cars.UI
                 // its scene is replaced here.
                 if (_mainCamera == null)
                 {
-                    _mainCamera = Camera.main;
+                    // Camera.allCameras holds only enabled cameras; with none enabled, indexing it
+                    // throws.
+                    _mainCamera = Camera.allCameras[0];
                 }
                 
                 return _mainCamera;

@@ -7,8 +7,6 @@ namespace IO.DataPersistence {
 
         /// <summary>
         /// Serializes the provided <param name="data"/> object
-        /// T is unconstrained, so a struct passed in is a copy and later changes to the caller's
-        /// variable are not seen through it.
         /// </summary>
         void AddPersistenceEntry<T>(T data);
 

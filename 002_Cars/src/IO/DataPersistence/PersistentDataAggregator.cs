@@ -100,7 +100,7 @@ namespace IO.DataPersistence {
             var buffer = new byte[separator.Length];
 
             for ( var j = 0; j < buffer.Length; j++ ) {
-                if ( firstIndex >= source.Length ) {
+                if ( firstIndex >= source.Length - 1 ) {
                     break;
                 }
                 buffer[j] = source[firstIndex];

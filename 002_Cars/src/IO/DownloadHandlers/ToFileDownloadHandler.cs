@@ -12,7 +12,6 @@ namespace IO.DownloadHandlers
     {
 
         private long _received = 0;
-        private long _expected;
         private long _prevDataLength;
         private FileStream _fileStream;
         private bool _canceled = false;
@@ -64,15 +63,10 @@ namespace IO.DownloadHandlers
             return true;
         }
 
-        protected override void ReceiveContentLength( int contentLength )
-        {
-            _expected = contentLength;
-        }
-
         protected override float GetProgress()
         {
-            // The part of the announced length received so far, from 0 to 1.
-            return _expected > 0 ? (float)_received / _expected : 0f;
+            // Reports the received byte count, not a 0 to 1 fraction.
+            return _received;
         }
 
         protected override void CompleteContent()

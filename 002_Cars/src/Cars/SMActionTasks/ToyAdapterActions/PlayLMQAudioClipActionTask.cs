@@ -19,7 +19,6 @@ namespace Cars.SMActionTasks.ToyAdapterActions
             // The cast to ushort keeps only the low sixteen bits, so 65537 becomes 1.
             _toyAdapter.value.PlayAudioFile((ushort)_clipStartingSector, _playbackMode);
             base.OnExecute();
-            EndAction(true);
         }
     }
 }

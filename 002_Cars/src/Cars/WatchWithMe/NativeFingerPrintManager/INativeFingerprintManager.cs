@@ -14,15 +14,10 @@ namespace Cars.WatchWithMe.NativeFingerPrintManager
         /// </summary>
         void AddKnownCodesForTimeOffsetWithBinary(IntPtr pAudioFingerPrintManager, uint timeOffset, byte[] data, uint size);
         void Free(IntPtr audioFingerprintManager);
-        /// <summary>
-        /// All results come back through out parameters in one call, so read them together.
-        /// </summary>
         void GetMatchDetails(IntPtr pAudioFingerPrintManger, out int score, out int timeStart, out int timeEnd, out int recordStart, out int recordEnd, out uint timeOffset, out uint procOffset);
         bool HasNewMatch(IntPtr pAudioFingerPrintManger);
         /// <summary>
         /// The returned handle is the first argument of every other member, on every platform.
-        /// Make returns the handle that the other methods take; after Free that handle must not be
-        /// passed again.
         /// </summary>
         IntPtr Make(IntPtr micConfig);
         void Start(IntPtr audioFingerprintManager);
