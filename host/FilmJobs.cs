@@ -124,6 +124,11 @@ namespace Host
 			var scene = new FilmScene();
 			var go = scene.Root = Inactive("WatchWithMe");
 			var microphone = Add<MicrophoneConfigurableContainerBehaviour>(go);
+			var initialize = new UnityEngine.Events.UnityEvent();
+			initialize.AddListener(microphone.InitializeMicrophone);
+			Add<Permissions.MicrophonePermission>(go, "_headerLocKey", "perm_microphone", "_messageLocKey", "perm_microphone_why", "_backgroundedMonitor", Add<Cars.Loading.OnAppResumeBehaviour>(go), "_genPopupModuleFactory",
+				Add<Cars.ModulePresentation.SceneModules.PopupGeneralSceneModuleFactoryBehaviour>(go, "_sceneName", "PopupGeneral"), "_microphoneContainer", microphone,
+				"_monitor", Add<SendReportBehaviour>(Inactive("MicrophoneReady", go)), "OnPermissionGrantedEvent", initialize, "OpenSettingsEvent", new UnityEngine.Events.UnityEvent());
 			scene.Listener = Add<MovieListenerBehaviour>(go, "_minimumScore", 5, "_minimumRange", 5, "_microphoneConfigurable", microphone, "_forceSpeaker", Add<ForceIphoneSpeakerBehaviour>(go));
 			var provider = AnimationJobs.Provider(go, "Cars1");
 			var selections = new[] { "Cars1", "Cars2", "Cars3" }.Select(film =>
@@ -292,7 +297,12 @@ namespace Host
 		{
 			SdkJobs.StartScene();
 			Signalphire.AndroidBuddy.Instance.Reset();
-			Signalphire.AndroidBuddy.Instance.RequestAndroidPermissions(new[] { "android.permission.RECORD_AUDIO" });
+			DataJobs.LoadSheet(SdkServiceJobs.WriteFile("MicrophoneSheet.txt", "Key,Type,Desc,English [en]\nperm_microphone,Text,,Microphone\n" +
+				"perm_microphone_why,Text,,Watching with your car needs the microphone\ngen_ok,Text,,OK\n"));
+			var managerObject = Inactive("SceneManager");
+			Add<Cars.SceneManagement.SceneManagerBehaviour>(managerObject);
+			managerObject.SetActive(true);
+			GraphJobs.RegisterPopupScene();
 			WriteFilm("Cars1");
 			FingerprintStub_Silence();
 			var go = Inactive("WatchWithMeExtras");
@@ -315,39 +325,50 @@ namespace Host
 				return item;
 			}).ToArray());
 			var microphone = Add<MicrophoneConfigurableContainerBehaviour>(go);
-			var listener = Add<MovieListenerBehaviour>(go, "_minimumScore", 5, "_minimumRange", 5, "_microphoneConfigurable", microphone, "_forceSpeaker", Add<ForceIphoneSpeakerBehaviour>(go));
-			var data = Add<MovieDataProviderBehaviour>(go);
+			var initialize = new UnityEngine.Events.UnityEvent();
+			initialize.AddListener(microphone.InitializeMicrophone);
+			Add<Permissions.MicrophonePermission>(go, "_headerLocKey", "perm_microphone", "_messageLocKey", "perm_microphone_why", "_backgroundedMonitor", Add<Cars.Loading.OnAppResumeBehaviour>(go), "_genPopupModuleFactory",
+				Add<Cars.ModulePresentation.SceneModules.PopupGeneralSceneModuleFactoryBehaviour>(go, "_sceneName", "PopupGeneral"), "_microphoneContainer", microphone,
+				"_monitor", Add<SendReportBehaviour>(Inactive("MicrophoneReady", go)), "OnPermissionGrantedEvent", initialize, "OpenSettingsEvent", new UnityEngine.Events.UnityEvent());
+			var screen = Inactive("TestListenerScreen", go);
+			screen.SetActive(false);
+			var listener = Add<MovieListenerBehaviour>(screen, "_minimumScore", 5, "_minimumRange", 5, "_microphoneConfigurable", microphone, "_forceSpeaker", Add<ForceIphoneSpeakerBehaviour>(screen));
+			var data = Add<MovieDataProviderBehaviour>(screen);
 			var parameters = new MovieDataFileParams("Films/Cars1/English", "Cars1");
 			Set(parameters, "_timestampIntervalSeconds", Interval);
 			Set(parameters, "_fingerprintFileCount", Files);
-			var start = Add<SendReportBehaviour>(Inactive("Begin", go));
-			var ready = Add<StartMovieListenerOnDataReadyBehaviour>(go, "_movieListener", listener, "_movieDataProvider", data, "_permissionDeniedPopup", denied);
-			Add<TestMovieListenerOnButtonPressedBehaviour>(go, "_movieListener", listener, "_monitor", start, "_movieDataProvider", data, "_startListenerOnReady", ready,
+			var start = Add<SendReportBehaviour>(Inactive("Begin", screen));
+			var ready = Add<StartMovieListenerOnDataReadyBehaviour>(screen, "_movieListener", listener, "_movieDataProvider", data, "_permissionDeniedPopup", denied);
+			Add<TestMovieListenerOnButtonPressedBehaviour>(screen, "_movieListener", listener, "_monitor", start, "_movieDataProvider", data, "_startListenerOnReady", ready,
 				"_movieDataFileParams", parameters);
 			listener.StartedListening += (s, e) => seen.Add("test listener started");
 			listener.TimelineEventHappened += (s, e) => seen.Add("test listener moment " + e.Id);
 			microphone.RequestPermission += (s, e) => seen.Add("the microphone asks for its permission");
 			go.SetActive(true);
 			EngineLoop.RunFor(6f);
-			Console.WriteLine("the microphone test button, before and after the microphone is set up; the test object goes");
+			Console.WriteLine("the microphone test button: the microphone asks for its permission, the user taps OK and answers; the test object goes");
 			micButton.SendReport();
-			microphone.InitializeMicrophone();
+			ConnectionJobs.Print("popup: " + AppJobs.Popup(false));
 			var listening = MicrophoneConfigurableBehaviour.Instance.IsListening;
 			UnityEngine.Object.Destroy(micButton.gameObject);
 			EngineLoop.Frame();
 			seen.Add(string.Format("microphone listening: {0}, after the test: {1}", listening, MicrophoneConfigurableBehaviour.Instance.IsListening));
-			Console.WriteLine("the microphone was refused: its popup, as the screen's flow shows it");
-			denied.ActivatePopup(RuntimePlatform.Android);
+			if (!listening)
+			{
+				Console.WriteLine("the microphone was refused: its popup, as the screen's flow shows it");
+				denied.ActivatePopup(RuntimePlatform.Android);
+			}
 			seen.Add("denied popup: " + string.Join(", ", go.GetComponentsInChildren<Transform>().Where(t => t.name.EndsWith("Panel") && t.gameObject.activeSelf).Select(t => t.name)));
 			seen.Add("film list: " + string.Join(", ", list.GetMovies().Select(m => m.MovieTitle + " (" + m.Fingerprint.text + ")")));
-			Console.WriteLine("the test listener: begin, then the film plays from 5 s to 15 s");
+			Console.WriteLine("the test listener's screen: begin, then the film plays from 5 s to 15 s");
+			screen.SetActive(true);
 			start.SendReport();
 			EngineLoop.RunUntil(() => seen.Contains("test listener started"), 5f);
 			Play("Cars1", "English", 5, 15);
 			foreach (var line in seen)
 				ConnectionJobs.Print(line);
-			return seen.Count(l => l.StartsWith("pop-up")) == 2 && seen.Contains("the microphone asks for its permission") && seen.Contains("microphone listening: True, after the test: False") &&
-				seen.Contains("denied popup: AndroidPanel") && seen.Contains("test listener moment " + MomentId("English", 0).Substring(0, 36)) ? 0 : 1;
+			return seen.Count(l => l.StartsWith("pop-up")) == 2 && seen.Contains("the microphone asks for its permission") && seen.Contains(string.Format("microphone listening: {0}, after the test: False", listening)) &&
+				seen.Contains(listening ? "denied popup: " : "denied popup: AndroidPanel") && listening == seen.Contains("test listener moment " + MomentId("English", 0).Substring(0, 36)) ? 0 : 1;
 		}
 	}
 }

@@ -92,14 +92,19 @@ namespace Host
 			var graph = NewGraph(new GameObject("Flow").AddComponent<SendReportBehaviour>());
 			DontDestroy(graph.agent);
 			Report("load Garage", graph.Run(NewTask<LoadSceneActionTask>("_sceneToLoad", "Garage", "_loadSceneMode", LoadSceneMode.Single)));
-			var async = NewTask<LoadSceneActionTask>("_sceneToLoad", "Menu", "_loadSceneMode", LoadSceneMode.Additive, "_loadSceneAsync", true, "_unloadPrevScene", true);
-			Report("load Menu in the background", graph.Run(async));
+			var async = NewTask<LoadSceneActionTask>("_sceneToLoad", "Menu", "_loadSceneMode", LoadSceneMode.Additive, "_loadSceneAsync", true);
+			Report("load Menu beside it in the background", graph.Run(async));
 			EngineLoop.RunUntil(() => !async.isRunning, 2f);
 			Report("  then", async.status);
-			Report("active scene", SceneManager.GetActiveScene().name);
-			Report("set Garage active", graph.Run(NewTask<SetActiveSceneActionTask>("_activeScene", "Garage")));
+			Report("set Menu active", graph.Run(NewTask<SetActiveSceneActionTask>("_activeScene", "Menu")));
 			Report("unload Garage", graph.Run(NewTask<UnloadSceneByNameActionTask>("_sceneName", "Garage")));
 			EngineLoop.Frames(2);
+			Report("scenes", string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)) + "; active " + SceneManager.GetActiveScene().name);
+			var kept = SceneManager.sceneCount == 1 && SceneManager.GetActiveScene().name == "Menu";
+			Report("load Garage in the background in its place", graph.Run(async = NewTask<LoadSceneActionTask>("_sceneToLoad", "Garage", "_loadSceneMode", LoadSceneMode.Additive, "_loadSceneAsync", true, "_unloadPrevScene", true)));
+			EngineLoop.RunUntil(() => !async.isRunning, 2f);
+			EngineLoop.Frames(2);
+			Report("  scenes", string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)));
 			var go = Inactive("SceneManager");
 			DontDestroy(go);
 			var container = Add<SceneManagerContainerBehaviour>(go);
@@ -111,7 +116,7 @@ namespace Host
 			EngineLoop.Frames(3);
 			Report("set the drive state to racing", graph.Run(NewTask<SetDriveSceneStateActionTask>("_driveSceneStateChanger", driveData, "_driveSceneState", DriveState.Racing)));
 			Report("scenes", string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)));
-			return SceneManager.GetActiveScene().name == "Drive" && driveData.DriveSceneState == DriveState.Racing ? 0 : 1;
+			return kept && SceneManager.GetActiveScene().name == "Drive" && driveData.DriveSceneState == DriveState.Racing ? 0 : 1;
 		}
 
 		private static void DontDestroy(Component component)
@@ -274,7 +279,8 @@ namespace Host
 			return graph.blackboard.GetValue<int>("Ended_ResolutionCode") == (int)ConditionsV2.ConditionResolution.ClickedOption2 ? 0 : 1;
 		}
 
-		/// <summary>The general popup's scene: header, message and three buttons.</summary>
+		/// <summary>The general popup's scene: header, message and three buttons; Continue turns it off
+		/// with code 0, Cancel and Close with code 1.</summary>
 		public static void RegisterPopupScene()
 		{
 			SceneManager.RegisterBuilder("PopupGeneral", () =>
@@ -284,6 +290,9 @@ namespace Host
 				var popup = Add<PopupGeneralSceneModuleBehaviour>(root, "_animator", Add<Animator>(root), "_offReporter", close, "_headerText", Add<Text>(Inactive("Header", root)),
 					"_messageText", Add<Text>(Inactive("Message", root)), "_continueButton", Add<Button>(Inactive("Continue", root)), "_cancelButton", Add<Button>(Inactive("Cancel", root)),
 					"_closeButton", Add<Button>(Inactive("Close", root)), "_continueButtonText", Add<Text>(Inactive("ContinueText", root)), "_cancelButtonText", Add<Text>(Inactive("CancelText", root)));
+				popup.ContinueButton.onClick.AddListener(() => popup.TurnOff(0));
+				popup.CancelButton.onClick.AddListener(() => popup.TurnOff(1));
+				popup.CloseButton.onClick.AddListener(() => popup.TurnOff(1));
 				root.SetActive(true);
 			});
 		}
@@ -299,7 +308,8 @@ namespace Host
 			var go = Inactive("Flow");
 			var factory = Add<Cars.ModulePresentation.SceneModules.PopupGeneralSceneModuleFactoryBehaviour>(go, "_sceneName", "PopupGeneral", "HeaderLocKey", "Menu/Drive", "MessageLocKey", "Menu/Race",
 				"ContinueButtonActive", true, "CancelButtonActive", true, "ContinueLocKey", "Menu/Drive", "CancelLocKey", "Menu/Race");
-			factory.SceneModuleDismissed += (s, e) => Report("popup dismissed with code", e.Int);
+			var dismissCode = -1;
+			factory.SceneModuleDismissed += (s, e) => Report("popup dismissed with code", dismissCode = e.Int);
 			factory.SceneModuleUnloaded += (s, e) => Report("popup scene", "unloaded");
 			go.SetActive(true);
 			Console.WriteLine("a general popup");
@@ -307,10 +317,11 @@ namespace Host
 			EngineLoop.Frames(3);
 			var popupModule = UnityEngine.Object.FindObjectOfType<PopupGeneralSceneModuleBehaviour>();
 			Report("shown", string.Join(" / ", popupModule.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => t != "")));
-			popupModule.ContinueButton.onClick.Invoke();
+			Console.WriteLine("Cancel tapped; its closing animation ends");
+			popupModule.CancelButton.onClick.Invoke();
 			popupModule.GetComponent<SendReportBehaviour>().SendReport();
 			EngineLoop.Frames(3);
-			var generalGone = UnityEngine.Object.FindObjectOfType<PopupGeneralSceneModuleBehaviour>() == null;
+			var generalGone = dismissCode == 1 && UnityEngine.Object.FindObjectOfType<PopupGeneralSceneModuleBehaviour>() == null;
 			return generalGone && ToyStatus(go, car) ? 0 : 1;
 		}
 
@@ -409,10 +420,15 @@ namespace Host
 			var image = Add<DisplayAndHideImageBehaviour>(go, "_image", Add<Image>(Inactive("Arrow", go)));
 			controller.TutorialStopped += (s, e) => Console.WriteLine("  the tutorial ends");
 			go.SetActive(true);
-			PlayerPrefsAdapter.SetBool(ValneRen.Tutorial.Drive, false);
 			EngineLoop.Frame();
-			Console.WriteLine("the drive scene loads for the first time");
+			var seenBefore = PlayerPrefsAdapter.GetBool(ValneRen.Tutorial.Drive);
+			Console.WriteLine("the drive scene loads; the tutorial was seen before: " + seenBefore);
 			sceneLoaded.SendReport();
+			if (seenBefore)
+			{
+				Console.WriteLine("the help button");
+				help.SendReport();
+			}
 			Report("page", step.text + ": " + description.text);
 			image.Show();
 			next.SendReport();

@@ -110,6 +110,7 @@ namespace Host
 			Add<PitStopPanicMenu>(menuObject, "_gameManager", pit.Game, "_animator", pit.MenuAnimator, "_animatorOnBool", "on", "_easyButton", pit.Easy,
 				"_mediumButton", Add<Button>(Inactive("Medium", menuObject)), "_hardButton", Add<Button>(Inactive("Hard", menuObject)), "_newGameButton", pit.NewGame,
 				"_pausedReporter", pit.Paused, "_unPausedReporter", pit.UnPaused, "_gameOverNewGameButton", Add<Button>(Inactive("GameOverNewGame", menuObject)));
+			Add<Cars.Game.SetGamePauseOnReported>(menuObject, "_monitors", new ModulePresentationV2.AbstractMonitorBehaviour[] { pit.UnPaused }, "_game", pit.Game, "_pause", false);
 			root.SetActive(true);
 			EngineLoop.Frame();
 			return pit;
@@ -164,7 +165,6 @@ namespace Host
 			Run(pit, 3f);
 			var frozen = before.SequenceEqual(pit.Lanes.CarLanes.Select(l => l.GetComponent<CarTimerBehaviour>().TimerValue));
 			Console.WriteLine("paused: {0}, the timers stood still: {1}, menu on: {2}", paused, frozen, pit.MenuAnimator.GetBool("on"));
-			pit.Game.Pause(false);
 			pit.UnPaused.SendReport();
 			var over = false;
 			pit.Game.GameFinished += (s, e) => over = true;
@@ -299,9 +299,9 @@ namespace Host
 			pitCall.SendReport();
 			Run(pit, 5f, () => !lane.Vacant);
 			Console.WriteLine("the car is in the pit after {0:F1} s: {1}", Time.time - start, Describe(pit));
-			pit.Game.Pause(true);
+			pit.Paused.SendReport();
 			var racePaused = race.Race.IsPaused;
-			pit.Game.Pause(false);
+			pit.UnPaused.SendReport();
 			Console.WriteLine("pausing the pit game pauses the race: {0}; unpaused again: {1}", racePaused, !race.Race.IsPaused);
 			var needs = lane.GetAllActiveIcons().Select(i => i.RepairType).ToList();
 			return needs.Count(n => n == RepairType.Tire) == 2 && Time.time - start >= 2f && racePaused && !race.Race.IsPaused ? 0 : 1;

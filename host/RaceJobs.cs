@@ -29,7 +29,7 @@ namespace Host
 				yield return new Job("race", "race two virtual opponents: start, pause, boost, finish", Race);
 				yield return new Job("racedisplay", "the race's progress strip, overtaking calls and sounds", RaceDisplay);
 				yield return new Job("pitstop", "a pit stop after collisions, then the race goes on", PitStop);
-				yield return new Job("gamecontrol", "start, pause, quit and finish a game from reports", GameControl);
+				yield return new Job("gamecontrol", "start, pause, resume and quit a game from reports", GameControl);
 			}
 		}
 
@@ -49,6 +49,7 @@ namespace Host
 		public static RaceScene BuildRace(int collisionsForPit = 0)
 		{
 			var scene = new RaceScene();
+			_carY = 0f;
 			DrivingControllerContainerBehaviour driving = DriveJobs.DriveScene(out scene.Car);
 			var go = scene.Root = Inactive("RaceScreen");
 			Add<DriveSceneDataBehaviour>(go);
@@ -105,11 +106,13 @@ namespace Host
 			return data;
 		}
 
-		/// <summary>The car drives down the track: one locator reading a frame, moving step units.</summary>
+		/// <summary>Where the car is along the track; a new race scene puts it back at the start.</summary>
+		private static float _carY;
+
+		/// <summary>The car drives on down the track: one locator reading a frame, moving step units.</summary>
 		public static void DriveOn(float seconds, float step)
 		{
-			var y = 0f;
-			DriveJobs.Stream(seconds, t => string.Format(System.Globalization.CultureInfo.InvariantCulture, "loc=0,{0};vel=0,0.5;", y += step));
+			DriveJobs.Stream(seconds, t => string.Format(System.Globalization.CultureInfo.InvariantCulture, "loc=0,{0};vel=0,0.5;", _carY += step));
 		}
 
 		public static string Positions(RaceManagerBehaviour race)
@@ -224,6 +227,7 @@ namespace Host
 			Add<SetGamePauseOnReported>(go, "_monitors", new AbstractMonitorBehaviour[] { resumeButton }, "_game", scene.Race, "_pause", false, "_delayPause", 1f);
 			Add<RestartGameOnReported>(go, "_monitors", new AbstractMonitorBehaviour[] { quitButton }, "_game", scene.Race);
 			Add<QuitGameOnReported>(go, "_monitors", new AbstractMonitorBehaviour[] { quitButton }, "_game", scene.Race);
+			Add<SetGameObjectActiveOnReportedBehaviour>(Inactive("Menu"), "_monitor", quitButton, "_object", go, "_active", false).gameObject.SetActive(true);
 			go.SetActive(true);
 			EngineLoop.Frame();
 			scene.Race.SetTrackData(scene.Track);
@@ -238,8 +242,9 @@ namespace Host
 			EngineLoop.RunFor(1f);
 			Console.WriteLine("quit pressed");
 			quitButton.SendReport();
-			scene.Race.FinishRace();
-			return string.Join(",", scene.Steps) == "ReportOnGameStarted,ReportOnGamePaused,ReportOnGameUnPaused,ReportOnGameQuit,ReportOnGameFinished" ? 0 : 1;
+			EngineLoop.Frame();
+			Console.WriteLine("  the race screen closed, racing: " + scene.Race.IsRacing);
+			return string.Join(",", scene.Steps) == "ReportOnGameStarted,ReportOnGamePaused,ReportOnGameUnPaused,ReportOnGameQuit" && !scene.Race.IsRacing ? 0 : 1;
 		}
 	}
 }

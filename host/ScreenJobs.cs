@@ -6,6 +6,7 @@ using AssemblyCSharp;
 using Cars.Connection.Strategies;
 using Cars.ModulePresentation.SceneModules;
 using Cars.SceneManagement;
+using Cars.Racing;
 using Cars.ToyUpdate;
 using Cars.ToyUpdate.Strategies;
 using Cars.UI;
@@ -354,6 +355,7 @@ namespace Host
 			panelAnimator.AddBehaviour<ReportStateEnterAndExitStateMachineBehaviour>("TurningOff");
 			var panelStates = Add<AnimatorStateChangedReporterBehaviour>(panel, "_animator", panelAnimator);
 			var cancel = Add<SendReportBehaviour>(Inactive("Cancel", panel));
+			var panelRace = Add<SendReportBehaviour>(Inactive("Race", panel));
 			var homeTab = Add<SendReportBehaviour>(Inactive("HomeTabButton", panel));
 			var racingTab = Tab(go, "RacingTab");
 			var info = Add<RaceInfoUIBehaviour>(panel, "_animator", panelAnimator,
@@ -363,10 +365,12 @@ namespace Host
 				"_bonusText", Add<Text>(Inactive("Bonus", panel)), "_trackImage", Add<Image>(Inactive("Track", panel)),
 				"_opponentImages", Enumerable.Range(0, 3).Select(i => Add<Image>(Inactive("Opponent" + i, panel))).ToArray(),
 				"_maneuverImages", Enumerable.Range(0, 2).Select(i => Add<Image>(Inactive("Maneuver" + i, panel))).ToArray(),
-				"_raceButtonReporter", Add<SendReportBehaviour>(Inactive("Race", panel)), "_cancelButtonReporter", cancel, "_navTabReporters", new AbstractMonitorBehaviour[] { homeTab });
+				"_raceButtonReporter", panelRace, "_cancelButtonReporter", cancel, "_navTabReporters", new AbstractMonitorBehaviour[] { homeTab });
 			var data = go.GetComponent<DriveSceneDataContainerBehaviour>();
-			var raceButton = Add<SendReportBehaviour>(Inactive("RaceButton", go));
-			Add<SetDriveSceneDriveStateOnReported>(go, "_monitor", raceButton, "_driveStateManagerContainer", data, "_state", DriveState.Racing);
+			var trackPin = Add<SendReportBehaviour>(Inactive("TrackPin", go));
+			Add<DisplayTrackInfoOnReported>(go, "_reporter", trackPin, "_raceUIBehaviour", info, "_trackData", race.Track);
+			Add<SetTrackDataFromRaceInfoUIOnReportedBehaviour>(go, "_reporter", panelRace, "_raceInfoUI", info, "_raceManager", race.Race);
+			Add<SetDriveSceneDriveStateOnReported>(go, "_monitor", panelRace, "_driveStateManagerContainer", data, "_state", DriveState.Racing);
 			var driveAnimator = Add<Animator>(Inactive("DriveStates", go));
 			driveAnimator.AddBehaviour<ReportStateEnterAndExitStateMachineBehaviour>("Drive");
 			var countdown = EngineLoop.Prefab("Countdown");
@@ -377,10 +381,8 @@ namespace Host
 				"_raceManager", race.Race, "_driveSceneManager", data);
 			go.SetActive(true);
 			EngineLoop.Frame();
-			race.Race.SetTrackData(race.Track);
 			Console.WriteLine("tap the track on the map");
-			info.SetTrackInfo(race.Track);
-			info.TurnOn();
+			trackPin.SendReport();
 			var opened = string.Format("{0}: {1}; opponents {2}, maneuvers {3}", panelAnimator.GetBool("on") ? "on" : "off", Shown(panel),
 				panel.GetComponentsInChildren<Image>().Count(i => i.name.StartsWith("Opponent") && i.gameObject.activeSelf), panel.GetComponentsInChildren<Image>().Count(i => i.name.StartsWith("Maneuver") && i.gameObject.activeSelf));
 			ConnectionJobs.Print(opened);
@@ -390,11 +392,12 @@ namespace Host
 			var tabBack = racingTab.Toggle.isOn;
 			panelAnimator.Play("TurningOff");
 			panelAnimator.Play("Off");
-			info.TurnOn();
+			trackPin.SendReport();
 			homeTab.SendReport();
 			ConnectionJobs.Print(string.Format("after cancel: {0}, racing tab {1}; after the tab: {2}", cancelled ? "on" : "off", tabBack ? "on" : "off", panelAnimator.GetBool("on") ? "on" : "off"));
-			Console.WriteLine("race: the drive screen leaves its drive state, the countdown shows");
-			raceButton.SendReport();
+			Console.WriteLine("the track tapped again, then the panel's Race button: it sets the race's track, the drive screen leaves its drive state, the countdown shows");
+			trackPin.SendReport();
+			panelRace.SendReport();
 			driveAnimator.Play("Drive");
 			driveAnimator.Play("Racing");
 			EngineLoop.Frame();
@@ -405,7 +408,7 @@ namespace Host
 			ConnectionJobs.Print("countdown over, racing: " + race.Race.IsRacing);
 			var started = race.Race.IsRacing;
 			for (var i = 0; i < 80 && race.Race.IsRacing; i++)
-				RaceJobs.DriveOn(1f, 0.06f);
+				RaceJobs.DriveOn(1f, 0.07f);
 			Console.WriteLine("the result screen");
 			var result = Inactive("RaceOver");
 			var texts = new[] { "Statement", "First", "Position" }.Select(n => { var t = Add<Text>(Inactive(n, result)); t.gameObject.SetActive(false); return t; }).ToArray();

@@ -71,7 +71,7 @@ namespace Cars.Tests
 		}
 
 		[Fact]
-		public void GameControlJobStartsPausesQuitsAndFinishesTheGameFromReports()
+		public void GameControlJobStartsPausesResumesAndQuitsTheGameFromReports()
 		{
 			Assert.Equal(0, RaceJobs.GameControl(new string[0]));
 		}
