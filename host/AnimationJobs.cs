@@ -194,12 +194,15 @@ namespace Host
 			var unpacked = Path.Combine(Application.temporaryCachePath, "unpacked");
 			var verified = loaded.UnPack(unpacked);
 			Console.WriteLine("unpacked and checked: {0} ({1})", verified, string.Join(", ", Directory.GetFiles(unpacked).Select(Path.GetFileName).OrderBy(f => f)));
+			File.WriteAllText(Path.Combine(unpacked, loaded.GetAnimationFilename(1)), "changed frames");
+			var changedVerified = loaded.UnPack(unpacked, false);
+			Console.WriteLine("{0} changed on the phone, unpacked again without overwriting, checked: {1}", loaded.GetAnimationFilename(1), changedVerified);
 			SaveManifest(loaded);
 			var go = Inactive("Studio");
 			var provider = Provider(go, "Greeting", "Studio");
 			go.SetActive(true);
 			Console.WriteLine("greetings in the manifest: " + string.Join(", ", provider.GetAnimationsByCategory("Greeting").Select(a => a.Key)));
-			return verified && loaded.AnimationCount == 2 && provider.GetAnimationsByCategory("Studio").Count == 2
+			return verified && !changedVerified && loaded.AnimationCount == 2 && provider.GetAnimationsByCategory("Studio").Count == 2
 				&& File.ReadAllText(Path.Combine(unpacked, loaded.GetAnimationFilename(0))).EndsWith(" frames") ? 0 : 1;
 		}
 

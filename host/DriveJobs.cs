@@ -223,8 +223,12 @@ namespace Host
 			boostButton.OnPointerUp(Touch(0f, 0f));
 			Console.WriteLine("left alone");
 			Stream(16f, t => Reading(-5f, 40f, 0f, 100f));
+			Console.WriteLine("a gentle left turn at 60 degrees a second, through north");
+			var before = found.Count;
+			Stream(5f, t => Reading(-5f, 40f, 0.3f, (100f + t * 60f) % 360f));
+			var gentle = found.Skip(before).ToList();
 			Console.WriteLine("{0} maneuvers, {1} reports, {2} drive statistics", found.Count, reports, statistics);
-			return found.Distinct().Count() == detectors.Length && reports == found.Count ? 0 : 1;
+			return found.Distinct().Count() == detectors.Length && reports == found.Count && gentle.Contains("LeftTurn") && !gentle.Contains("SharpTurn") ? 0 : 1;
 		}
 
 		public static int DriveSwitch(string[] args)

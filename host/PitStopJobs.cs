@@ -19,8 +19,8 @@ namespace Host
 		{
 			get
 			{
-				yield return new Job("pitstoppanic", "play from the menu: a level, cars in free lanes, pause, game over, a new game", PlayFromMenu);
-				yield return new Job("pittray", "the icon tray: icons slide in, merge into combos of up to four, the oldest falls off", Tray);
+				yield return new Job("pitstoppanic", "play from the menu: a level, cars in free lanes, pause, game over, a new game on Medium into its next level", PlayFromMenu);
+				yield return new Job("pittray", "the icon tray: icons slide in, merge into combos of up to four, the oldest falls off; a held icon merges", Tray);
 				yield return new Job("pitscore", "the score and wrenches at the end, with the localized congratulation", Score);
 				yield return new Job("pitevents", "the game's events for sounds and car reactions, and its sounds", GameEvents);
 				yield return new Job("racepit", "the pit stop of a race: repairs from its collisions and distance, the race paused with the game", RacePit);
@@ -34,7 +34,7 @@ namespace Host
 		{
 			public PitStopPanicGameManagerBehaviour Game;
 			public Animator MenuAnimator;
-			public Button Easy, NewGame;
+			public Button Easy, Medium, Hard, NewGame;
 			public SendReportBehaviour Countdown, Paused, UnPaused;
 			public CarLanesManagerBehaviour Lanes;
 			public RepairIconSpawnerTrayManagerBehaviour Tray;
@@ -46,7 +46,7 @@ namespace Host
 		public static PitStopPanicGameStrategy Level(int index)
 		{
 			var kinds = Enum.GetValues(typeof(RepairType)).Cast<RepairType>().Skip(1).Take(2 + index / 5).ToList();
-			return new PitStopPanicGameStrategy(2 + index / 4, 2, 1f, 2f, 1f, 0.025f + index * 0.005f, 1.5f, 0, kinds);
+			return new PitStopPanicGameStrategy(2 + index / 4, 2, 1f, 2f, 1f, 0.025f + index * 0.005f, 1.5f - index * 0.05f, 0, kinds);
 		}
 
 		public static PitScene Build(int laneCount = 2, bool newScene = true)
@@ -108,7 +108,7 @@ namespace Host
 			pit.Paused = Add<SendReportBehaviour>(menuObject);
 			pit.UnPaused = Add<SendReportBehaviour>(menuObject);
 			Add<PitStopPanicMenu>(menuObject, "_gameManager", pit.Game, "_animator", pit.MenuAnimator, "_animatorOnBool", "on", "_easyButton", pit.Easy,
-				"_mediumButton", Add<Button>(Inactive("Medium", menuObject)), "_hardButton", Add<Button>(Inactive("Hard", menuObject)), "_newGameButton", pit.NewGame,
+				"_mediumButton", pit.Medium = Add<Button>(Inactive("Medium", menuObject)), "_hardButton", pit.Hard = Add<Button>(Inactive("Hard", menuObject)), "_newGameButton", pit.NewGame,
 				"_pausedReporter", pit.Paused, "_unPausedReporter", pit.UnPaused, "_gameOverNewGameButton", Add<Button>(Inactive("GameOverNewGame", menuObject)));
 			Add<Cars.Game.SetGamePauseOnReported>(menuObject, "_monitors", new ModulePresentationV2.AbstractMonitorBehaviour[] { pit.UnPaused }, "_game", pit.Game, "_pause", false);
 			root.SetActive(true);
@@ -173,7 +173,21 @@ namespace Host
 			Console.WriteLine("new game");
 			pit.NewGame.onClick.Invoke();
 			Console.WriteLine(Describe(pit));
-			return paused && frozen && over && pit.Lanes.CarLanes.All(l => l.Vacant) ? 0 : 1;
+			var cleared = pit.Lanes.CarLanes.All(l => l.Vacant);
+			Console.WriteLine("Medium: the player repairs every car of its first level, then the tray's kinds on the next");
+			var repaired = 0;
+			foreach (var lane in pit.Lanes.CarLanes)
+				lane.AnimateCarOutCompleted_Success += (s, e) => repaired++;
+			pit.Medium.onClick.Invoke();
+			pit.Countdown.SendReport();
+			RepairUntil(pit, () => repaired == 4, 120f);
+			var interval = pit.Tray.TimeBetweenSpawning;
+			var kinds = new HashSet<RepairType>();
+			pit.Tray.RepairIconCreated += (s, e) => kinds.Add(e.RepairIcon.RepairType);
+			var stop = Time.time + 10f;
+			RepairUntil(pit, () => Time.time > stop, 20f);
+			Console.WriteLine("  4 cars repaired: on the next level the tray spawns every {0:F2} s and offers {1}", interval, string.Join(", ", kinds.OrderBy(k => k)));
+			return paused && frozen && over && cleared && Mathf.Approximately(interval, Level(10).TimeBetweenRepairIconSpawning) ? 0 : 1;
 		}
 
 		public static int Tray(string[] args)
@@ -201,7 +215,30 @@ namespace Host
 				Run(pit, 5f);
 				Console.WriteLine("{0:F0} s: {1}", Time.time, Describe(pit));
 			}
-			return combos.Count > 0 && combos.Max() <= 4 && fallen > 0 ? 0 : 1;
+			Console.WriteLine("the newest icon held until it merges");
+			TappableRepairIconBehaviour held = null;
+			var heldMultiplier = 0;
+			var heldCombo = "";
+			var namesHeld = false;
+			UnityEngine.Object.FindObjectOfType<SpawnedIconMoverBehaviour>().ComboCreated += (s, e) =>
+			{
+				if (held != null && held.Selected && held.Multiplier != heldMultiplier && heldCombo == "")
+				{
+					heldCombo = string.Format("the combo names {0} x{1}; the held icon is {2} x{3}", e.RepairType, e.ComboValue, held.RepairType, held.Multiplier);
+					namesHeld = e.RepairType == held.RepairType && e.ComboValue == held.Multiplier;
+				}
+			};
+			Run(pit, 90f, () =>
+			{
+				if (held == null || !held.Selected)
+				{
+					Tap(held = pit.Tray.SpawnedRepairIcons.Last());
+					heldMultiplier = held.Multiplier;
+				}
+				return heldCombo != "";
+			});
+			Console.WriteLine("  " + heldCombo);
+			return combos.Count > 0 && combos.Max() <= 4 && fallen > 0 && namesHeld ? 0 : 1;
 		}
 
 		public static int Score(string[] args)
@@ -351,6 +388,20 @@ namespace Host
 		{
 			icon.OnPointerDown(null);
 			icon.OnPointerUp(null);
+		}
+
+		/// <summary>The player repairs each car that comes in, the most urgent first, need by need, until the
+		/// condition holds.</summary>
+		public static bool RepairUntil(PitScene pit, Func<bool> until, float seconds)
+		{
+			var end = Time.time + seconds;
+			while (!until() && Time.time < end)
+			{
+				var lane = pit.Lanes.CarLanes.Where(l => !l.Vacant && l.GetAllActiveIcons().Any()).OrderBy(l => l.GetComponent<CarTimerBehaviour>().TimerValue).FirstOrDefault();
+				if (lane == null || !Repair(pit, lane, lane.GetAllActiveIcons().First().RepairType))
+					Run(pit, 0.5f, until);
+			}
+			return until();
 		}
 
 		/// <summary>Waits for an icon of the kind in the tray and taps it, then the lane.</summary>

@@ -126,10 +126,13 @@ namespace Host
 			scene.Root.SetActive(true);
 			EngineLoop.Frame();
 			scene.Race.SetTrackData(scene.Track);
+			Console.WriteLine("pause pressed before the start, then the race starts");
+			scene.Race.Pause(true);
 			scene.Race.StartGame();
 			Console.WriteLine("the car drives for 3 s");
 			DriveOn(3f, 0.06f);
 			Console.WriteLine("  " + Positions(scene.Race));
+			var opponentsMoved = scene.Race.Racers.Where(r => !(r is Cars.Racing.Racer.PlayerRacer)).All(r => r.TrackPosition > 0f);
 			Console.WriteLine("paused for 2 s");
 			scene.Race.Pause(true);
 			EngineLoop.RunFor(2f);
@@ -143,7 +146,7 @@ namespace Host
 			for (var i = 0; i < 60 && scene.Race.IsRacing; i++)
 				DriveOn(1f, 0.06f);
 			Console.WriteLine("  " + Positions(scene.Race));
-			return scene.Race.WinningRacer != null && scene.Steps.Last() == "ReportOnGameFinished" ? 0 : 1;
+			return opponentsMoved && scene.Race.WinningRacer != null && scene.Steps.Last() == "ReportOnGameFinished" ? 0 : 1;
 		}
 
 		public static int RaceDisplay(string[] args)

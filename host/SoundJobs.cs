@@ -31,7 +31,7 @@ namespace Host
 			File.WriteAllBytes(Path.Combine(banks, "English_Soundbank.bnk"), new byte[256]);
 			var localization = Path.Combine(Application.persistentDataPath, "LMQ_App");
 			Directory.CreateDirectory(localization);
-			File.WriteAllText(Path.Combine(localization, "AkEventLocalizationData.txt"), "<1001>\n14,3001\n10,2001\n");
+			File.WriteAllText(Path.Combine(localization, "AkEventLocalizationData.txt"), "<1000>\n14,3000\n<1001>\n14,3001\n10,2001\n");
 			var posted = AkSoundEngine.Posted.Count;
 			var go = Inactive("Sounds");
 			Add<LoadAudioBankBehaviour>(go, "_languageAudioBankName", Items(typeof(LoadAudioBankBehaviour), "LanguageAudioBankName",

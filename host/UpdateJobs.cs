@@ -163,7 +163,8 @@ namespace Host
 			EngineLoop.RunUntil(() => downloaded, 30f);
 			Console.WriteLine("update required: " + strategy.IsUpdateRequired());
 			var second = Run(strategy, 20f);
-			return first && second && scene.Data.AnimationVersion == 77 ? 0 : 1;
+			Console.WriteLine("the car's pending updates now: " + CoreStub.Get("pendingupdates"));
+			return first && second && scene.Data.AnimationVersion == 77 && CoreStub.Get("pendingupdates") == "none" ? 0 : 1;
 		}
 	
 		public static int Updates(string[] args)

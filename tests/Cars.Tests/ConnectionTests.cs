@@ -99,6 +99,20 @@ namespace Cars.Tests
 		}
 
 		[Fact]
+		public void TheBatteryIsAskedForWhileTheCarIsLinkedAfterItsHandshake()
+		{
+			var car = ConnectionJobs.BuildApp();
+			CoreStub.Set("handshake", "handshook");
+			Assert.True(ConnectionJobs.Connect(car));
+			EngineLoop.Frames(2);
+			Assert.Equal(ToyState.Handshook, car.State);
+			var battery = Add<Cars.Sensors.ToyBatteryPercentageBehaviour>(Inactive("Battery"), "_pollSeconds", 5f);
+			battery.gameObject.SetActive(true);
+			EngineLoop.Frames(3);
+			Assert.Equal(87f, battery.BatteryPercentage);
+		}
+
+		[Fact]
 		public void TouchIsOffWhileTheCarDrives()
 		{
 			Assert.Equal(0, ConnectionJobs.CapTouch(new string[0]));

@@ -37,7 +37,7 @@ namespace Cars.Tests
 		}
 
 		[Fact]
-		public void AnimationUpdateJobCompletesAlsoWhenTheAnimationsAreCurrent()
+		public void AnimationUpdateJobCompletesWhenCurrentAndWritesWhenTheCarAsksAgain()
 		{
 			Assert.Equal(0, UpdateJobs.AnimationUpdate(new string[0]));
 		}

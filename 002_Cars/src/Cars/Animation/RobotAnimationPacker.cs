@@ -340,10 +340,9 @@ namespace Cars.Animation
                     File.WriteAllBytes (toWrite, _animationList.DataList [i].Data);
                 }
 
-                // Each check overwrites the previous result, so the value returned reflects only
-                // the last file checked, which is entry 0.
+                // Every file's check counts: one mismatch fails the whole unpack.
                 if (verifyUnpack) {
-                    verification = IOUtils.CheckFileMD5 (toWrite, byteMD5);
+                    verification &= IOUtils.CheckFileMD5 (toWrite, byteMD5);
                 }
 
                 if (cleanup) {

@@ -57,12 +57,12 @@ namespace Cars.Audio
 
         /// <summary>
         /// Reads "language,id" lines until a match; a line with fewer than two parts returns 0 and
-        /// ends the search.
+        /// ends the search, and so does the next block's header, which is left for the caller.
         /// </summary>
         private uint GetNextLanguageEventId(TextReader tr, SystemLanguage language)
         {
             string line;
-            while ((line = tr.ReadLine()) != null)
+            while (tr.Peek() != '<' && (line = tr.ReadLine()) != null)
             {
                 string[] parts = line.Split(',');
                 if (parts.Length < 2)

@@ -197,6 +197,7 @@ namespace Cars.PitStopPanic
                 else
                 {
                     SetGameStrategy(_levelIndex);
+                    _repairIconSpawner.SetSpawnerSettings(_strategies[_levelIndex]);
                     SpawnCar();
                 }
             }

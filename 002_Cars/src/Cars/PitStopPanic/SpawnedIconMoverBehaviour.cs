@@ -175,8 +175,10 @@ namespace Cars.PitStopPanic
                         else if (_icons[i].Selected)
                         {
                             _icons[i].Multiplier += _icons[priorIndx].Multiplier;
-                            _iconSpawner.DestroyIcon(_icons[priorIndx]);
+                            // Raised first: destroying the neighbour takes it out of _icons and
+                            // moves this icon down one place.
                             ComboCreated.Raise(this, new ComboCreatedEventArgs(_icons[i].RepairType, _icons[i].Multiplier));
+                            _iconSpawner.DestroyIcon(_icons[priorIndx]);
                         }
                     }
                 }

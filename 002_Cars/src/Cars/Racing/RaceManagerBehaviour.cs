@@ -318,6 +318,8 @@ namespace Cars.Racing
 				_playerLastPosition = 0;
 
 				_racing = true;
+				// A pause pressed before the start is dropped: the race starts running.
+				_isPaused = false;
 				_player.Resume();
 
 				RegisterEventHandlers();

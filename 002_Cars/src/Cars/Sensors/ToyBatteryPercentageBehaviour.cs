@@ -31,7 +31,7 @@ namespace Cars.Sensors
 		{
 			while (true)
 			{
-				if (_toyAdapter.State == ToyState.Connected)
+				if (_toyAdapter.State == ToyState.Connected || _toyAdapter.State == ToyState.Handshook || _toyAdapter.State == ToyState.ProtocolRevalidated)
 				{
 					_toyAdapter.RequestBatteryPercentage();
 				}

@@ -28,13 +28,16 @@ namespace Cars.Sensors.DataProviders
 			}
 			var previous = _yaw ?? attitude.Yaw;
 			var elapsed = Time.time - _time;
+			// The change is wrapped into -180..180, so a turn through north stays a small change.
+			var change = attitude.Yaw - previous;
+			change = change > 180f ? change - 360f : change < -180f ? change + 360f : change;
 			_yaw = attitude.Yaw;
 			_time = Time.time;
 			YawUpdated.Raise(this, new YawDataEventArgs
 			{
 				CurrentYaw = attitude.Yaw,
 				PrevYaw = previous,
-				AngularVelocity = elapsed > 0f ? (attitude.Yaw - previous) / elapsed : 0f
+				AngularVelocity = elapsed > 0f ? change / elapsed : 0f
 			});
 		}
 	}

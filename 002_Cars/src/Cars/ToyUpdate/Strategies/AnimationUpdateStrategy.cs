@@ -104,7 +104,8 @@ namespace Cars.ToyUpdate.Strategies
                     toyPluggedIn = true;
                 }
 
-                if (IsToyAnimationsValid())
+                // A set update flag forces the write, as in IsUpdateRequired.
+                if (!_toyData.AnimationUpdateFlagSet && IsToyAnimationsValid())
                 {
                     break;
                 }
