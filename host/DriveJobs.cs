@@ -97,7 +97,30 @@ namespace Host
 			drag.OnPointerUp(touch);
 			EngineLoop.Frame();
 			var sent = SdkJobs.Settle(mark).Where(t => t.StartsWith("c:absyawsteer")).Distinct().ToList();
-			return sent.Count > 2 && sent.Last().Contains("speed=0;") ? 0 : 1;
+			Console.WriteLine("the say-something button tapped twice, then again once the car's animation is over");
+			AnimationJobs.WriteManifest();
+			var say = Inactive("SaySomething");
+			Func<int, string, Cars.DriveScene.UI.WeightedAnimation> weighted = (weight, key) =>
+			{
+				var item = new Cars.DriveScene.UI.WeightedAnimation();
+				Set(item, "_weight", weight);
+				Set(item, "_animationKey", key);
+				return item;
+			};
+			var saySomething = Add<Cars.DriveScene.UI.SaySomethingBehaviour>(say, "_manifestProvider", AnimationJobs.Provider(Inactive("Manifest", say), "Happy"), "_category", "Happy",
+				"_weightedAnimations", new List<Cars.DriveScene.UI.WeightedAnimation> { weighted(3, "Giggle"), weighted(1, "Cheer") }, "_toyAdapter", car);
+			var sayButton = Add<Button>(say);
+			sayButton.onClick.AddListener(saySomething.PlayAnimation);
+			say.SetActive(true);
+			EngineLoop.Frame();
+			mark = CoreStub.Count;
+			sayButton.onClick.Invoke();
+			sayButton.onClick.Invoke();
+			var once = SdkJobs.Settle(mark).Count(t => t.StartsWith("c:execanimationprofile"));
+			sayButton.onClick.Invoke();
+			var said = SdkJobs.Settle(mark).Where(t => t.StartsWith("c:execanimationprofile")).ToList();
+			ConnectionJobs.Print(string.Format("after two taps {0} animation; then {1}", once, string.Join(", ", said)));
+			return sent.Count > 2 && sent.Last().Contains("speed=0;") && once == 1 && said.Count == 2 ? 0 : 1;
 		}
 
 		public static int SliderDrive(string[] args)
@@ -203,6 +226,9 @@ namespace Host
 			report.Reported += (s, e) => reports++;
 			var trigger = Add<Cars.GameEvent.TriggerGameEventOnReported>(go, "_monitors", new AbstractMonitorBehaviour[] { report });
 			var stats = Add<Scripts.Analytics.SytavanStats.ManeuverStatsMonitorBehaviour>(go, "manueverEvent", trigger);
+			var anyManeuver = Add<Cars.GameEvent.ManeuverDetectedEventBehaviour>(go, "_maneuverDetectors", new Cars.GameEvent.AbstractGameEventBehaviour[] { trigger });
+			var gameEvents = 0;
+			anyManeuver.Reported += (s, e) => gameEvents++;
 			var statistics = 0;
 			stats.OnStatReceived += (s, e) => statistics++;
 			go.SetActive(true);
@@ -227,8 +253,8 @@ namespace Host
 			var before = found.Count;
 			Stream(5f, t => Reading(-5f, 40f, 0.3f, (100f + t * 60f) % 360f));
 			var gentle = found.Skip(before).ToList();
-			Console.WriteLine("{0} maneuvers, {1} reports, {2} drive statistics", found.Count, reports, statistics);
-			return found.Distinct().Count() == detectors.Length && reports == found.Count && gentle.Contains("LeftTurn") && !gentle.Contains("SharpTurn") ? 0 : 1;
+			Console.WriteLine("{0} maneuvers, {1} reports, {2} drive statistics, {3} maneuver game events", found.Count, reports, statistics, gameEvents);
+			return found.Distinct().Count() == detectors.Length && reports == found.Count && gameEvents == found.Count && gentle.Contains("LeftTurn") && !gentle.Contains("SharpTurn") ? 0 : 1;
 		}
 
 		public static int DriveSwitch(string[] args)

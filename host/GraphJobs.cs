@@ -397,7 +397,8 @@ namespace Host
 
 		public static int Tutorial(string[] args)
 		{
-			EngineLoop.Reset();
+			Cars.ToyAdapter.LMQToyAdapterContainerBehaviour car;
+			var driving = DriveJobs.DriveScene(out car);
 			DataJobs.LoadSheet();
 			var go = Inactive("DriveTutorial");
 			var next = Add<SendReportBehaviour>(go);
@@ -439,7 +440,35 @@ namespace Host
 			next.SendReport();
 			next.SendReport();
 			Report("seen saved", PlayerPrefsAdapter.GetBool(ValneRen.Tutorial.Drive));
-			return PlayerPrefsAdapter.GetBool(ValneRen.Tutorial.Drive) && !animator.GetBool("on") ? 0 : 1;
+			Console.WriteLine("the drive lesson: the joystick dragged for 2 s, then boost held twice for 1.1 s");
+			DriveJobs.MainCamera();
+			var pad = DriveJobs.Widget("TouchPad", 500f, 300f, 200f);
+			var drag = Add<Drive.DragTouchBehaviour>(pad, "_cameraContainer", Add<MainCameraContainerBehaviour>(pad));
+			var boost = Add<Cars.Driving.BoostSpeedScaleOnHoldBehaviour>(pad, "_drivingController", driving, "_boostSpeedScale", 1.2f);
+			var lessons = new List<string>();
+			Add<DetectUseJoystickForDurationBehaviour>(pad, "_dragTouch", drag, "_dragDuration", 2f).Reported += (s, e) => lessons.Add("joystick");
+			Add<DetectBoostingForDurationBehaviour>(pad, "_boostOnHold", boost, "_duration", 2f).Reported += (s, e) => lessons.Add("boost");
+			pad.SetActive(true);
+			EngineLoop.Frame();
+			var touch = DriveJobs.Touch(500f, 300f);
+			drag.OnPointerDown(touch);
+			for (var i = 1; i <= 21; i++)
+			{
+				touch.position = new Vector2(500f + i * 4f, 300f + i * 4f);
+				drag.OnDrag(touch);
+				EngineLoop.RunFor(0.1f);
+			}
+			drag.OnPointerUp(touch);
+			Report("  lessons done", string.Join(", ", lessons.Distinct()));
+			for (var i = 0; i < 2; i++)
+			{
+				boost.OnPointerDown(touch);
+				EngineLoop.RunFor(1.1f);
+				boost.OnPointerUp(touch);
+				EngineLoop.RunFor(0.5f);
+				Report("  lessons done after a boost", string.Join(", ", lessons.Distinct()));
+			}
+			return PlayerPrefsAdapter.GetBool(ValneRen.Tutorial.Drive) && !animator.GetBool("on") && string.Join(",", lessons.Distinct()) == "joystick,boost" ? 0 : 1;
 		}
 	}
 }
