@@ -217,6 +217,19 @@ namespace Host
 				new List<CarRepairCountAchievementMonitor> { new CarRepairCountAchievementMonitor { AchievementKey = "PitRepairs", RepairRequirement = 1 } });
 			Add<PitStopPanicCarRepairTimeAchievementBehaviour>(achievements, "_gameManager", pit.Game, "_carLanes", new[] { lane }, "_timeRequirements",
 				new List<CarRepairTimeRequirement> { new CarRepairTimeRequirement { AchievementKey = "PitFast", TargetTime = 60f } });
+			var comboKeys = Enum.GetValues(typeof(RepairType)).Cast<RepairType>().Skip(1).SelectMany(kind => new[] { 1, 2 }.Select(size =>
+			{
+				var parameters = new PitStopComboAchievementParameters();
+				Set(parameters, "_achievementKey", "Combo" + kind + size);
+				Set(parameters, "_repairType", kind);
+				Set(parameters, "_comboSize", size);
+				PlayerPrefsAdapter.SetFloat(parameters.AchievementKey, 0f);
+				return parameters;
+			})).ToList();
+			var applied = new HashSet<string>();
+			var comboEarned = new HashSet<string>();
+			pit.Match.ComboApplied += (s, e) => applied.Add("Combo" + e.RepairType + e.ComboCount);
+			Add<PitStopPanicComboAchievementBehaviour>(achievements, "_repairIconMatchBehaviour", pit.Match, "_comboParameters", comboKeys).AchievementEarned += (s, e) => comboEarned.Add(e.String);
 			achievements.SetActive(true);
 			pit.Easy.onClick.Invoke();
 			pit.Countdown.SendReport();
@@ -225,6 +238,8 @@ namespace Host
 				PitStopJobs.Repair(pit, lane, kind);
 			PitStopJobs.Run(pit, 3f);
 			ConnectionJobs.Print(string.Format("PitRepairs {0:P0}, PitFast {1:P0}", PlayerPrefsAdapter.GetFloat("PitRepairs"), PlayerPrefsAdapter.GetFloat("PitFast")));
+			ConnectionJobs.Print(string.Format("parts applied: {0}; combo achievements earned: {1}", string.Join(", ", applied), string.Join(", ", comboEarned)));
+			var combosRight = comboEarned.Count > 0 && comboEarned.SetEquals(applied.Where(c => comboKeys.Any(k => k.AchievementKey == c)));
 			Console.WriteLine("race to the end, then the result screen");
 			var race = RaceJobs.BuildRace();
 			race.Root.SetActive(true);
@@ -249,7 +264,7 @@ namespace Host
 			Console.WriteLine("earned: " + Progress());
 			var earned = Keys.Where(k => PlayerPrefsAdapter.GetFloat(k) >= 1f).ToList();
 			return earned.Contains("DriveTime") && earned.Contains("StudioPlays") && earned.Contains("StudioRepeat") && earned.Contains("BumpDuringScript")
-				&& earned.Contains("PitRepairs") && earned.Contains("PitFast") && earned.Contains("Honks") && Math.Abs(PlayerPrefsAdapter.GetFloat("RaceCount") - 0.5f) < 0.01f ? 0 : 1;
+				&& earned.Contains("PitRepairs") && earned.Contains("PitFast") && earned.Contains("Honks") && combosRight && Math.Abs(PlayerPrefsAdapter.GetFloat("RaceCount") - 0.5f) < 0.01f ? 0 : 1;
 		}
 	}
 }

@@ -12,6 +12,7 @@ using Cars.Utils;
 using ConditionsV2;
 using ModulePresentationV2;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using ValneRen;
 using static Host.SceneBuilder;
@@ -97,7 +98,42 @@ namespace Host
 			UnityEngine.Object.FindObjectOfType<ModuleBehaviour>().Dismiss((int)ConditionResolution.ClickedOption2);
 			EngineLoop.Frame();
 			Console.WriteLine("views left: " + Views().Length);
-			return presentation.IsShowing || Views().Length > 0 ? 1 : 0;
+			var left = Views().Length;
+			Console.WriteLine("a tip: shown when its button reports, closed with the back button");
+			var tipButton = Add<SendReportBehaviour>(Inactive("TipButton"));
+			var tipRoot = Inactive("TipPresenter");
+			var tip = Presentation(tipRoot, "TipPopup", new AbstractPassiveConditionBehaviour[0], Add<MonitorReportedConditionBehaviour>(tipRoot, "_monitor", tipButton),
+				Add<OnAndroidBackButtonPressedConditionBehaviour>(tipRoot, "_resolution", ConditionResolution.BackClicked));
+			tipButton.gameObject.SetActive(true);
+			tipRoot.SetActive(true);
+			EngineLoop.Frame();
+			tipButton.SendReport();
+			var tipShown = tip.IsShowing;
+			PressBack();
+			Console.WriteLine("the help scene: its button loads it, its Close button dismisses it");
+			var managerObject = Inactive("SceneManager");
+			Add<Cars.SceneManagement.SceneManagerBehaviour>(managerObject);
+			managerObject.SetActive(true);
+			SceneManager.RegisterBuilder("HelpScene", () =>
+			{
+				var helpRoot = Inactive("Help");
+				var module = Add<Cars.ModulePresentations.SceneModules.SceneModuleBehaviour>(helpRoot);
+				Add<Button>(Inactive("Close", helpRoot)).onClick.AddListener(() => module.Dismiss((int)ConditionResolution.Clicked));
+				helpRoot.SetActive(true);
+			});
+			var helpFactory = Add<Cars.ModulePresentations.SceneModules.SceneModuleFactoryBehaviour>(Inactive("HelpFactory"), "_sceneName", "HelpScene");
+			var helpCode = -1;
+			helpFactory.SceneModuleDismissed += (s, e) => Console.WriteLine("  help dismissed with {0}", (ConditionResolution)(helpCode = e.Int));
+			helpFactory.SceneModuleUnloaded += (s, e) => Console.WriteLine("  help scene unloaded");
+			var helpButton = Add<Button>(helpFactory.gameObject);
+			helpButton.onClick.AddListener(helpFactory.Load);
+			helpFactory.gameObject.SetActive(true);
+			helpButton.onClick.Invoke();
+			EngineLoop.Frames(3);
+			Console.WriteLine("  scenes: " + string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)));
+			GameObject.Find("Close").GetComponent<Button>().onClick.Invoke();
+			EngineLoop.Frames(3);
+			return presentation.IsShowing || left > 0 || !tipShown || tip.IsShowing || helpCode != (int)ConditionResolution.Clicked ? 1 : 0;
 		}
 
 		public static int Conditions(string[] args)

@@ -237,6 +237,10 @@ namespace Host
 				EngineLoop.RunUntil(() => !wait.isRunning, 2f);
 				Report("wait " + type, string.Format("{0} after {1:F2} s", wait.status, Time.time - start));
 			}
+			var chime = Add<AkAmbient>(Inactive("Chime"), "eventID", 1201);
+			var posted = AkSoundEngine.Posted.Count;
+			Report("post the chime's sound event", graph.Run(NewTask<PostWwiseEventActionTask>("_event", chime)));
+			var chimed = AkSoundEngine.Posted.Skip(posted).Contains("1201 on Chime");
 			var dice = NewTask<RandomNumberConditionTask>("MaxNumber", 6, "ConditionPassNumber", 6);
 			Report("sixes in 60 rolls", Enumerable.Range(0, 60).Count(i => graph.Check(dice)));
 			var listener = new HttpListener();
@@ -250,7 +254,7 @@ namespace Host
 				var online = NewTask<NetworkConnectionConditionTask>("_networkAvailable", true, "_pingsPerSecond", 0);
 				var answered = EngineLoop.RunUntil(() => graph.Check(online), 5f);
 				Report("network reached (through this machine)", answered);
-				return answered ? 0 : 1;
+				return answered && chimed ? 0 : 1;
 			}
 			finally
 			{
@@ -392,7 +396,41 @@ namespace Host
 			Report("shown", shown());
 			module.GetComponent<SendReportBehaviour>().SendReport();
 			EngineLoop.Frames(3);
-			return searches == 2 && UnityEngine.Object.FindObjectOfType<ToyNotificationSceneModuleBehaviour>() == null;
+			var closed = UnityEngine.Object.FindObjectOfType<ToyNotificationSceneModuleBehaviour>() == null;
+			Console.WriteLine("the overlays the drive screen loads, each when its condition comes: Bluetooth off, the car lost, its battery low");
+			connectionEvent.OnBluetoothDisabled.AddListener(factory.LoadBluetoothDisabledNotification);
+			connectionEvent.OnToyDisconnected.AddListener(factory.LoadDisconnectedNotification);
+			var overlays = new List<string>();
+			Action overlay = () =>
+			{
+				EngineLoop.Frames(3);
+				module = UnityEngine.Object.FindObjectOfType<ToyNotificationSceneModuleBehaviour>();
+				animator = module == null ? null : module.GetComponent<Animator>();
+				overlays.Add(module == null ? "none" : shown());
+				Report("shown", overlays.Last());
+				if (module != null)
+					module.GetComponent<SendReportBehaviour>().SendReport();
+				EngineLoop.Frames(3);
+			};
+			CoreStub.Set("bluetooth", "off");
+			connectionEvent.RequestBluetoothState();
+			overlay();
+			CoreStub.Set("bluetooth", "on");
+			connectionEvent.RequestBluetoothState();
+			CoreStub.Push("drop", "away");
+			EngineLoop.RunFor(3f);
+			overlay();
+			CoreStub.Push("advertise");
+			EngineLoop.RunUntil(() => car.State == Sytavan.ToyState.Connected, 2f);
+			var graph = NewGraph(car);
+			var batteryChanged = NewTask<Cars.SMConditions.AsyncMessageConditionTask>("TriggerMessageType", Sytavan.AsyncMessage.AsyncMessageType.BatteryStateChanged, "ToyAdapter", car);
+			graph.Check(batteryChanged);
+			CoreStub.Push("text", "a:battstatechange(state=crit;)");
+			EngineLoop.Frames(2);
+			if (graph.Check(batteryChanged))
+				factory.LoadCriticalBatteryNotification();
+			overlay();
+			return searches == 2 && closed && string.Join("; ", overlays.Select(o => o.Split(',')[1].Trim())) == "bluetooth; disconnected; battery";
 		}
 
 		public static int Tutorial(string[] args)

@@ -36,6 +36,7 @@ namespace Host
 			public Animator MenuAnimator;
 			public Button Easy, Medium, Hard, NewGame;
 			public SendReportBehaviour Countdown, Paused, UnPaused;
+			public SendReportOnGameCompletedBehaviour Completed;
 			public CarLanesManagerBehaviour Lanes;
 			public RepairIconSpawnerTrayManagerBehaviour Tray;
 			public RepairIconMatchBehaviour Match;
@@ -87,13 +88,20 @@ namespace Host
 					"_buttonMonitor", Add<SendReportBehaviour>(laneObject), "_carTimer", Add<CarTimerBehaviour>(laneObject, "_carTimer", Add<Slider>(laneObject)),
 					"_animationEndedMonitor", Add<AnimationStateMachineAbstractMonitorBehaviour>(laneObject, "_animator", animator));
 				Set(lane, "_iconPopulator", Add<CarLaneRepairIconPopulatorBehaviour>(laneObject, "_carLane", lane));
+				var dialogs = new[] { Inactive("SuccessDialog", laneObject), Inactive("FailureDialog", laneObject) };
+				foreach (var dialog in dialogs)
+					dialog.SetActive(false);
+				Add<RepairsSummaryBehaviour>(laneObject, "_lane", lane, "_successDialog", dialogs[0], "_failureDialog", dialogs[1]);
 				lanes.Add(lane);
 			}
 			pit.Lanes = Add<CarLanesManagerBehaviour>(root, "_carLanes", lanes, "_iconProvider", provider);
 			pit.Match = Add<RepairIconMatchBehaviour>(root, "_repairIconSpawnerTray", pit.Tray, "_laneManager", pit.Lanes);
 			pit.Countdown = Add<SendReportBehaviour>(root);
-			pit.Game = Add<PitStopPanicGameManagerBehaviour>(root, "_countdownCompleteReporter", pit.Countdown, "_strategies", Enumerable.Range(0, 20).Select(Level).ToList(),
+			var levels = Enumerable.Range(0, 20).Select(Level).ToList();
+			Add<PitStopPanicGameStrategyBehaviour>(root, "_pitStopPanicGameStrategies", levels);
+			pit.Game = Add<PitStopPanicGameManagerBehaviour>(root, "_countdownCompleteReporter", pit.Countdown, "_strategies", levels,
 				"_laneManager", pit.Lanes, "_repairIconSpawner", pit.Tray, "_gameOverLaneFailCount", 2);
+			pit.Completed = Add<SendReportOnGameCompletedBehaviour>(root, "_animationCompleted", Add<Cars.Game.ReportOnGameFinished>(root, "_game", pit.Game));
 			Add<SpawnedIconMoverBehaviour>(trayObject, "_iconSpawner", pit.Tray, "_animationMovementCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f), "_gameManager", pit.Game);
 			var scoreObject = Inactive("Score", root);
 			pit.Score = Add<PitStopPanicScoreSystemBehaviour>(scoreObject, "_carLanes", pit.Lanes, "_gameManager", pit.Game, "_iconMatcher", pit.Match,
@@ -147,11 +155,14 @@ namespace Host
 			var pit = Build();
 			pit.Game.GameStarted += (s, e) => Console.WriteLine("the game starts");
 			pit.Game.GameFinished += (s, e) => Console.WriteLine("game over at {0:F1} s", Time.time);
+			var completed = 0;
+			pit.Completed.Reported += (s, e) => { completed++; Console.WriteLine("  the game's end reported at {0:F1} s", Time.time); };
 			foreach (var lane in pit.Lanes.CarLanes)
 			{
 				var name = lane.name;
+				var failure = lane.transform.Find("FailureDialog").gameObject;
 				lane.LaneInitialized += (s, e) => Console.WriteLine("  a car arrives in {0} at {1:F1} s", name, Time.time);
-				lane.RepairsFailed += (s, e) => Console.WriteLine("  the car in {0} runs out of time at {1:F1} s", name, Time.time);
+				lane.RepairsFailed += (s, e) => Console.WriteLine("  the car in {0} runs out of time at {1:F1} s; its failure dialog shows: {2}", name, Time.time, failure.activeSelf);
 			}
 			Console.WriteLine("Easy, then the countdown");
 			pit.Easy.onClick.Invoke();
@@ -187,7 +198,20 @@ namespace Host
 			var stop = Time.time + 10f;
 			RepairUntil(pit, () => Time.time > stop, 20f);
 			Console.WriteLine("  4 cars repaired: on the next level the tray spawns every {0:F2} s and offers {1}", interval, string.Join(", ", kinds.OrderBy(k => k)));
-			return paused && frozen && over && cleared && Mathf.Approximately(interval, Level(10).TimeBetweenRepairIconSpawning) ? 0 : 1;
+			Console.WriteLine("a new game on Hard, the last level: the player repairs every car");
+			pit.NewGame.onClick.Invoke();
+			repaired = 0;
+			var failed = 0;
+			foreach (var lane in pit.Lanes.CarLanes)
+				lane.AnimateCarOutCompleted_Fail += (s, e) => failed++;
+			over = false;
+			pit.Hard.onClick.Invoke();
+			pit.Countdown.SendReport();
+			RepairUntil(pit, () => over, 300f);
+			Run(pit, 2f);
+			var success = pit.Lanes.CarLanes.Count(l => l.transform.Find("SuccessDialog").gameObject.activeSelf);
+			Console.WriteLine("  {0} cars repaired, {1} lost; the menu shows: {2}; the game's end reported {3} times", repaired, failed, pit.MenuAnimator.GetBool("on"), completed);
+			return paused && frozen && over && cleared && Mathf.Approximately(interval, Level(10).TimeBetweenRepairIconSpawning) && repaired + failed == Level(19).TotalNumberOfCarsToSpawn ? 0 : 1;
 		}
 
 		public static int Tray(string[] args)
@@ -390,16 +414,20 @@ namespace Host
 			icon.OnPointerUp(null);
 		}
 
-		/// <summary>The player repairs each car that comes in, the most urgent first, need by need, until the
-		/// condition holds.</summary>
+		/// <summary>The player repairs the cars that come in, need by need with the tray's icons, the most urgent
+		/// car first, until the condition holds.</summary>
 		public static bool RepairUntil(PitScene pit, Func<bool> until, float seconds)
 		{
 			var end = Time.time + seconds;
 			while (!until() && Time.time < end)
 			{
-				var lane = pit.Lanes.CarLanes.Where(l => !l.Vacant && l.GetAllActiveIcons().Any()).OrderBy(l => l.GetComponent<CarTimerBehaviour>().TimerValue).FirstOrDefault();
-				if (lane == null || !Repair(pit, lane, lane.GetAllActiveIcons().First().RepairType))
-					Run(pit, 0.5f, until);
+				var need = pit.Lanes.CarLanes.Where(l => !l.Vacant).OrderBy(l => l.GetComponent<CarTimerBehaviour>().TimerValue)
+					.SelectMany(l => l.GetAllActiveIcons().Select(i => new { Lane = l, i.RepairType }))
+					.FirstOrDefault(n => pit.Tray.SpawnedRepairIcons.Any(i => i.RepairType == n.RepairType && !i.IsApplied));
+				if (need == null)
+					Run(pit, 0.1f, until);
+				else
+					Repair(pit, need.Lane, need.RepairType);
 			}
 			return until();
 		}
