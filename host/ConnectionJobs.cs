@@ -71,6 +71,8 @@ namespace Host
 			toyBox.Connecting += (s, e) => events.Add("Connecting " + e.String);
 			toyBox.ToyReady += (s, e) => events.Add("ToyReady " + e.Toy.Name);
 			toyBox.ToyPutAway += (s, e) => events.Add("ToyPutAway " + e.Toy.Name + (e.Accidental ? " (accidental)" : " (on purpose)"));
+			toyBox.ToyFailedToConnect += (s, e) => Print("ToyFailedToConnect " + e.Toy.Name);
+			toyBox.ToyCorrupt += (s, e) => Print("ToyCorrupt " + e.Toy.Name);
 			toyBox.ToyReady += (s, e) => Print(events.Last());
 			toyBox.Connecting += (s, e) => Print(events.Last());
 			toyBox.ToyPutAway += (s, e) => Print(events.Last());

@@ -79,15 +79,24 @@ namespace Host
 
 		public static int Persist(string[] args)
 		{
-			var manager = PersistenceScene();
+			int number = 0;
+			if (args.Length == 1 || args.Length >= 2 && !int.TryParse(args[0], out number))
+			{
+				Console.Error.WriteLine("usage: persist [number name]");
+				return 2;
+			}
+			PersistenceScene();
+			var manager = Add<DataPersistenceManagerContainer>(Inactive("SavedObjects"));
+			manager.gameObject.SetActive(true);
+			EngineLoop.Frame();
 			Console.WriteLine("saved objects read at start: " + manager.EntryCount);
 			if (args.Length >= 2)
 			{
-				var saved = manager.FindMatchingInstance(new TestData { Num = int.Parse(args[0]), Name = args[1] });
+				var saved = manager.FindMatchingInstance(new TestData { Num = number, Name = args[1] });
 				Console.WriteLine("saved before: " + (saved != null ? saved.Num + " " + saved.Name : "no"));
 				var data = new TestData { Num = 0, Name = args[1] };
 				manager.AddPersistenceEntry(data);
-				data.Num = int.Parse(args[0]);
+				data.Num = number;
 				Console.WriteLine("changed since added: " + manager.InstanceWillBeUpdated(data));
 				manager.WriteIfChanged();
 				Console.WriteLine("written to " + Path.Combine(Application.persistentDataPath, "persistence.bytes"));

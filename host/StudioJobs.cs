@@ -50,7 +50,7 @@ namespace Host
 		{
 			DataJobs.LoadSheet(SdkServiceJobs.WriteFile("StudioSheet.txt", "Key,Type,Desc,English [en]\n" +
 				"Giggle,Text,,Supercalifragilisticexpialidocious giggle\nCheer,Text,,Cheer\nSigh,Text,,A long sigh: the longest sigh anyone ever heard\nYawn,Text,,Yawn\n" +
-				"Studio/Happy,Text,,Happy\nStudio/Sad,Text,,Sad\n"));
+				"Studio/Happy,Text,,Happy\nStudio/Sad,Text,,Sad\nStudio/Save,Text,,Save your script\nStudio/Load,Text,,Load a script\nStudio/Choose,Text,,Choose a slot\n"));
 		}
 
 		/// <summary>The tiles' list and the prefab a tile is made from, as the studio scene holds them.</summary>
@@ -277,6 +277,8 @@ namespace Host
 			var spinner = Add<Animator>(Inactive("Spinner", root));
 			Add<StopPlayingScriptBehaviour>(root, "_blackboard", blackboard, "_blackboardStopBoolName", "Stop", "_blackboardPlayBoolName", "Play", "_animator", spinner,
 				"_animatorSpinnerBoolName", "spinning", "_bundlePlayer", player, "_stopButton", stop);
+			var playingReports = 0;
+			Add<PlayingAnimationSequenceReporterBehaviour>(root, "_bundleIDSequencePlayer", player).Reported += (s, e) => playingReports++;
 			root.SetActive(true);
 			EngineLoop.Frames(2);
 			var lines = new List<string>();
@@ -296,8 +298,8 @@ namespace Host
 			blackboard.SetValue("Finished", false);
 			player.PlayingAnimations += (s, e) => { if (!blackboard.GetValue<bool>("Stop")) stop.SendReport(); };
 			RunScript(player, blackboard);
-			Console.WriteLine("spinner after the stop: {0}; finished: {1}", spinner.GetBool("spinning"), blackboard.GetValue<bool>("Finished"));
-			return sent == 3 && lines.Take(3).SequenceEqual(new[] { "1", "2", "3" }) && lines.Count == 4 && blackboard.GetValue<bool>("Stop") && !spinner.GetBool("spinning") ? 0 : 1;
+			Console.WriteLine("spinner after the stop: {0}; finished: {1}; lines reported playing: {2}", spinner.GetBool("spinning"), blackboard.GetValue<bool>("Finished"), playingReports);
+			return sent == 3 && lines.Take(3).SequenceEqual(new[] { "1", "2", "3" }) && lines.Count == 4 && playingReports == 4 && blackboard.GetValue<bool>("Stop") && !spinner.GetBool("spinning") ? 0 : 1;
 		}
 	
 		/// <summary>The save and load panel: three slots, the save and load buttons and the overwrite question.</summary>
@@ -306,6 +308,7 @@ namespace Host
 			public SendReportBehaviour Save, Load, Continue, Cancel, Saved;
 			public List<SendReportBehaviour> Slots;
 			public GameObject OverwritePanel;
+			public Text Title, Subtitle;
 			public DraggableObjectContainerReorderableListBehaviour Script;
 			public Studio Studio;
 		}
@@ -341,6 +344,8 @@ namespace Host
 				"_bundleIDSequencePlayer", player, "_saveButton", panel.Save, "_loadButton", panel.Load, "_scriptButtons", panel.Slots.Cast<ModulePresentationV2.AbstractMonitorBehaviour>().ToList(),
 				"_contentPopulator", studio.Populator, "_scriptContainer", script, "_scriptScrollRect", root.GetComponent<ScrollRect>(), "_overwriteSavePanel", panel.OverwritePanel,
 				"_continueButton", panel.Continue, "_cancelButton", panel.Cancel, "_overwritePanelAnimator", Add<Animator>(panel.OverwritePanel), "_scriptSavedReporter", panel.Saved);
+			Add<SaveLoadPanelTextSetterBehaviour>(slots, "_titleText", panel.Title = Add<Text>(Inactive("Title", slots)), "_subtitleText", panel.Subtitle = Add<Text>(Inactive("Subtitle", slots)),
+				"_saveButton", panel.Save, "_loadButton", panel.Load, "_saveLocalizationKey", "Studio/Save", "_loadLocalizationKey", "Studio/Load", "_chooseScriptKey", "Studio/Choose");
 			panel.OverwritePanel.SetActive(false);
 			root.SetActive(true);
 			EngineLoop.Frames(2);
@@ -359,6 +364,8 @@ namespace Host
 			Fill(panel.Studio, "Cheer", "Super");
 			Console.WriteLine("save [{0}] in slot 1", Lines(panel.Script));
 			panel.Save.SendReport();
+			var saveTitle = panel.Title.text + " / " + panel.Subtitle.text;
+			Console.WriteLine("  the panel: " + saveTitle);
 			panel.Slots[0].SendReport();
 			Fill(panel.Studio, "Cheer");
 			Console.WriteLine("save [{0}] in slot 1 again", Lines(panel.Script));
@@ -370,10 +377,11 @@ namespace Host
 			Console.WriteLine("the app closes and starts again");
 			panel = BuildSlots();
 			panel.Load.SendReport();
+			Console.WriteLine("  the panel: {0} / {1}", panel.Title.text, panel.Subtitle.text);
 			Console.WriteLine("  slots to load: " + string.Join(", ", panel.Slots.Select(b => b.name + " " + b.GetComponent<Button>().interactable)));
 			panel.Slots[0].SendReport();
 			Console.WriteLine("  loaded from slot 1: [{0}]", Lines(panel.Script));
-			return asked && Lines(panel.Script) == "12, 12, 11" && !panel.Slots[1].GetComponent<Button>().interactable ? 0 : 1;
+			return asked && Lines(panel.Script) == "12, 12, 11" && !panel.Slots[1].GetComponent<Button>().interactable && saveTitle == "Save your script / Choose a slot" && panel.Title.text == "Load a script" ? 0 : 1;
 		}
 	
 		/// <summary>The drive screen's saved scripts: a toggle a slot, over the car.</summary>
