@@ -63,9 +63,7 @@ namespace Host
 			UnityEngine.Debug.Logged += Keep;
 			try
 			{
-				var managerObject = Inactive("SceneManager");
-				Add<SceneManagerBehaviour>(managerObject);
-				managerObject.SetActive(true);
+				GraphJobs.StartSceneManager();
 				GraphJobs.RegisterPopupScene();
 				var go = Inactive("Permissions");
 				var resume = Add<OnAppResumeBehaviour>(go);

@@ -111,9 +111,7 @@ namespace Host
 			var tipShown = tip.IsShowing;
 			PressBack();
 			Console.WriteLine("the help scene: its button loads it, its Close button dismisses it");
-			var managerObject = Inactive("SceneManager");
-			Add<Cars.SceneManagement.SceneManagerBehaviour>(managerObject);
-			managerObject.SetActive(true);
+			GraphJobs.StartSceneManager();
 			SceneManager.RegisterBuilder("HelpScene", () =>
 			{
 				var helpRoot = Inactive("Help");
@@ -130,7 +128,7 @@ namespace Host
 			helpFactory.gameObject.SetActive(true);
 			helpButton.onClick.Invoke();
 			EngineLoop.Frames(3);
-			Console.WriteLine("  scenes: " + string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)));
+			Console.WriteLine("  scenes: " + GraphJobs.SceneNames());
 			GameObject.Find("Close").GetComponent<Button>().onClick.Invoke();
 			EngineLoop.Frames(3);
 			return presentation.IsShowing || left > 0 || !tipShown || tip.IsShowing || helpCode != (int)ConditionResolution.Clicked ? 1 : 0;

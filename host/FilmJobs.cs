@@ -299,9 +299,7 @@ namespace Host
 			Signalphire.AndroidBuddy.Instance.Reset();
 			DataJobs.LoadSheet(SdkServiceJobs.WriteFile("MicrophoneSheet.txt", "Key,Type,Desc,English [en]\nperm_microphone,Text,,Microphone\n" +
 				"perm_microphone_why,Text,,Watching with your car needs the microphone\ngen_ok,Text,,OK\n"));
-			var managerObject = Inactive("SceneManager");
-			Add<Cars.SceneManagement.SceneManagerBehaviour>(managerObject);
-			managerObject.SetActive(true);
+			GraphJobs.StartSceneManager();
 			GraphJobs.RegisterPopupScene();
 			WriteFilm("Cars1");
 			FingerprintStub_Silence();

@@ -99,12 +99,12 @@ namespace Host
 			Report("set Menu active", graph.Run(NewTask<SetActiveSceneActionTask>("_activeScene", "Menu")));
 			Report("unload Garage", graph.Run(NewTask<UnloadSceneByNameActionTask>("_sceneName", "Garage")));
 			EngineLoop.Frames(2);
-			Report("scenes", string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)) + "; active " + SceneManager.GetActiveScene().name);
+			Report("scenes", SceneNames() + "; active " + SceneManager.GetActiveScene().name);
 			var kept = SceneManager.sceneCount == 1 && SceneManager.GetActiveScene().name == "Menu";
 			Report("load Garage in the background in its place", graph.Run(async = NewTask<LoadSceneActionTask>("_sceneToLoad", "Garage", "_loadSceneMode", LoadSceneMode.Additive, "_loadSceneAsync", true, "_unloadPrevScene", true)));
 			EngineLoop.RunUntil(() => !async.isRunning, 2f);
 			EngineLoop.Frames(2);
-			Report("  scenes", string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)));
+			Report("  scenes", SceneNames());
 			var go = Inactive("SceneManager");
 			DontDestroy(go);
 			var container = Add<SceneManagerContainerBehaviour>(go);
@@ -115,7 +115,7 @@ namespace Host
 			Report("transition to Drive", graph.Run(NewTask<TransitionToSceneActionTask>("_sceneManagerContainer", container, "_transitionScene", "Loading", "_sceneToLoad", "Drive")));
 			EngineLoop.Frames(3);
 			Report("set the drive state to racing", graph.Run(NewTask<SetDriveSceneStateActionTask>("_driveSceneStateChanger", driveData, "_driveSceneState", DriveState.Racing)));
-			Report("scenes", string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name)));
+			Report("scenes", SceneNames());
 			return kept && SceneManager.GetActiveScene().name == "Drive" && driveData.DriveSceneState == DriveState.Racing ? 0 : 1;
 		}
 
@@ -283,6 +283,20 @@ namespace Host
 			return graph.blackboard.GetValue<int>("Ended_ResolutionCode") == (int)ConditionsV2.ConditionResolution.ClickedOption2 ? 0 : 1;
 		}
 
+		/// <summary>The app's scene manager, as its first scene holds it.</summary>
+		public static void StartSceneManager()
+		{
+			var managerObject = Inactive("SceneManager");
+			Add<SceneManagerBehaviour>(managerObject);
+			managerObject.SetActive(true);
+		}
+
+		/// <summary>The loaded scenes' names.</summary>
+		public static string SceneNames()
+		{
+			return string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name));
+		}
+
 		/// <summary>The general popup's scene: header, message and three buttons; Continue turns it off
 		/// with code 0, Cancel and Close with code 1.</summary>
 		public static void RegisterPopupScene()
@@ -305,9 +319,7 @@ namespace Host
 		{
 			var car = ConnectionJobs.BuildApp();
 			DataJobs.LoadSheet();
-			var managerObject = Inactive("SceneManager");
-			Add<SceneManagerBehaviour>(managerObject);
-			managerObject.SetActive(true);
+			StartSceneManager();
 			RegisterPopupScene();
 			var go = Inactive("Flow");
 			var factory = Add<Cars.ModulePresentation.SceneModules.PopupGeneralSceneModuleFactoryBehaviour>(go, "_sceneName", "PopupGeneral", "HeaderLocKey", "Menu/Drive", "MessageLocKey", "Menu/Race",

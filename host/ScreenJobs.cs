@@ -68,9 +68,7 @@ namespace Host
 			File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "AudioImage.bin"), ContentJobs.PublishVoice("English", 1234));
 			Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "LMQ_App"));
 			File.WriteAllText(Path.Combine(Application.persistentDataPath, "LMQ_App", "LocalizationSheet.txt"), ContentJobs.Sheet);
-			var managerObject = Inactive("SceneManager");
-			Add<SceneManagerBehaviour>(managerObject);
-			managerObject.SetActive(true);
+			GraphJobs.StartSceneManager();
 			GraphJobs.RegisterPopupScene();
 			var util = Add<ToyAudioImageUtil>(scene.Root, "_assetManager", scene.Assets);
 			var strategies = new AbstractUpdateStrategy[] { UpdateJobs.Strategy<FirmwareUpdateStrategy>(scene), UpdateJobs.Strategy<AnimationUpdateStrategy>(scene),
@@ -485,9 +483,7 @@ namespace Host
 			ConnectionJobs.BuildApp();
 			AkSoundEngine.Posted.Clear();
 			Add<Cars.ToyData.ToyDataVersionProviderBehaviour>(Inactive("ToyData"), "_lastResponseTimeout", 5f).gameObject.SetActive(true);
-			var managerObject = Inactive("SceneManager");
-			Add<SceneManagerBehaviour>(managerObject);
-			managerObject.SetActive(true);
+			GraphJobs.StartSceneManager();
 			SceneManager.RegisterBuilder("Settings", () => new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>());
 			var go = Inactive("Screen");
 			new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
