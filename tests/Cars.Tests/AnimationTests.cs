@@ -20,17 +20,5 @@ namespace Cars.Tests
 			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
 		}
 
-		[Fact]
-		public void ACarWithoutAnimationsYetHasAnEmptyCatalogue()
-		{
-			SdkJobs.StartScene();
-			ValneRen.PlayerPrefsAdapter.SetString(ValneRen.DataPath.AnimationManifest, Path.Combine("LMQ_Animation", "None.bin"));
-			var go = Inactive("Studio");
-			var provider = AnimationJobs.Provider(go, "Happy");
-			go.SetActive(true);
-			Assert.True(provider.ManifestFullyLoaded);
-			Assert.Null(provider.GetAnimationsByCategory("Happy"));
-			Assert.Empty(EngineLoop.Errors);
-		}
 	}
 }

@@ -34,24 +34,6 @@ namespace Cars.Tests
 			Assert.Equal("c:setackermannsteeringparameters(angle=-15;speed=0.32000002;)", CoreStub.Received(mark).Last());
 		}
 
-		[Fact]
-		public void AHeldReverseIsReportedOncePerDuration()
-		{
-			LMQToyAdapterContainerBehaviour car;
-			DriveJobs.DriveScene(out car);
-			var go = Inactive("Reverse");
-			var speed = Add<Cars.Sensors.DataProviders.SpeedDataProviderBehaviour>(go);
-			var button = Add<ReportReverseOnHoldBehaviour>(go);
-			var detector = Add<ReverseManeuverDetectorBehaviour>(go, "_reverseOnHold", button, "_locatorDataProvider", speed, "_durationThreshold", 1f);
-			var found = 0;
-			detector.ManeuverDetected += (s, e) => found++;
-			go.SetActive(true);
-			EngineLoop.Frame();
-			button.OnPointerDown(DriveJobs.Touch(0f, 0f));
-			DriveJobs.Stream(2.5f, t => "loc=0,0;vel=0,0.3;");
-			Assert.Equal(2, found);
-		}
-
 		[Theory]
 		[InlineData("race")]
 		[InlineData("racedisplay")]

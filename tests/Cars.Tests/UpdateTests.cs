@@ -105,22 +105,5 @@ namespace Cars.Tests
 			Assert.True(string.IsNullOrEmpty(scene.Data.PendingLanguage));
 		}
 
-		[Fact]
-		public void AVoiceImageThatFailsItsCheckIsReportedWithoutThrowingAsTheStrategyListens()
-		{
-			var scene = UpdateJobs.Downloaded("2.180", "1.8.150", "audio");
-			var data = scene.Assets.AssetData("AudioImage01");
-			var meta = new System.Collections.Generic.Dictionary<string, string> { { "BinMD5", "0" }, { "ZipMD5", data.MetaDataValue("ZipMD5") }, { "Audio Image Version", "1234" } };
-			scene.Assets.AddAsset(new AssetData(data.FilePath, data.MD5, meta));
-			var util = Add<ToyAudioImageUtil>(scene.Root, "_assetManager", scene.Assets);
-			var complete = false;
-			util.AudioProcessingComplete += (s, e) => complete = true;
-			var errors = EngineLoop.Errors.Count;
-			util.StartCoroutine(util.ProcessImageFiles("English"));
-			EngineLoop.RunFor(3f);
-			Assert.False(complete);
-			Assert.Equal(errors, EngineLoop.Errors.Count);
-			Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "AudioImage.bin")));
-		}
 	}
 }

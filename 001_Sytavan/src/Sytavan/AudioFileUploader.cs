@@ -96,9 +96,9 @@ namespace Sytavan
             // Subscribes before creating the uploader so that no reply from the band can arrive
             // before the handler is attached.
             NativeBridge.ReceivedSistr += NativeBridge_ReceivedSistr;
-            // If creation fails, UploadFail runs inside this call and the upload stops.
+            // If creation fails, UploadFail runs inside this call, but the method still goes on to
+            // parse the manifest.
             CreateUploader();
-            if (_audioUploaderId <= 0) return;
 
             string manifestText = File.ReadAllText(manifestPath);
             _entries = ParseManifest(manifestText, binFolderPath);
@@ -219,7 +219,7 @@ namespace Sytavan
 
             if (AudioUploadError == null)
             {
-                DLog.Warn("Audio upload failed with code {0}, but no one is listening to the failure event!", code);
+                DLog.Warn("Audio upload failed with code %s, but no one is listening to the failure event!", code);
                 return;
             }
             AudioUploadError(this, new AudioUploadErrorEventArgs(code, internalErrorCode));

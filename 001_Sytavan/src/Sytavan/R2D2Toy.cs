@@ -337,13 +337,13 @@ namespace Sytavan {
                     if (dataDict.ContainsKey("action")) {
                         string returnedMode = dataDict["action"];
                         // Any reported mode is accepted here, not only ThreeLegs; the replayed
-                        // Roll re-checks the mode and queues again if needed.
+                        // Roll or aim re-checks the mode and queues again if needed.
                         ShoulderMode tMode = stringToShoulderModeMap[returnedMode];
                         currentShoulderMode = tMode;
                         // If we are ready for more shouldering, fire off the queued drive command.
                         if (isDriveCommandQueued) {
-                            // Cleared before Roll so that Roll's own TransitionThreeLegs can start
-                            // a new transition if the robot is still not three-legged.
+                            // Cleared before the replay so that its own TransitionThreeLegs can
+                            // start a new transition if the robot is still not three-legged.
                             isDriveCommandQueued = false;
                             if (isAiming) {
                                 RotateAim(commandedHeading);

@@ -110,7 +110,8 @@ namespace Cars.Animation
 		}
 		
 		/// <summary>
-		/// Returns an empty catalogue when the file does not exist yet.
+		/// Returns null when the file does not exist, and FilterCategories then reads Data from
+		/// that null manifest.
 		/// </summary>
 		AnimationManifest LoadManifest()
 		{
@@ -125,7 +126,7 @@ namespace Cars.Animation
 				return manifest;
 			}
 			
-			return new AnimationManifest { Data = new List<AnimationManifestData>() };
+			return null;
 		}
 
 		/// <summary>

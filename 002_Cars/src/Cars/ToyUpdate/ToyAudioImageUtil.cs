@@ -130,7 +130,8 @@ namespace Cars.ToyUpdate
                 if (!File.Exists(binPath) || !IOUtils.CheckFileMD5(binPath, binMD5))
                 {
                     DeleteFile(binPath);
-                    AudioProcessingFailed.Raise(this, EventArgs.Empty);
+                    // Invoked directly, so this throws if no handler is subscribed.
+                    AudioProcessingFailed(this, EventArgs.Empty);
                     yield break;
                 }
 

@@ -296,8 +296,8 @@ namespace Cars.ToyUpdate
                 yield return null;
             }
 
-            // Cleared only after the loop ends so disconnect events during the sequence do not
-            // start a second coroutine.
+            // Cleared only when the sequence ends (here or on the Complete path above) so
+            // disconnect events during the sequence do not start a second coroutine.
             _connectingToToy = false;
 
             // While a strategy is running its own completion handler drives the next step, so no

@@ -37,12 +37,11 @@ namespace Cars.Driving.ManeuverDetectors
             {
                 _accumulatedTime += Time.deltaTime;
 
-                // Time is reset on firing, so a long reverse fires once per duration, as the
-                // other detectors do.
+                // Time is not reset on firing, so once reached this fires every frame until the
+                // hold stops or speed drops to zero or below.
                 if( _accumulatedTime >= _durationThreshold )
                 {
                     ManeuverDetected.Raise(this, new ManeuverDetectedEventArgs(_maneuverType));
-                    Reset();
                 }
             }
         }

@@ -40,7 +40,6 @@ namespace Cars.SMActionTasks.SceneActions
             else
             {
                 SceneManager.LoadScene(_sceneToLoad, _loadSceneMode);
-                EndAction();
             }
         }
 

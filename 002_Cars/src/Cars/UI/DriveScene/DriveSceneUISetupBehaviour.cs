@@ -24,7 +24,7 @@ namespace Cars.UI.DriveScene {
         /// </summary>
         private void Start() {
             _transitioner.TransitioningToDrive += _transitioner_TransitioningToDrive;
-            // Outside the Performance drive state, and unless the map is on its clock tab, the
+            // Outside the Performance drive state, and unless the map is on its Home tab, the
             // scene opens straight on the map view.
             if((_driveSceneStateManager.DriveSceneState != DriveState.Performance) && (_driveSceneStateManager.GpsState != GpsState.Home)) {
                 _transitioner.TransitionToGPSImmediate();
