@@ -241,7 +241,7 @@ namespace Host
 		public static int Stopwatch(string[] args)
 		{
 			var seconds = 75.5f;
-			if (args.Length > 0 && !float.TryParse(args[0], out seconds))
+			if (args.Length > 0 && (!float.TryParse(args[0], out seconds) || !float.IsFinite(seconds)))
 			{
 				Console.Error.WriteLine("usage: stopwatch [seconds]");
 				return 2;

@@ -87,7 +87,7 @@ namespace Host
 					CoreStub.Push("advertise");
 					EngineLoop.RunFor(0.1f);
 				}
-				Console.WriteLine("  connecting after {0:F1} s", Time.realtimeSinceStartup);
+				Console.WriteLine(events.Count == 0 ? "  no car found after {0:F1} s" : "  connecting after {0:F1} s", Time.realtimeSinceStartup);
 			}
 			else
 			{

@@ -146,7 +146,7 @@ namespace Host
 			var version = "Language=English;Animation Version=" + animationVersion;
 			Publish("LMQ_Animation", "English/AnimationData.bin", "version=" + animationVersion + "\nframes", version,
 				"English/AnimationDataMap.bin", "map", version, "French/AnimationData.bin", "version=9\nimages", "Language=French;Animation Version=9",
-				"AnimationManifest.bin", "manifest", "");
+				"French/AnimationDataMap.bin", "map", "Language=French;Animation Version=9", "AnimationManifest.bin", "manifest", "");
 			Publish("LMQ_AppAudio", "Android/English_Soundbank.bnk", "bank en", "Language=English", "IOS/English_Soundbank.bnk", "bank en ios", "Language=English",
 				"Android/French_Soundbank.bnk", "bank fr", "Language=French");
 			Publish("LMQ_App", "LocalizationSheet.txt", Sheet, "", "AkEventLocalizationData.txt", "events", "");
@@ -225,7 +225,7 @@ namespace Host
 			Service();
 			var scene = Build();
 			PublishAll(77);
-			PublishVoice("English", 1234);
+			PublishVoice(scene.Data.ToyLanguage, 1234);
 			var outcome = "";
 			scene.FetchAndDownload.FetchStarted += (s, e) => ConnectionJobs.Print("fetch started");
 			scene.FetchAndDownload.DownloadStarted += (s, e) => ConnectionJobs.Print("download started");
@@ -241,6 +241,8 @@ namespace Host
 			if (outcome != "completed")
 				return SdkJobs.Fail("the content could not be downloaded");
 			var animation = scene.Assets.AssetData("AnimationData");
+			if (animation == null)
+				return SdkJobs.Fail("the car's language has no content: " + scene.Data.ToyLanguage);
 			Console.WriteLine("AnimationData: {0}, version {1}, on disk and matching: {2}", animation.FilePath.Replace(Application.persistentDataPath, "<phone>"),
 				animation.MetaDataValue("Animation Version"), animation.DoesAssetExist());
 			var first = outcome;

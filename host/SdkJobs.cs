@@ -19,7 +19,7 @@ namespace Host
 			{
 				yield return new Job("sistr", "<text>  parse a toy protocol text and build it again", Sistr);
 				yield return new Job("bridge", "bring up the toy bridge; messages reach the app on the next frame", Bridge);
-				yield return new Job("connect", "[prefix]  find a car by its name prefix, connect it and put it away", Connect);
+				yield return new Job("connect", "[prefix]  find a toy by its name prefix, connect it and put it away", Connect);
 				yield return new Job("drive", "drive the car: roll, raw motors, steering, drift, flip drive", Drive);
 				yield return new Job("lights", "the car's head and tail lights and idle animations", Lights);
 				yield return new Job("animate", "eyes, mouth, suspension, animation profiles and bundles", Animate);
@@ -181,13 +181,13 @@ namespace Host
 		public static int Connect(string[] args)
 		{
 			var events = Listen(ToyBox.Instance);
-			var car = ConnectCar(args.Length > 0 ? args[0] : "LM-");
+			var car = ConnectToy(args.Length > 0 ? args[0] : "LM-");
 			if (car == null)
-				return Fail("no car connected");
+				return Fail("no toy connected");
 			ToyBox.Instance.PutAway(car, false);
 			EngineLoop.Frames(3);
 			Console.WriteLine("put away, state " + car.State);
-			Console.WriteLine("a car that fails to connect:");
+			Console.WriteLine("a toy that fails to connect:");
 			CoreStub.Set("fail", "connect");
 			ToyBox.Instance.LookForToys((name, rssi) =>
 			{

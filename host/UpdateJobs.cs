@@ -222,6 +222,8 @@ namespace Host
 			util.StartCoroutine(util.ProcessImageFiles(scene.Data.PendingLanguage));
 			EngineLoop.RunUntil(() => processed != "", 10f);
 			var image = scene.Assets.AssetData("AudioImage");
+			if (image == null)
+				return SdkJobs.Fail("the car's language has no content: " + scene.Data.ToyLanguage);
 			Console.WriteLine("processing {0}: {1}, matching: {2}; parts left in the lookup: {3}", processed, image.FilePath.Replace(Application.persistentDataPath, "<phone>"),
 				image.DoesAssetExist(), scene.Assets.AssetData("AudioImage01") != null);
 			var partsGone = scene.Assets.AssetData("AudioImage01") == null;

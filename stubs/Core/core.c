@@ -743,7 +743,8 @@ const char *CoreStub_record(int index)
     return index >= 0 && index < record_count ? records[index] : NULL;
 }
 
-/* The car does something on its own. "advertise" reports it again to a search that runs;
+/* The car does something on its own. "advertise" reports it again to a search that runs (with
+ * the phone's Bluetooth on);
  * "captouch" (value: hood, ldoor, rdoor, roof, trunk),
  * "collision" and "maneuver" (value: straightaway, donutleft, ...) are sent only when the app
  * turned them on; "sensor" (value: "loc=1,2;vel=0,1") only while sensors stream; "drop" loses the
@@ -755,7 +756,7 @@ int CoreStub_push(const char *event, const char *text)
     void *toy = linked_toy;
     if (strcmp(event, "advertise") == 0) {
         set_value("away", "0");
-        if (toy != NULL || strcmp(value("scanning"), "1") != 0 || !passes_filter(value("name")))
+        if (toy != NULL || strcmp(value("scanning"), "1") != 0 || strcmp(value("bluetooth"), "on") != 0 || !passes_filter(value("name")))
             return -1;
         send_text(NULL, "b:toyfound(ds=%s/%s/%s;)", value("name"), value("address"), value("rssi"));
         return 0;

@@ -96,6 +96,7 @@ namespace Cars.Tests
 			EngineLoop.Frame();
 			Assert.Equal("01:15:43", timer.GetText());
 			Assert.Equal(0, BaseJobs.Stopwatch(new[] { "1" }));
+			Assert.Equal(2, BaseJobs.Stopwatch(new[] { "Infinity" }));
 		}
 
 		[Theory]

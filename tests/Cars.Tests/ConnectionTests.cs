@@ -42,6 +42,26 @@ namespace Cars.Tests
 		}
 
 		[Fact]
+		public void WithThePhonesBluetoothOffTheClosestSearchHearsNoCar()
+		{
+			var car = ConnectionJobs.BuildApp();
+			CoreStub.Set("bluetooth", "off");
+			var strategy = Add<ClosestToyConnectionStrategy>(Inactive("Strategy"));
+			strategy.gameObject.SetActive(true);
+			var toyBox = Object.FindObjectOfType<ToyBoxAdapterContainerBehaviour>();
+			var connecting = 0;
+			toyBox.Connecting += (s, e) => connecting++;
+			toyBox.LookForToys(strategy);
+			for (var i = 0; i < 40; i++)
+			{
+				CoreStub.Push("advertise");
+				EngineLoop.RunFor(0.1f);
+			}
+			Assert.Equal(0, connecting);
+			Assert.Equal(ToyState.NotConnected, car.State);
+		}
+
+		[Fact]
 		public void ConnectionEventsJobTellsOfTheCarAndBluetooth()
 		{
 			Assert.Equal(0, ConnectionJobs.ConnectionEvents(new string[0]));

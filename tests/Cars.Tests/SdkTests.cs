@@ -82,6 +82,23 @@ namespace Cars.Tests
 			Assert.Equal(-1, NativeBridge.SendSistr("b:getbuildid()"));
 		}
 
+		[Theory]
+		[InlineData(null, "LM-", 0)]
+		[InlineData("GB-9E77", "GB-", 0)]
+		[InlineData(null, "XX-", 1)]
+		public void ConnectJobTakesTheToyKindItsPrefixNames(string toyName, string prefix, int exit)
+		{
+			NativeEnvironment.Set("CARS_TOY_NAME", toyName);
+			try
+			{
+				Assert.Equal(exit, SdkJobs.Connect(new[] { prefix }));
+			}
+			finally
+			{
+				NativeEnvironment.Set("CARS_TOY_NAME", null);
+			}
+		}
+
 		[Fact]
 		public void ConnectFindsTheCarByItsPrefixAndPutsItAwayOnPurpose()
 		{

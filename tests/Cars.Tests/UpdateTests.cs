@@ -42,10 +42,21 @@ namespace Cars.Tests
 			Assert.Equal(0, UpdateJobs.AnimationUpdate(new string[0]));
 		}
 
-		[Fact]
-		public void AudioUpdateJobWritesTheVoiceWithoutAskingWhenThePhoneIsOnTheCarsNetwork()
+		[Theory]
+		[InlineData(null, 0)]
+		[InlineData("3", 0)]
+		[InlineData("9", 1)]
+		public void AudioUpdateJobWritesTheCarsLanguageWithoutAskingWhenThePhoneIsOnTheCarsNetwork(string audioCrc, int exit)
 		{
-			Assert.Equal(0, UpdateJobs.AudioUpdate(new string[0]));
+			NativeEnvironment.Set("CARS_TOY_AUDIO_CRC", audioCrc);
+			try
+			{
+				Assert.Equal(exit, UpdateJobs.AudioUpdate(new string[0]));
+			}
+			finally
+			{
+				NativeEnvironment.Set("CARS_TOY_AUDIO_CRC", null);
+			}
 		}
 
 		[Fact]
