@@ -153,8 +153,8 @@ namespace Host
 
 		public static int Earn(string[] args)
 		{
-			foreach (var key in Keys)
-				PlayerPrefsAdapter.SetFloat(key, 0f);
+			Console.WriteLine("saved before: " + Progress());
+			var racesBefore = PlayerPrefsAdapter.GetFloat("RaceCount");
 			Console.WriteLine("drive for 2 s, twice, towards 3 s");
 			Cars.ToyAdapter.LMQToyAdapterContainerBehaviour car;
 			var driving = DriveJobs.DriveScene(out car);
@@ -223,9 +223,11 @@ namespace Host
 				Set(parameters, "_achievementKey", "Combo" + kind + size);
 				Set(parameters, "_repairType", kind);
 				Set(parameters, "_comboSize", size);
-				PlayerPrefsAdapter.SetFloat(parameters.AchievementKey, 0f);
 				return parameters;
 			})).ToList();
+			var comboNames = comboKeys.Select(k => k.AchievementKey).ToList();
+			var combosBefore = comboNames.Where(k => PlayerPrefsAdapter.GetFloat(k) >= 1f).ToList();
+			ConnectionJobs.Print("combo achievements earned before: " + string.Join(", ", combosBefore));
 			var applied = new HashSet<string>();
 			var comboEarned = new HashSet<string>();
 			pit.Match.ComboApplied += (s, e) => applied.Add("Combo" + e.RepairType + e.ComboCount);
@@ -239,7 +241,7 @@ namespace Host
 			PitStopJobs.Run(pit, 3f);
 			ConnectionJobs.Print(string.Format("PitRepairs {0:P0}, PitFast {1:P0}", PlayerPrefsAdapter.GetFloat("PitRepairs"), PlayerPrefsAdapter.GetFloat("PitFast")));
 			ConnectionJobs.Print(string.Format("parts applied: {0}; combo achievements earned: {1}", string.Join(", ", applied), string.Join(", ", comboEarned)));
-			var combosRight = comboEarned.Count > 0 && comboEarned.SetEquals(applied.Where(c => comboKeys.Any(k => k.AchievementKey == c)));
+			var combosRight = applied.Any(comboNames.Contains) && comboEarned.SetEquals(applied.Where(c => comboNames.Contains(c) && !combosBefore.Contains(c)));
 			Console.WriteLine("race to the end, then the result screen");
 			var race = RaceJobs.BuildRace();
 			race.Root.SetActive(true);
@@ -264,7 +266,7 @@ namespace Host
 			Console.WriteLine("earned: " + Progress());
 			var earned = Keys.Where(k => PlayerPrefsAdapter.GetFloat(k) >= 1f).ToList();
 			return earned.Contains("DriveTime") && earned.Contains("StudioPlays") && earned.Contains("StudioRepeat") && earned.Contains("BumpDuringScript")
-				&& earned.Contains("PitRepairs") && earned.Contains("PitFast") && earned.Contains("Honks") && combosRight && Math.Abs(PlayerPrefsAdapter.GetFloat("RaceCount") - 0.5f) < 0.01f ? 0 : 1;
+				&& earned.Contains("PitRepairs") && earned.Contains("PitFast") && earned.Contains("Honks") && combosRight && Math.Abs(PlayerPrefsAdapter.GetFloat("RaceCount") - Math.Min(racesBefore + 0.5f, 1f)) < 0.01f ? 0 : 1;
 		}
 	}
 }

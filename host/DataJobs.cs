@@ -204,14 +204,19 @@ namespace Host
 			File.WriteAllText(packed, "Key,English\n");
 			var go = Inactive("Copier");
 			var copier = Add<AndroidAssetCopier>(go, "m_streamingAssetFilesToCopy", new[] { "LMQ_App/LocalizationSheet.txt" });
-			copier.OnFilesFinishedCopying.AddListener(() => Console.WriteLine("  files copied at frame " + Time.frameCount));
+			var reported = false;
+			copier.OnFilesFinishedCopying.AddListener(() =>
+			{
+				reported = true;
+				Console.WriteLine("  files copied at frame " + Time.frameCount);
+			});
 			var waited = false;
 			go.SetActive(true);
 			Add<SendReportBehaviour>(go).StartCoroutine(WaitThen(copier.WaitForFilesToBeCopied(), () => waited = true));
-			EngineLoop.RunUntil(() => waited, 5f);
+			EngineLoop.RunUntil(() => waited && reported, 5f);
 			var copy = copier.GetFileNameForAsset("LMQ_App/LocalizationSheet.txt");
 			Console.WriteLine("on {0}: copied {1}, waiting ended {2}, {3} there: {4}", Application.platform, copier.FilesCopied, waited, copy, File.Exists(copy));
-			return waited ? 0 : 1;
+			return waited && reported ? 0 : 1;
 		}
 
 		private static System.Collections.IEnumerator WaitThen(System.Collections.IEnumerator wait, Action then)

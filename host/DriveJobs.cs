@@ -117,8 +117,10 @@ namespace Host
 			sayButton.onClick.Invoke();
 			sayButton.onClick.Invoke();
 			var once = SdkJobs.Settle(mark).Count(t => t.StartsWith("c:execanimationprofile"));
+			var again = CoreStub.Count;
 			sayButton.onClick.Invoke();
-			var said = SdkJobs.Settle(mark).Where(t => t.StartsWith("c:execanimationprofile")).ToList();
+			SdkJobs.Settle(again);
+			var said = CoreStub.Received(mark).Where(t => t.StartsWith("c:execanimationprofile")).ToList();
 			ConnectionJobs.Print(string.Format("after two taps {0} animation; then {1}", once, string.Join(", ", said)));
 			return sent.Count > 2 && sent.Last().Contains("speed=0;") && once == 1 && said.Count == 2 ? 0 : 1;
 		}

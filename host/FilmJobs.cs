@@ -354,7 +354,7 @@ namespace Host
 			if (!listening)
 			{
 				Console.WriteLine("the microphone was refused: its popup, as the screen's flow shows it");
-				denied.ActivatePopup(RuntimePlatform.Android);
+				denied.ActivatePopup(Application.platform);
 			}
 			seen.Add("denied popup: " + string.Join(", ", go.GetComponentsInChildren<Transform>().Where(t => t.name.EndsWith("Panel") && t.gameObject.activeSelf).Select(t => t.name)));
 			seen.Add("film list: " + string.Join(", ", list.GetMovies().Select(m => m.MovieTitle + " (" + m.Fingerprint.text + ")")));
@@ -366,7 +366,7 @@ namespace Host
 			foreach (var line in seen)
 				ConnectionJobs.Print(line);
 			return seen.Count(l => l.StartsWith("pop-up")) == 2 && seen.Contains("the microphone asks for its permission") && seen.Contains(string.Format("microphone listening: {0}, after the test: False", listening)) &&
-				seen.Contains(listening ? "denied popup: " : "denied popup: AndroidPanel") && listening == seen.Contains("test listener moment " + MomentId("English", 0).Substring(0, 36)) ? 0 : 1;
+				seen.Contains("denied popup: " + (listening ? "" : Application.platform == RuntimePlatform.IPhonePlayer ? "IosPanel" : "AndroidPanel")) && listening == seen.Contains("test listener moment " + MomentId("English", 0).Substring(0, 36)) ? 0 : 1;
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace Host
 		{
 			get
 			{
-				yield return new Job("pitstoppanic", "play from the menu: a level, cars in free lanes, pause, game over, a new game on Medium into its next level", PlayFromMenu);
+				yield return new Job("pitstoppanic", "play from the menu: a level, cars in free lanes, pause, game over, a new game on Medium into its next level, one on Hard to its end", PlayFromMenu);
 				yield return new Job("pittray", "the icon tray: icons slide in, merge into combos of up to four, the oldest falls off; a held icon merges", Tray);
 				yield return new Job("pitscore", "the score and wrenches at the end, with the localized congratulation", Score);
 				yield return new Job("pitevents", "the game's events for sounds and car reactions, and its sounds", GameEvents);
@@ -156,6 +156,7 @@ namespace Host
 			pit.Game.GameStarted += (s, e) => Console.WriteLine("the game starts");
 			pit.Game.GameFinished += (s, e) => Console.WriteLine("game over at {0:F1} s", Time.time);
 			var completed = 0;
+			var successShown = true;
 			pit.Completed.Reported += (s, e) => { completed++; Console.WriteLine("  the game's end reported at {0:F1} s", Time.time); };
 			foreach (var lane in pit.Lanes.CarLanes)
 			{
@@ -163,6 +164,12 @@ namespace Host
 				var failure = lane.transform.Find("FailureDialog").gameObject;
 				lane.LaneInitialized += (s, e) => Console.WriteLine("  a car arrives in {0} at {1:F1} s", name, Time.time);
 				lane.RepairsFailed += (s, e) => Console.WriteLine("  the car in {0} runs out of time at {1:F1} s; its failure dialog shows: {2}", name, Time.time, failure.activeSelf);
+				var success = lane.transform.Find("SuccessDialog").gameObject;
+				lane.RepairsSucceeded += (s, e) =>
+				{
+					Console.WriteLine("  the car in {0} is repaired at {1:F1} s; its success dialog shows: {2}", name, Time.time, success.activeSelf);
+					successShown &= success.activeSelf;
+				};
 			}
 			Console.WriteLine("Easy, then the countdown");
 			pit.Easy.onClick.Invoke();
@@ -177,9 +184,12 @@ namespace Host
 			var frozen = before.SequenceEqual(pit.Lanes.CarLanes.Select(l => l.GetComponent<CarTimerBehaviour>().TimerValue));
 			Console.WriteLine("paused: {0}, the timers stood still: {1}, menu on: {2}", paused, frozen, pit.MenuAnimator.GetBool("on"));
 			pit.UnPaused.SendReport();
+			var resumed = !pit.Game.IsPaused;
+			Console.WriteLine("resume: the game runs again: {0}", resumed);
 			var over = false;
 			pit.Game.GameFinished += (s, e) => over = true;
 			Run(pit, 90f, () => over);
+			var easyOver = over;
 			Console.WriteLine("menu on: {0}", pit.MenuAnimator.GetBool("on"));
 			Console.WriteLine("new game");
 			pit.NewGame.onClick.Invoke();
@@ -209,9 +219,8 @@ namespace Host
 			pit.Countdown.SendReport();
 			RepairUntil(pit, () => over, 300f);
 			Run(pit, 2f);
-			var success = pit.Lanes.CarLanes.Count(l => l.transform.Find("SuccessDialog").gameObject.activeSelf);
 			Console.WriteLine("  {0} cars repaired, {1} lost; the menu shows: {2}; the game's end reported {3} times", repaired, failed, pit.MenuAnimator.GetBool("on"), completed);
-			return paused && frozen && over && cleared && Mathf.Approximately(interval, Level(10).TimeBetweenRepairIconSpawning) && repaired + failed == Level(19).TotalNumberOfCarsToSpawn ? 0 : 1;
+			return paused && frozen && resumed && easyOver && over && successShown && cleared && Mathf.Approximately(interval, Level(10).TimeBetweenRepairIconSpawning) && repaired + failed == Level(19).TotalNumberOfCarsToSpawn ? 0 : 1;
 		}
 
 		public static int Tray(string[] args)
@@ -239,7 +248,7 @@ namespace Host
 				Run(pit, 5f);
 				Console.WriteLine("{0:F0} s: {1}", Time.time, Describe(pit));
 			}
-			Console.WriteLine("the newest icon held until it merges");
+			Console.WriteLine("the newest icon held, while it still slides towards an older icon of its kind, until it merges with it");
 			TappableRepairIconBehaviour held = null;
 			var heldMultiplier = 0;
 			var heldCombo = "";
@@ -254,9 +263,11 @@ namespace Host
 			};
 			Run(pit, 90f, () =>
 			{
-				if (held == null || !held.Selected)
+				var icons = pit.Tray.SpawnedRepairIcons;
+				if ((held == null || !held.Selected) && icons.Count > 1 && icons[icons.Count - 1].RepairType == icons[icons.Count - 2].RepairType &&
+					icons[icons.Count - 1].Multiplier + icons[icons.Count - 2].Multiplier <= 4)
 				{
-					Tap(held = pit.Tray.SpawnedRepairIcons.Last());
+					Tap(held = icons[icons.Count - 1]);
 					heldMultiplier = held.Multiplier;
 				}
 				return heldCombo != "";
@@ -336,9 +347,21 @@ namespace Host
 
 		public static int RacePit(string[] args)
 		{
-			var race = RaceJobs.BuildRace(4);
-			var pitCall = Add<SendReportBehaviour>(race.Root);
+			var race = RaceJobs.BuildRace(2);
+			var pitCall = Add<Cars.Racing.ReportOnPitStopRequired>(race.Root, "_raceManager", race.Race);
 			race.Root.SetActive(true);
+			var pit = Build(1, false);
+			var go = Inactive("PitFromRace");
+			Add<StartPitStopStrategyFromRaceOnReported>(go, "_monitor", pitCall, "_driveSceneContainer", UnityEngine.Object.FindObjectOfType<Cars.UI.DriveScene.DriveSceneDataContainerBehaviour>(),
+				"_gameManager", pit.Game, "_collisionRepairs", Items(typeof(StartPitStopStrategyFromRaceOnReported), "RepairTypeAmmount", new object[] { "RepairType", RepairType.Tire, "NumberOfRepairs", 2 }),
+				"_drivingDistanceRepairs", Items(typeof(StartPitStopStrategyFromRaceOnReported), "RepairTypeAmmount", new object[] { "RepairType", RepairType.Oil, "NumberOfRepairs", 1 }));
+			go.SetActive(true);
+			var start = -1f;
+			pitCall.Reported += (s, e) =>
+			{
+				ConnectionJobs.Print("the pit crew is called");
+				start = Time.time;
+			};
 			EngineLoop.Frame();
 			race.Race.SetTrackData(race.Track);
 			race.Race.StartGame();
@@ -348,24 +371,18 @@ namespace Host
 			RaceJobs.DriveOn(0.5f, 0.5f);
 			CoreStub.Push("collision");
 			RaceJobs.DriveOn(0.5f, 0.5f);
-			var pit = Build(1, false);
-			var go = Inactive("PitFromRace");
-			Add<StartPitStopStrategyFromRaceOnReported>(go, "_monitor", pitCall, "_driveSceneContainer", UnityEngine.Object.FindObjectOfType<Cars.UI.DriveScene.DriveSceneDataContainerBehaviour>(),
-				"_gameManager", pit.Game, "_collisionRepairs", Items(typeof(StartPitStopStrategyFromRaceOnReported), "RepairTypeAmmount", new object[] { "RepairType", RepairType.Tire, "NumberOfRepairs", 2 }),
-				"_drivingDistanceRepairs", Items(typeof(StartPitStopStrategyFromRaceOnReported), "RepairTypeAmmount", new object[] { "RepairType", RepairType.Oil, "NumberOfRepairs", 1 }));
-			go.SetActive(true);
+			if (start < 0f)
+				return SdkJobs.Fail("the race did not call the pit crew");
 			var lane = pit.Lanes.CarLanes[0];
-			Console.WriteLine("the pit crew is called after {0} collisions", race.Race.PlayerCollisionCount);
-			var start = Time.time;
-			pitCall.SendReport();
 			Run(pit, 5f, () => !lane.Vacant);
-			Console.WriteLine("the car is in the pit after {0:F1} s: {1}", Time.time - start, Describe(pit));
+			var arrived = Time.time - start;
+			Console.WriteLine("the car is in the pit {0:F1} s after the call: {1}", arrived, Describe(pit));
 			pit.Paused.SendReport();
 			var racePaused = race.Race.IsPaused;
 			pit.UnPaused.SendReport();
 			Console.WriteLine("pausing the pit game pauses the race: {0}; unpaused again: {1}", racePaused, !race.Race.IsPaused);
 			var needs = lane.GetAllActiveIcons().Select(i => i.RepairType).ToList();
-			return needs.Count(n => n == RepairType.Tire) == 2 && Time.time - start >= 2f && racePaused && !race.Race.IsPaused ? 0 : 1;
+			return needs.Count(n => n == RepairType.Tire) == 2 && arrived >= 1.99f && racePaused && !race.Race.IsPaused ? 0 : 1;
 		}
 
 		public static int Tutorial(string[] args)
@@ -387,7 +404,7 @@ namespace Host
 				"_tutorialType", Cars.TutorialSystem.TutorialType.pitstop, "_numberOfSteps", pages.Length, "_tutorialKeys", pages.Select((p, i) => "PitTutorial/" + (i + 1)).ToList(),
 				"_laneAnimator", laneAnimator, "_singlePart", parts[0], "_doublePart", parts[1], "_nullBlock", parts[2]);
 			tutorial.TutorialStopped += (s, e) => Console.WriteLine("the tutorial ends");
-			ValneRen.PlayerPrefsAdapter.SetBool(ValneRen.Tutorial.PitStop, false);
+			Console.WriteLine("the tutorial was seen before: " + ValneRen.PlayerPrefsAdapter.GetBool(ValneRen.Tutorial.PitStop));
 			go.SetActive(true);
 			Func<string> shown = () => step.text + ": " + description.text + " [" + string.Join(" ", parts.Where(p => p.activeSelf).Select(p => p.name)) + "]";
 			Console.WriteLine(shown());

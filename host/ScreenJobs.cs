@@ -80,6 +80,7 @@ namespace Host
 				"_updateStrategies", strategies, "_connectionEvent", scene.ConnectionEvent, "_supportedLanguageData", scene.Languages);
 			var terms = EngineLoop.Prefab("Terms");
 			Add<ModuleBehaviour>(terms);
+			Add<Cars.Utils.SetBoolSytavanPrefOnReported>(terms, "_monitor", Add<SendReportBehaviour>(terms), "_sytavanPrefKey", "LegalAccepted", "_valueToSet", true);
 			screen.Permission = Add<SendReportBehaviour>(go);
 			screen.AnimationController = Inactive("ToyAnimationController");
 			screen.Controller = Add<ConnectionSceneController>(go, "_toyData", scene.Data, "_permissionGrantedMonitor", screen.Permission, "_updateManager", screen.Manager,
@@ -152,10 +153,14 @@ namespace Host
 			PlayerPrefsAdapter.SetBool("LegalAccepted", false);
 			screen.Controller.gameObject.SetActive(true);
 			EngineLoop.Frames(3);
-			var terms = BaseJobs.Views();
-			Console.WriteLine("  shown: " + string.Join(", ", terms));
+			var terms = UnityEngine.Object.FindObjectsOfType<ModuleBehaviour>().FirstOrDefault(v => v.name == "Terms(Clone)");
+			Console.WriteLine("  shown: " + string.Join(", ", BaseJobs.Views()));
 			Console.WriteLine("the user accepts them and grants the location permission");
-			PlayerPrefsAdapter.SetBool("LegalAccepted", true);
+			var termsShown = terms != null;
+			if (termsShown)
+				terms.GetComponent<SendReportBehaviour>().SendReport();
+			var accepted = PlayerPrefsAdapter.GetBool("LegalAccepted");
+			Console.WriteLine("  accepted: " + accepted);
 			screen.Permission.SendReport();
 			Run(screen, () => updated, 240f);
 			Environment.SetEnvironmentVariable("CARS_WIFI_SSID", null);
@@ -166,7 +171,7 @@ namespace Host
 			EngineLoop.Frames(5);
 			var drive = SceneManager.GetActiveScene().name;
 			Console.WriteLine("  active scene: " + drive);
-			return terms.Contains("Terms(Clone)") && updated && screen.AnimationController.activeSelf && CoreStub.Get("lastfile") == "2" && drive == "Drive" ? 0 : 1;
+			return termsShown && accepted && updated && screen.AnimationController.activeSelf && CoreStub.Get("lastfile") == "2" && drive == "Drive" ? 0 : 1;
 		}
 
 		public static int ConnectButton(string[] args)
@@ -379,23 +384,35 @@ namespace Host
 				"_raceManager", race.Race, "_driveSceneManager", data);
 			go.SetActive(true);
 			EngineLoop.Frame();
+			// The panel's controller: its "on" bool leads through TurningOn to On, or through TurningOff to Off.
+			Func<GameObject, string> tap = button =>
+			{
+				button.GetComponent<SendReportBehaviour>().SendReport();
+				var on = panelAnimator.GetBool("on");
+				if (!panelAnimator.GetCurrentAnimatorStateInfo(0).IsName(on ? "On" : "Off"))
+				{
+					panelAnimator.Play(on ? "TurningOn" : "TurningOff");
+					panelAnimator.Play(on ? "On" : "Off");
+				}
+				return string.Format("{0}: {1}; opponents {2}, maneuvers {3}", on ? "on" : "off", on ? Shown(panel) : "",
+					panel.GetComponentsInChildren<Image>().Count(i => i.name.StartsWith("Opponent") && i.gameObject.activeSelf), panel.GetComponentsInChildren<Image>().Count(i => i.name.StartsWith("Maneuver") && i.gameObject.activeSelf));
+			};
 			Console.WriteLine("tap the track on the map");
-			trackPin.SendReport();
-			var opened = string.Format("{0}: {1}; opponents {2}, maneuvers {3}", panelAnimator.GetBool("on") ? "on" : "off", Shown(panel),
-				panel.GetComponentsInChildren<Image>().Count(i => i.name.StartsWith("Opponent") && i.gameObject.activeSelf), panel.GetComponentsInChildren<Image>().Count(i => i.name.StartsWith("Maneuver") && i.gameObject.activeSelf));
+			var opened = tap(trackPin.gameObject);
 			ConnectionJobs.Print(opened);
 			Console.WriteLine("cancel, open again, then another map tab");
-			cancel.SendReport();
-			var cancelled = panelAnimator.GetBool("on");
+			var cancelled = tap(cancel.gameObject).StartsWith("on");
 			var tabBack = racingTab.Toggle.isOn;
-			panelAnimator.Play("TurningOff");
-			panelAnimator.Play("Off");
-			trackPin.SendReport();
-			homeTab.SendReport();
-			ConnectionJobs.Print(string.Format("after cancel: {0}, racing tab {1}; after the tab: {2}", cancelled ? "on" : "off", tabBack ? "on" : "off", panelAnimator.GetBool("on") ? "on" : "off"));
-			Console.WriteLine("the track tapped again, then the panel's Race button: it sets the race's track, the drive screen leaves its drive state, the countdown shows");
-			trackPin.SendReport();
+			var reopened = tap(trackPin.gameObject) == opened;
+			var closedByTab = !tap(homeTab.gameObject).StartsWith("on");
+			ConnectionJobs.Print(string.Format("after cancel: {0}, racing tab {1}; open again: {2}; after the tab: {3}", cancelled ? "on" : "off", tabBack ? "on" : "off",
+				reopened ? "on" : "off", closedByTab ? "off" : "on"));
+			Console.WriteLine("the track tapped again");
+			var shown = tap(trackPin.gameObject);
+			ConnectionJobs.Print(shown);
+			Console.WriteLine("the panel's Race button: it sets the race's track, the drive screen leaves its drive state, the countdown shows");
 			panelRace.SendReport();
+			ConnectionJobs.Print("the race's track: " + (race.Race.TrackData == null ? "none" : I2.Loc.ScriptLocalization.Get(race.Race.TrackData.TrackName)));
 			driveAnimator.Play("Drive");
 			driveAnimator.Play("Racing");
 			EngineLoop.Frame();
@@ -419,7 +436,7 @@ namespace Host
 			EngineLoop.Frame();
 			var shownResult = Shown(result);
 			ConnectionJobs.Print(string.Format("{0}; trophy shown: {1}; trophy stored: {2}", shownResult, trophy.gameObject.activeSelf, PlayerPrefsAdapter.GetFloat("ThomasvilleTrophy")));
-			return opened == "on: Thomasville / Oval / Boost for a bonus; opponents 2, maneuvers 1" && !cancelled && tabBack && counting && started &&
+			return opened == "on: Thomasville / Oval / Boost for a bonus; opponents 2, maneuvers 1" && !cancelled && tabBack && reopened && closedByTab && shown == opened && race.Race.TrackData == race.Track && counting && started &&
 				shownResult == "Thomasville is yours / 1st!" && trophy.gameObject.activeSelf && PlayerPrefsAdapter.GetFloat("ThomasvilleTrophy") == 1f ? 0 : 1;
 		}
 	
