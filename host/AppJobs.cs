@@ -210,7 +210,7 @@ namespace Host
 				UnityEngine.Debug.Logged -= Keep;
 			}
 			var asked = lines.Select((l, i) => l.Contains("asked,") ? i + 1 : 0).Where(i => i > 0).ToList();
-			return string.Join(",", asked) == "3,5,9" && Log.Count == 1 && Log[0].Contains("market://details") && PlayerPrefsAdapter.GetBool(AppStats.HasDeclinedRating) ? 0 : 1;
+			return string.Join(",", asked) == "3,5,9" && Log.Count == 1 && Log[0].Contains(Application.platform == RuntimePlatform.IPhonePlayer ? "itunes.apple.com/app" : "market://details") && PlayerPrefsAdapter.GetBool(AppStats.HasDeclinedRating) ? 0 : 1;
 		}
 	}
 }

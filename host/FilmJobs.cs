@@ -366,7 +366,7 @@ namespace Host
 			foreach (var line in seen)
 				ConnectionJobs.Print(line);
 			return seen.Count(l => l.StartsWith("pop-up")) == 2 && seen.Contains("the microphone asks for its permission") && seen.Contains(string.Format("microphone listening: {0}, after the test: False", listening)) &&
-				seen.Contains("denied popup: " + (listening ? "" : Application.platform == RuntimePlatform.IPhonePlayer ? "IosPanel" : "AndroidPanel")) && listening == seen.Contains("test listener moment " + MomentId("English", 0).Substring(0, 36)) ? 0 : 1;
+				seen.Contains("denied popup: " + (listening ? "" : Application.platform == RuntimePlatform.IPhonePlayer ? "IosPanel" : "AndroidPanel")) && (listening || Application.platform == RuntimePlatform.IPhonePlayer) == seen.Contains("test listener moment " + MomentId("English", 0).Substring(0, 36)) ? 0 : 1;
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.InteropServices;
 using UnityEngine;
 
 namespace Host
@@ -27,6 +28,12 @@ namespace Host
 	{
 		/// <summary>Every job, area by area.</summary>
 		public static readonly Job[] Jobs = SdkJobs.All.Concat(SdkServiceJobs.All).Concat(ToyKindJobs.All).Concat(BaseJobs.All).Concat(ConnectionJobs.All).Concat(DataJobs.All).Concat(DriveJobs.All).Concat(SoundJobs.All).Concat(RaceJobs.All).Concat(PitStopJobs.All).Concat(AnimationJobs.All).Concat(StudioJobs.All).Concat(GraphJobs.All).Concat(ContentJobs.All).Concat(UpdateJobs.All).Concat(ScreenJobs.All).Concat(AchievementJobs.All).Concat(AppJobs.All).Concat(FilmJobs.All).ToArray();
+
+		/// <summary>The iOS build links the fingerprint library into the app, so "__Internal" is that library.</summary>
+		static Program()
+		{
+			NativeLibrary.SetDllImportResolver(typeof(Cars.WatchWithMe.NativeFingerPrintManager.iOSNativeFingerprintManager).Assembly, (name, assembly, path) => name == "__Internal" ? NativeLibrary.Load("audio_fingerprint", assembly, path) : IntPtr.Zero);
+		}
 
 		public static int Main(string[] args)
 		{

@@ -75,7 +75,7 @@ namespace Host
 			speaker.ForceToSpeaker();
 			speaker.RestoreSpeakerDefaults();
 			Console.WriteLine("  level {0}, saved {1}", AkSoundEngine.RTPCValues["SoundFX_Volume"], ValneRen.PlayerPrefsAdapter.GetInt(ValneRen.Settings.SoundFX_Volume));
-			return AkSoundEngine.Posted.Count - posted == 6 && greeting.eventID == (Application.systemLanguage == SystemLanguage.French ? 3001 : 2001) ? 0 : 1;
+			return AkSoundEngine.Posted.Count - posted == 6 && greeting.eventID == (Application.systemLanguage == SystemLanguage.French ? 3001 : Application.systemLanguage == SystemLanguage.English ? 2001 : 1001) ? 0 : 1;
 		}
 	}
 }

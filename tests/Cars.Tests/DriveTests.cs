@@ -24,6 +24,23 @@ namespace Cars.Tests
 		}
 
 		[Fact]
+		public void AGreetingKeepsItsEventInALanguageTheEventFileLacks()
+		{
+			var loaded = typeof(Cars.Audio.LocalizedAkAmbient).GetField("_localizationUtil", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+			loaded.SetValue(null, null);
+			System.Environment.SetEnvironmentVariable("CARS_LANGUAGE", "German");
+			try
+			{
+				Assert.Equal(0, SoundJobs.Sounds(new string[0]));
+			}
+			finally
+			{
+				System.Environment.SetEnvironmentVariable("CARS_LANGUAGE", null);
+				loaded.SetValue(null, null);
+			}
+		}
+
+		[Fact]
 		public void DrivingClampsSpeedAndSteeringToTheControllersLimits()
 		{
 			LMQToyAdapterContainerBehaviour car;

@@ -1,3 +1,4 @@
+using System.Linq;
 using Host;
 using Xunit;
 
@@ -35,6 +36,25 @@ namespace Cars.Tests
 			Assert.Equal(0, FilmJobs.Extras(new string[0]));
 		}
 	
+		/// <summary>On iOS the listener starts whatever the microphone's answer.</summary>
+		[Theory]
+		[InlineData("filmlisten", "allow")]
+		[InlineData("filmextras", "deny")]
+		public void FilmJobsRunOnIPhoneThroughTheFingerprintLibraryLinkedIntoTheApp(string job, string answer)
+		{
+			System.Environment.SetEnvironmentVariable("CARS_PLATFORM", "IPhonePlayer");
+			System.Environment.SetEnvironmentVariable("CARS_PERMISSION_ANSWER", answer);
+			try
+			{
+				Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
+			}
+			finally
+			{
+				System.Environment.SetEnvironmentVariable("CARS_PLATFORM", null);
+				System.Environment.SetEnvironmentVariable("CARS_PERMISSION_ANSWER", null);
+			}
+		}
+
 		[Fact]
 		public void AFilmWhoseTimelineAndEventsDifferInLengthIsRefused()
 		{

@@ -59,10 +59,20 @@ namespace Cars.Tests
 			Assert.Equal(0, AppJobs.Permissions(new string[0]));
 		}
 
-		[Fact]
-		public void RateMeJobAsksOnTheRightLaunchesAndOpensTheStore()
+		[Theory]
+		[InlineData("Android")]
+		[InlineData("IPhonePlayer")]
+		public void RateMeJobAsksOnTheRightLaunchesAndOpensThePhonesStore(string platform)
 		{
-			Assert.Equal(0, AppJobs.RateMe(new string[0]));
+			System.Environment.SetEnvironmentVariable("CARS_PLATFORM", platform);
+			try
+			{
+				Assert.Equal(0, AppJobs.RateMe(new string[0]));
+			}
+			finally
+			{
+				System.Environment.SetEnvironmentVariable("CARS_PLATFORM", null);
+			}
 		}
 	}
 }
