@@ -53,7 +53,7 @@ namespace Host
 		/// the service's host name mapped to it. Content an earlier run left on the phone goes.</summary>
 		public static string Service()
 		{
-			var folder = Path.Combine(Application.temporaryCachePath, "content-service");
+			var folder = ServiceFolder;
 			foreach (var old in new[] { folder, Application.persistentDataPath })
 				if (Directory.Exists(old))
 					Directory.Delete(old, true);
@@ -62,11 +62,24 @@ namespace Host
 			return folder;
 		}
 
+		private static string ServiceFolder
+		{
+			get { return Path.Combine(Application.temporaryCachePath, "content-service"); }
+		}
+
+		/// <summary>The phone goes offline, or back online with the service's host leading to its
+		/// folder again.</summary>
+		public static void Online(bool online)
+		{
+			Environment.SetEnvironmentVariable("CARS_HOST_MAP", online ? ServiceHost + "=" + ServiceFolder : null);
+			Environment.SetEnvironmentVariable("CARS_INTERNET", online ? null : "NotReachable");
+		}
+
 		/// <summary>Publishes a bundle: each file (path, content as text or bytes, metadata as
 		/// "Key=Value;...") and the manifest that lists them with their MD5.</summary>
 		public static Bundle Publish(string bundleName, params object[] files)
 		{
-			var folder = Path.Combine(Application.temporaryCachePath, "content-service", bundleName);
+			var folder = Path.Combine(ServiceFolder, bundleName);
 			var bundle = new Bundle { Name = bundleName };
 			for (var i = 0; i < files.Length; i += 3)
 			{

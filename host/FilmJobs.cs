@@ -123,12 +123,7 @@ namespace Host
 			WriteFilm("Cars1");
 			var scene = new FilmScene();
 			var go = scene.Root = Inactive("WatchWithMe");
-			var microphone = Add<MicrophoneConfigurableContainerBehaviour>(go);
-			var initialize = new UnityEngine.Events.UnityEvent();
-			initialize.AddListener(microphone.InitializeMicrophone);
-			Add<Permissions.MicrophonePermission>(go, "_headerLocKey", "perm_microphone", "_messageLocKey", "perm_microphone_why", "_backgroundedMonitor", Add<Cars.Loading.OnAppResumeBehaviour>(go), "_genPopupModuleFactory",
-				Add<Cars.ModulePresentation.SceneModules.PopupGeneralSceneModuleFactoryBehaviour>(go, "_sceneName", "PopupGeneral"), "_microphoneContainer", microphone,
-				"_monitor", Add<SendReportBehaviour>(Inactive("MicrophoneReady", go)), "OnPermissionGrantedEvent", initialize, "OpenSettingsEvent", new UnityEngine.Events.UnityEvent());
+			var microphone = Microphone(go);
 			scene.Listener = Add<MovieListenerBehaviour>(go, "_minimumScore", 5, "_minimumRange", 5, "_microphoneConfigurable", microphone, "_forceSpeaker", Add<ForceIphoneSpeakerBehaviour>(go));
 			var provider = AnimationJobs.Provider(go, "Cars1");
 			var selections = new[] { "Cars1", "Cars2", "Cars3" }.Select(film =>
@@ -231,6 +226,18 @@ namespace Host
 			return !before && first.SequenceEqual(new[] { "downloaded", "unpacked" }) && DecompressMovieDataBehaviour.DoWatchWithMeFilesExist() && seen.Count == 0 ? 0 : 1;
 		}
 
+		/// <summary>A screen's microphone and its permission, which starts the microphone once granted.</summary>
+		private static MicrophoneConfigurableContainerBehaviour Microphone(GameObject go)
+		{
+			var microphone = Add<MicrophoneConfigurableContainerBehaviour>(go);
+			var initialize = new UnityEngine.Events.UnityEvent();
+			initialize.AddListener(microphone.InitializeMicrophone);
+			Add<Permissions.MicrophonePermission>(go, "_headerLocKey", "perm_microphone", "_messageLocKey", "perm_microphone_why", "_backgroundedMonitor", Add<Cars.Loading.OnAppResumeBehaviour>(go), "_genPopupModuleFactory",
+				Add<Cars.ModulePresentation.SceneModules.PopupGeneralSceneModuleFactoryBehaviour>(go, "_sceneName", "PopupGeneral"), "_microphoneContainer", microphone,
+				"_monitor", Add<SendReportBehaviour>(Inactive("MicrophoneReady", go)), "OnPermissionGrantedEvent", initialize, "OpenSettingsEvent", new UnityEngine.Events.UnityEvent());
+			return microphone;
+		}
+
 		/// <summary>The app in a language, the screen built, and a film picked.</summary>
 		public static FilmScene Pick(string language)
 		{
@@ -322,12 +329,7 @@ namespace Host
 				Set(item, "_timeline", new TextAsset("[]"));
 				return item;
 			}).ToArray());
-			var microphone = Add<MicrophoneConfigurableContainerBehaviour>(go);
-			var initialize = new UnityEngine.Events.UnityEvent();
-			initialize.AddListener(microphone.InitializeMicrophone);
-			Add<Permissions.MicrophonePermission>(go, "_headerLocKey", "perm_microphone", "_messageLocKey", "perm_microphone_why", "_backgroundedMonitor", Add<Cars.Loading.OnAppResumeBehaviour>(go), "_genPopupModuleFactory",
-				Add<Cars.ModulePresentation.SceneModules.PopupGeneralSceneModuleFactoryBehaviour>(go, "_sceneName", "PopupGeneral"), "_microphoneContainer", microphone,
-				"_monitor", Add<SendReportBehaviour>(Inactive("MicrophoneReady", go)), "OnPermissionGrantedEvent", initialize, "OpenSettingsEvent", new UnityEngine.Events.UnityEvent());
+			var microphone = Microphone(go);
 			var screen = Inactive("TestListenerScreen", go);
 			screen.SetActive(false);
 			var listener = Add<MovieListenerBehaviour>(screen, "_minimumScore", 5, "_minimumRange", 5, "_microphoneConfigurable", microphone, "_forceSpeaker", Add<ForceIphoneSpeakerBehaviour>(screen));

@@ -191,8 +191,7 @@ namespace Host
 				last = now;
 				seen.Add(now);
 			};
-			Environment.SetEnvironmentVariable("CARS_HOST_MAP", null);
-			Environment.SetEnvironmentVariable("CARS_INTERNET", "NotReachable");
+			ContentJobs.Online(false);
 			screen.Controller.gameObject.SetActive(true);
 			EngineLoop.Frames(2);
 			watch();
@@ -202,8 +201,7 @@ namespace Host
 			screen.Manager.UpdatesComplete += (s, e) => updated = true;
 			Run(screen, () => { watch(); return seen.Any(x => x.StartsWith("red, \"No network\"")); }, 30f);
 			Console.WriteLine("the network is back");
-			Environment.SetEnvironmentVariable("CARS_INTERNET", null);
-			Environment.SetEnvironmentVariable("CARS_HOST_MAP", ContentJobs.ServiceHost + "=" + Path.Combine(Application.temporaryCachePath, "content-service"));
+			ContentJobs.Online(true);
 			Run(screen, () => { watch(); return updated; }, 240f);
 			Environment.SetEnvironmentVariable("CARS_WIFI_SSID", null);
 			EngineLoop.Frames(2);

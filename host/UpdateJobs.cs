@@ -44,19 +44,12 @@ namespace Host
 			return outcome;
 		}
 
-		private static string Image(string name, string text)
-		{
-			var path = Path.Combine(Application.temporaryCachePath, name);
-			File.WriteAllText(path, text);
-			return path;
-		}
-
 		public static int UploadSession(string[] args)
 		{
 			var car = ConnectionJobs.BuildApp();
 			ConnectionJobs.Connect(car);
 			Console.WriteLine("the car {0} is connected; its ST firmware is written", car.Name);
-			var first = Session(null, Image("Firmware_ST.bin", "version=1.8.150\nst"));
+			var first = Session(null, SdkServiceJobs.WriteFile("Firmware_ST.bin", "version=1.8.150\nst"));
 			Console.WriteLine("the car's ST firmware now: " + CoreStub.Get("stversion"));
 			Console.WriteLine("the bridge is back: the car connects again");
 			var back = ConnectionJobs.Connect(car);
@@ -64,11 +57,11 @@ namespace Host
 			Console.WriteLine("the app puts the car away; its Nordic firmware is written to the car last connected");
 			car.Disconnect();
 			EngineLoop.Frames(3);
-			var second = Session(Image("Firmware_Nordic.bin", "version=2.180\nnordic"));
+			var second = Session(SdkServiceJobs.WriteFile("Firmware_Nordic.bin", "version=2.180\nnordic"));
 			Console.WriteLine("the car's Nordic firmware now: " + CoreStub.Get("nordicversion"));
 			Console.WriteLine("the phone's Bluetooth is off: the write fails");
 			CoreStub.Set("bluetooth", "off");
-			var third = Session(Image("Firmware_Nordic.bin", "version=2.181\nnordic"));
+			var third = Session(SdkServiceJobs.WriteFile("Firmware_Nordic.bin", "version=2.181\nnordic"));
 			return first == "complete" && back && second == "complete" && third == "failed" && CoreStub.Get("nordicversion") == "2.180" ? 0 : 1;
 		}
 
@@ -170,8 +163,7 @@ namespace Host
 		public static int Updates(string[] args)
 		{
 			ContentJobs.Service();
-			Environment.SetEnvironmentVariable("CARS_HOST_MAP", null);
-			Environment.SetEnvironmentVariable("CARS_INTERNET", "NotReachable");
+			ContentJobs.Online(false);
 			var scene = ContentJobs.Build("nordicversion", "2.175", "batterystate", "charging");
 			ContentJobs.PublishAll(77);
 			ContentJobs.PublishVoice("English", 1234);
@@ -196,8 +188,7 @@ namespace Host
 			manager.StartUpdateProcess();
 			EngineLoop.RunFor(15f);
 			Console.WriteLine("the network is back");
-			Environment.SetEnvironmentVariable("CARS_INTERNET", null);
-			Environment.SetEnvironmentVariable("CARS_HOST_MAP", ContentJobs.ServiceHost + "=" + Path.Combine(Application.temporaryCachePath, "content-service"));
+			ContentJobs.Online(true);
 			EngineLoop.RunUntil(() => events.Contains("updates complete"), 120f);
 			Console.WriteLine("state {0}; the car: Nordic {1}, ST {2}, animations {3}", manager.State, CoreStub.Get("nordicversion"), CoreStub.Get("stversion"), CoreStub.Get("animationcrc"));
 			var done = events.Count;
