@@ -42,8 +42,8 @@ namespace Firmware
             else
             {
                 // The toy is put away before the update request is sent.
+                ToyBox.Instance.ToyPutAway += this.ToyBox_ToyPutAway;
                 ToyBox.Instance.PutAway(this.toy, false);
-                this.RequestFirmwareUpdate(toyName, this.CachedFirmwareFilepath);
             }
         }
 
