@@ -22,8 +22,24 @@ namespace Cars.Tests
 			Assert.Equal(0, Program.Jobs.First(j => j.Name == job).Run(new string[0]));
 		}
 
+		[Fact]
+		public void ABandUploadStopsWhenNoUploaderCanBeMade()
+		{
+			var band = (ForceBandToy)SdkJobs.ConnectToy("FB-", "FB-00C4");
+			band.SendSistr(SistrFactory.MakeSistr('x', "createupman"));
+			var uploader = new ForceBandAudioUploader(band);
+			var errors = new List<ForceBandAudioUploader.ErrorCode>();
+			uploader.AudioUploadError += (s, e) => errors.Add(e.ErrorCode);
+			var mark = CoreStub.Count;
+			uploader.UploadManifestPatch(SdkServiceJobs.WriteFile("m.csv", "Filename,Starting Sector\na.wav,0\n"), Application.temporaryCachePath);
+			EngineLoop.Frames(2);
+			Assert.Equal(new[] { ForceBandAudioUploader.ErrorCode.CreateAudioUploaderFailed }, errors);
+			Assert.DoesNotContain(CoreStub.Received(mark), text => text.StartsWith("x:au("));
+		}
+
 		[Theory]
 		[InlineData("Name,Sector\na.wav,0\n", ForceBandAudioUploader.ErrorCode.ManifestFormatError)]
+		[InlineData("Filename,Starting Sector\na.wav,first\n", ForceBandAudioUploader.ErrorCode.ManifestFormatError)]
 		[InlineData("Filename,Starting Sector\nnot-there.wav,0\n", ForceBandAudioUploader.ErrorCode.InternalError)]
 		public void ABandUploadFailsOnABadManifestOrAMissingFile(string manifest, ForceBandAudioUploader.ErrorCode expected)
 		{

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Sytavan.Bridge;
 using Sytavan.Debug;
@@ -96,12 +97,24 @@ namespace Sytavan
             // Subscribes before creating the uploader so that no reply from the band can arrive
             // before the handler is attached.
             NativeBridge.ReceivedSistr += NativeBridge_ReceivedSistr;
-            // If creation fails, UploadFail runs inside this call, but the method still goes on to
-            // parse the manifest.
+            // If creation fails, UploadFail runs inside this call and the method stops here.
             CreateUploader();
+            if (_audioUploaderId <= 0)
+            {
+                return;
+            }
 
-            string manifestText = File.ReadAllText(manifestPath);
-            _entries = ParseManifest(manifestText, binFolderPath);
+            try
+            {
+                string manifestText = File.ReadAllText(manifestPath);
+                _entries = ParseManifest(manifestText, binFolderPath);
+            }
+            catch (System.Exception ex)
+            {
+                DLog.Error("Could not read audio manifest: " + ex.Message);
+                UploadFail(ErrorCode.ManifestFormatError);
+                return;
+            }
             if (_entries == null)
             {
                 UploadFail(ErrorCode.ManifestFormatError);
@@ -114,9 +127,9 @@ namespace Sytavan
 
         private static IList<ManifestEntry> ParseManifest(string manifestText, string binFolderPath)
         {
-            // Only '\n' separates lines, so with CRLF line endings the '\r' stays at the end of
-            // the last cell on each line, including the last header name.
-            string[] manifestEntryStrings = manifestText.Split('\n');
+            // CRLF line endings are turned into '\n' before splitting, so no '\r' stays at the end
+            // of the last cell on each line.
+            string[] manifestEntryStrings = manifestText.Replace("\r\n", "\n").Split('\n');
             int filenameColumn = -1;
             int startingSectorColumn = -1;
 
@@ -267,7 +280,7 @@ namespace Sytavan
                     UploadFail(ErrorCode.InternalError, int.Parse(dict["code"]));
                     break;
                 case "auprog":
-                    UploadProgress(float.Parse(dict["progress"]));
+                    UploadProgress(float.Parse(dict["progress"], CultureInfo.InvariantCulture));
                     break;
             }
 
