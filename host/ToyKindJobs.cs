@@ -59,7 +59,7 @@ namespace Host
 			CoreStub.Push("collision");
 			ball.EnterSoftSleep();
 			SdkJobs.Settle(CoreStub.Count - 1);
-			var names = new[] { "TemperatureReceived", "BluetoothNameReceived", "ChassisIDReceived", "SKUReceived", "BatteryStateChanged", "AnimateInChargerOptionsFlagsReceived", "CollisionDetected", "EnteredSoftSleep" };
+			var names = new[] { "TemperatureReceived", "BluetoothNameReceived", "ChassisIDReceived", "SKUReceived", "BatteryStateChanged", "AnimateInChargerOptionsFlagsReceived(OptionFlags=AutonomyInCradle)", "CollisionDetected", "EnteredSoftSleep" };
 			return names.All(n => events.Any(e => e.StartsWith(n))) ? 0 : 1;
 		}
 

@@ -348,7 +348,7 @@ static const char *kind_replies[][2] = {
     { "entersoftsleep", "r:entersoftsleep()" },
     { "getbatt", "r:getbatt(state={batterystate};)" },
     { "getbattvolt", "r:getbattvolt(volt={voltage};state={batterystate};)" },
-    { "getautonomyoptionflags", "r:getautonomyoptionflags(flg={setpoweroptions.flg};)" },
+    { "getautonomyoptionflags", "r:getautonomyoptionflags(flg={setautonomyoptionflags.flg};)" },
     { "getheadposition", "r:getheadposition(heading={setheadposition.heading};)" },
     { "getshoulder", "r:getshoulder(action={doshoulder.action};)" },
     { "doshoulder", "a:shoulderactioncomplete(action={doshoulder.action};)" },

@@ -2,6 +2,7 @@ namespace Sytavan
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
 
     /// <summary>
     /// Toy type that adds collision reporting and in-charger animation settings on top of the V1
@@ -100,7 +101,7 @@ namespace Sytavan
                                            { "flg", string.Join(",", allFlags.ToArray()) }
                                        };
 
-            var sistr = SistrFactory.MakeCommandSistr("setpoweroptions", paramsDictionary);
+            var sistr = SistrFactory.MakeCommandSistr("setautonomyoptionflags", paramsDictionary);
 
             SendSistr(sistr);
         }
@@ -131,17 +132,17 @@ namespace Sytavan
         }
 
         /// <summary>
-        /// Float values use float.ToString with the current culture, so the decimal separator
-        /// follows the device locale.
+        /// Float values use float.ToString with the invariant culture, so the decimal separator
+        /// is always a period.
         /// </summary>
         public void SetAnimateInChargerConfiguration(byte numAnimations, float percentPitch, float percentRoll, float percentYaw)
         {
             var paramsDictionary = new Dictionary<string, string>
                                        {
                                            { "numanimations", numAnimations.ToString() },
-                                           { "percentpitch", percentPitch.ToString() },
-                                           { "percentroll", percentRoll.ToString() },
-                                           { "percentyaw", percentYaw.ToString() }
+                                           { "percentpitch", percentPitch.ToString(CultureInfo.InvariantCulture) },
+                                           { "percentroll", percentRoll.ToString(CultureInfo.InvariantCulture) },
+                                           { "percentyaw", percentYaw.ToString(CultureInfo.InvariantCulture) }
                                        };
 
             var sistr = SistrFactory.MakeCommandSistr("setautonomyconfig", paramsDictionary);
