@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Sytavan.Util;
 
@@ -321,9 +322,9 @@ namespace Sytavan
 
         public void FindHolocronNow(float x, float y, float z, HolocronType holocronType)
         {
-            // float.ToString uses the current culture, so where the decimal separator is a comma,
-            // a value such as 1.5 becomes "1,5" and blends into the comma-joined list.
-            var xyzStrings = new string[3] { x.ToString(), y.ToString(), z.ToString() };
+            // Formatted with the invariant culture, so a value such as 1.5 is always "1.5" and
+            // never blends into the comma-joined list.
+            var xyzStrings = new string[3] { x.ToString(CultureInfo.InvariantCulture), y.ToString(CultureInfo.InvariantCulture), z.ToString(CultureInfo.InvariantCulture) };
             var argDictionary = new Dictionary<string, string>();
             argDictionary.Add("xyz", String.Join(",", xyzStrings));
             argDictionary.Add("cat", holocronType.ToString().ToLower());
