@@ -152,9 +152,9 @@ namespace Sytavan
             leftPower = MathUtils.Clamp(leftPower, 0f, 1f);
             rightPower = MathUtils.Clamp(rightPower, 0f, 1f);
 
-            // Modes go on the wire as their lowercase enum names; powers use the current culture's
+            // Modes go on the wire as their lowercase enum names; powers use the invariant
             // number format.
-            var dictionary = new Dictionary<string, string> { {"lmode", leftMode.ToString().ToLowerInvariant() }, {"rmode", rightMode.ToString().ToLowerInvariant() }, {"lpower", leftPower.ToString()}, {"rpower", rightPower.ToString()}};
+            var dictionary = new Dictionary<string, string> { {"lmode", leftMode.ToString().ToLowerInvariant() }, {"rmode", rightMode.ToString().ToLowerInvariant() }, {"lpower", leftPower.ToString(CultureInfo.InvariantCulture)}, {"rpower", rightPower.ToString(CultureInfo.InvariantCulture)}};
             var sistr = SistrFactory.MakeCommandSistr("rawmotor", dictionary);
             SendSistr(sistr);
         }
@@ -173,14 +173,14 @@ namespace Sytavan
 
         // Animates the suspension to the given left and right angles.
         public void AnimateSuspension(AnimationMotorMode leftMode, AnimationMotorMode rightMode, float leftAngle, float rightAngle, ushort duration) {
-            var dictionary = new Dictionary<string, string> { {"lmode", leftMode.ToString().ToLowerInvariant() }, { "rmode", rightMode.ToString().ToLowerInvariant() }, { "langle", leftAngle.ToString() }, { "rangle", rightAngle.ToString()}, { "duration", duration.ToString()}};
+            var dictionary = new Dictionary<string, string> { {"lmode", leftMode.ToString().ToLowerInvariant() }, { "rmode", rightMode.ToString().ToLowerInvariant() }, { "langle", leftAngle.ToString(CultureInfo.InvariantCulture) }, { "rangle", rightAngle.ToString(CultureInfo.InvariantCulture)}, { "duration", duration.ToString()}};
             var sistr = SistrFactory.MakeCommandSistr("animatesuspension", dictionary);
             SendSistr(sistr);
         }
 
         // Animates the mouth to the given angle.
         public void AnimateMouth(AnimationMotorMode motorMode, float angle, ushort duration) {
-            var dictionary = new Dictionary<string, string> { {"mode", motorMode.ToString().ToLowerInvariant() }, { "angle", angle.ToString() }, { "duration", duration.ToString()}};
+            var dictionary = new Dictionary<string, string> { {"mode", motorMode.ToString().ToLowerInvariant() }, { "angle", angle.ToString(CultureInfo.InvariantCulture) }, { "duration", duration.ToString()}};
             var sistr = SistrFactory.MakeCommandSistr("animatemouth", dictionary);
             SendSistr(sistr);
         }
@@ -193,7 +193,7 @@ namespace Sytavan
         }
 
         public void DriveAckermann(float steeringAngle, float speed) {
-            var dictionary = new Dictionary<string, string> { { "angle", steeringAngle.ToString() }, { "speed", speed.ToString() } };
+            var dictionary = new Dictionary<string, string> { { "angle", steeringAngle.ToString(CultureInfo.InvariantCulture) }, { "speed", speed.ToString(CultureInfo.InvariantCulture) } };
             var sistr = SistrFactory.MakeCommandSistr("setackermannsteeringparameters", dictionary);
             SendSistr(sistr);
         }
@@ -208,7 +208,7 @@ namespace Sytavan
         [Obsolete]
         public void SteerAbsolute(float angle, float speed)
         {
-            var dictionary = new Dictionary<string, string> { { "angle", angle.ToString() }, { "speed", speed.ToString() }};
+            var dictionary = new Dictionary<string, string> { { "angle", angle.ToString(CultureInfo.InvariantCulture) }, { "speed", speed.ToString(CultureInfo.InvariantCulture) }};
             var sistr = SistrFactory.MakeCommandSistr("absyawsteer", dictionary);
             SendSistr(sistr);
         }
@@ -486,16 +486,14 @@ namespace Sytavan
             }
             else if (sistr.Name.Equals("getbattpercent") && BatteryPercentageReceived != null)
             {
-                // Parsed with the current culture, unlike the invariant formatting used when
-                // sending lights and volume.
-                var batteryPercentage = float.Parse(sistr.DataDictionary["val"]);
+                var batteryPercentage = float.Parse(sistr.DataDictionary["val"], CultureInfo.InvariantCulture);
                 BatteryPercentageReceived(this, new BatteryPercentageReceivedEventArgs(batteryPercentage));
             }
             else if (sistr.Name.Equals("getaudiovol") && VolumeReceived != null)
             {
                 // Maps the 0 to 255 wire value back to 0 to 1, so 255 becomes 1.0 and 128 about
                 // 0.5.
-                var volume = float.Parse(sistr.DataDictionary["vol"]) / 255f;
+                var volume = float.Parse(sistr.DataDictionary["vol"], CultureInfo.InvariantCulture) / 255f;
                 VolumeReceived(this, new VolumeReceivedEventArgs(volume));
             }
             else if (sistr.Name.Equals("getmodelnumber") && ModelNumberReceived != null)
@@ -617,8 +615,8 @@ namespace Sytavan
         public void Roll(float heading, float speed, bool shouldBoost, bool shouldDrift)
         {
             var dictionary = new Dictionary<string, string>{
-                {"angle", heading.ToString()},
-                {"speed", speed.ToString()},
+                {"angle", heading.ToString(CultureInfo.InvariantCulture)},
+                {"speed", speed.ToString(CultureInfo.InvariantCulture)},
                 {"boost", shouldBoost ? "1" : "0"},
                 {"drift", shouldDrift ? "1" : "0"}
             };
