@@ -111,7 +111,7 @@ namespace Sytavan.Platform.Warehouse
     /// <description>
     /// This method provides a simple way to log enter and exit transitions. The supplied enter handler
     /// is combined with a handler that records a new Transition for the mode in the batch; the supplied
-    /// exit handler is combined with a no-op handler.
+    /// exit handler is combined with a handler that restores the mode that was current before enter.
     /// </description>
     /// <typeparam name="N">EventArgs subclass that contains the payload (timestamp) for enter transition events</typeparam>
     /// <typeparam name="X">EventArgs subclass that contains the payload (timestamp) for exit transition events</typeparam>
@@ -123,14 +123,19 @@ namespace Sytavan.Platform.Warehouse
       where X: EventArgs
     {
       // Each Enter call adds a Transition after the caller's handler, which sets Stats.Mode to the
-      // new ID. Exit records nothing, so the next Enter nests under this one whether or not Exit
-      // was called.
+      // new ID. Exit records nothing, but restores Stats.Mode to the mode that was current before
+      // Enter, so the next Enter nests under that parent.
+      string parent = null;
       return new TransitionHandlers<N,X>(
         TransitionNop (enter) + new EventHandler<N> ((object sender, N e) => {
+          parent = Mode;
           batch.Transitions.Add (new Transition (mode));
           batch.Dirty = true;
         }),
         TransitionNop (exit) + new EventHandler<X> ((object sender, X e) => {
+          if (parent != null) {
+            Mode = parent;
+          }
         }));
     }
 
