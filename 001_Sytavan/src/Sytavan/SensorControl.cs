@@ -3,6 +3,7 @@ using Sytavan.Messages;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Sytavan
 {
@@ -243,7 +244,7 @@ namespace Sytavan
 				for (int i = 0; i < floatData.Length; i++)
 				{
 					float result = 0.0f;
-					float.TryParse(strFloats[i], out result);
+					float.TryParse(strFloats[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result);
 					// The modifier scales every component of that sensor. Example: a modifier of
 					// 0.5 turns "2,4" into 1 and 2.
 					float modifier = 1.0f;
