@@ -2,6 +2,7 @@ using Sytavan.Messages;
 using Sytavan.Util;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace Sytavan
@@ -64,23 +65,23 @@ namespace Sytavan
 		{
 			var args = new Dictionary<string, string>()
 			{
-				{ "bright" , brightness.ToString()}
+				{ "bright" , brightness.ToString(CultureInfo.InvariantCulture)}
 			};
 			string sistr = SistrFactory.MakeCommandSistr("setbackled", args);
 			SendSistr(sistr);
 		}
 
 		/// <summary>
-		/// Numbers go out through ToString() with the current culture, so a locale using a decimal
-		/// comma sends "0,5".
+		/// Numbers go out through ToString() with the invariant culture, so they always use a
+		/// decimal point, e.g. "0.5".
 		/// </summary>
 		public void SetMainLED(float r, float g, float b)
 		{
 			var args = new Dictionary<string, string>()
 			{
-				{ "r" , r.ToString()},
-				{ "g" , g.ToString()},
-				{ "b" , b.ToString()}
+				{ "r" , r.ToString(CultureInfo.InvariantCulture)},
+				{ "g" , g.ToString(CultureInfo.InvariantCulture)},
+				{ "b" , b.ToString(CultureInfo.InvariantCulture)}
 			};
 			string sistr = SistrFactory.MakeCommandSistr("setbodyled", args);
 			SendSistr(sistr);
@@ -90,9 +91,9 @@ namespace Sytavan
 		{
 			var args = new Dictionary<string, string>()
 			{
-				{ "r" , r.ToString()},
-				{ "g" , g.ToString()},
-				{ "b" , b.ToString()}
+				{ "r" , r.ToString(CultureInfo.InvariantCulture)},
+				{ "g" , g.ToString(CultureInfo.InvariantCulture)},
+				{ "b" , b.ToString(CultureInfo.InvariantCulture)}
 			};
 			string sistr = SistrFactory.MakeCommandSistr("setusercolor", args);
 			SendSistr(sistr);
@@ -149,8 +150,8 @@ namespace Sytavan
 			{
 				{ "lmode" , leftMode.ToString().ToLowerInvariant() },
 				{ "rmode" , rightMode.ToString().ToLowerInvariant() },
-				{ "lpower", leftPower.ToString()},
-				{ "rpower", rightPower.ToString()}
+				{ "lpower", leftPower.ToString(CultureInfo.InvariantCulture)},
+				{ "rpower", rightPower.ToString(CultureInfo.InvariantCulture)}
 			};
 			string sistr = SistrFactory.MakeCommandSistr("rawmotor", args);
 			SendSistr(sistr);
@@ -218,7 +219,7 @@ namespace Sytavan
 		{
 			if (sistr.Name == "getbattpercent" && BatteryPercentageReceived != null)
 			{
-				float percent = float.Parse(sistr.DataDictionary["val"]);
+				float percent = float.Parse(sistr.DataDictionary["val"], CultureInfo.InvariantCulture);
 				BatteryPercentageReceived(this, new BatteryPercentageReceivedEventArgs(percent));
 			}
 			else if (sistr.Name == "fwgetversmainapp" && VersionReceived != null)
@@ -230,7 +231,7 @@ namespace Sytavan
 			}
 			else if (sistr.Name == "getbattvolt" && BatteryVoltageReceived != null)
 			{
-				var volt = float.Parse(sistr.DataDictionary["volt"]);
+				var volt = float.Parse(sistr.DataDictionary["volt"], CultureInfo.InvariantCulture);
 				BatteryVoltageReceived(this, new BatteryVoltageReceivedEventArgs(volt));
 			}
 			else if (sistr.Name == "getbattstate" && BatteryStateReceived != null)
