@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using Sytavan.Bridge;
 using Sytavan.Debug;
@@ -336,15 +337,11 @@ namespace Sytavan
 			SendSistr(sistrStr);
 		}
 
-		/// <summary>
-		/// The brightness uses the current culture's number format, so 0.5 may go out as "0,5" on
-		/// some device locales.
-		/// </summary>
 		private void SetBackLED(float brightness)
 		{
 			var sistrParams = new Dictionary<string, string>()
 			{
-				{ "bright", brightness.ToString() },
+				{ "bright", brightness.ToString(CultureInfo.InvariantCulture) },
 			};
 			var sistrStr = SistrFactory.MakeCommandSistr("setbackled", sistrParams);
 			SendSistr(sistrStr);
@@ -359,8 +356,8 @@ namespace Sytavan
 			var sistrParams = new Dictionary<string, string>()
 			{
 				{ "state", rollState.ToString().ToLower() },
-				{ "heading", heading.ToString() },
-				{ "vel", speed.ToString() },
+				{ "heading", heading.ToString(CultureInfo.InvariantCulture) },
+				{ "vel", speed.ToString(CultureInfo.InvariantCulture) },
 			};
 			var sistrStr = SistrFactory.MakeCommandSistr("roll", sistrParams);
 			SendSistr(sistrStr);
@@ -440,13 +437,13 @@ namespace Sytavan
 						float tempC = 0f;
 						if (responseData.TryGetValue("tempc", out sdata))
 						{
-							tempC = Single.Parse(sdata);
+							tempC = Single.Parse(sdata, CultureInfo.InvariantCulture);
 						}
 						float tempF = 0f;
 						
 						if (responseData.TryGetValue("tempf", out sdata))
 						{
-							tempF = Single.Parse(sdata);
+							tempF = Single.Parse(sdata, CultureInfo.InvariantCulture);
 						}
 
 						TemperatureReceived(this, new TemperatureReceivedEventArgs(tempC, tempF));
