@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using Sytavan.Bridge;
 using Sytavan.Debug;
@@ -107,15 +108,15 @@ namespace Sytavan
 		#region Methods
 
 		/// <summary>
-		/// Numbers use the current culture's format, so a heading like 90.5 may go out with a comma
-		/// decimal separator.
+		/// Numbers use the invariant culture's format, so a heading like 90.5 always goes out with a
+		/// dot decimal separator.
 		/// </summary>
 		public virtual void Roll(float heading, float speed)
 		{
 			var sistrParams = new Dictionary<string, string>()
 			{
-				{ "heading", heading.ToString() },
-				{ "speed", speed.ToString() },
+				{ "heading", heading.ToString(CultureInfo.InvariantCulture) },
+				{ "speed", speed.ToString(CultureInfo.InvariantCulture) },
 				{ "boost", (boost ? "1" : "0") },
 			};
 			var sistrStr = SistrFactory.MakeCommandSistr("driveheadingspeed", sistrParams);
@@ -155,7 +156,7 @@ namespace Sytavan
 		{
 			var sistrParams = new Dictionary<string, string>()
 			{
-				{ "heading", heading.ToString() },
+				{ "heading", heading.ToString(CultureInfo.InvariantCulture) },
 			};
 			var sistrStr = SistrFactory.MakeCommandSistr("aim", sistrParams);
 			SendSistr(sistrStr);
@@ -403,8 +404,8 @@ namespace Sytavan
 			case Response.ResponseType.GetTemperature:
 				if (TemperatureReceived != null) {
 					// Both keys must be present and numeric, or indexing or parsing throws.
-					float tempC = Single.Parse(e.Response.Data["tempc"]);
-					float tempF = Single.Parse(e.Response.Data["tempf"]);
+					float tempC = Single.Parse(e.Response.Data["tempc"], CultureInfo.InvariantCulture);
+					float tempF = Single.Parse(e.Response.Data["tempf"], CultureInfo.InvariantCulture);
 					
 					TemperatureReceived (this, new TemperatureReceivedEventArgs(tempC, tempF));
 				}
