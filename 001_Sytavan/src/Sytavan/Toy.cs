@@ -157,11 +157,12 @@ namespace Sytavan
 		#region Internal Cleanup
 
 		/// <summary>
-		/// After cleanup the handle is zero, so incoming text is matched against zero and later
+		/// After cleanup the handle is zero and the toy no longer listens for incoming text; later
 		/// sends pass a zero handle.
 		/// </summary>
 		internal virtual void CleanUp()
 		{
+			NativeBridge.ReceivedSistr -= NativeBridge_BridgeReceivedSistr;
 			NativeToy = IntPtr.Zero;
 		}
 		
