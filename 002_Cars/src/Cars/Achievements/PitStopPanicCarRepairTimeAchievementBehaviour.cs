@@ -92,7 +92,7 @@ namespace Cars.Achievements
         private void _gameManager_UnPaused(object sender, EventArgs e)
         {
             // Pause length. Example: paused at 10 s and resumed at 14 s gives 4, so a lane started
-            // at 8 s now counts from 4 s.
+            // at 8 s now counts from 12 s.
             float offSet = Time.time - _pauseStartTime;
             _pauseStartTime = 0f;
 
@@ -100,9 +100,8 @@ namespace Cars.Achievements
             for(int i = 0; i < _carLaneStartTimes.Length; i++)
             {
                 float startTime = _carLaneStartTimes[i];
-                // The clamp keeps start times from going below zero, including idle lanes that
-                // hold 0.
-                startTime = Mathf.Clamp(startTime - offSet, 0f, float.MaxValue);
+                // Idle lanes that hold 0 stay at 0.
+                startTime = startTime > 0f ? startTime + offSet : 0f;
                 _carLaneStartTimes[i] = startTime;
             }
         }
