@@ -21,7 +21,7 @@ namespace Cars.Animation
 
 		protected virtual void Start()
 		{
-			_manifestData = _animationManifest.GetAnimationsByCategory(_manifestCategory).ToArray();
+			_manifestData = _animationManifest.GetAnimationsByCategory(_manifestCategory)?.ToArray();
 		}
 
 		/// <summary>
