@@ -110,8 +110,8 @@ namespace Cars.Animation
 		}
 		
 		/// <summary>
-		/// Returns null when the file does not exist, and FilterCategories then reads Data from
-		/// that null manifest.
+		/// Returns null when the file does not exist, and FilterCategories then has nothing
+		/// to filter.
 		/// </summary>
 		AnimationManifest LoadManifest()
 		{
@@ -134,6 +134,11 @@ namespace Cars.Animation
 		/// </summary>
 		void FilterCategories()
 		{
+			if(_manifest == null)
+			{
+				return;
+			}
+
 			for(int index = _manifest.Data.Count-1; index >= 0; index--)
 			{
 				bool inCategory = false;
