@@ -126,8 +126,8 @@ namespace Cars.ContentManagement.Fetch
 		}
 
 		/// <summary>
-		/// Deletes every file in the asset's directory and then the directory itself, not just the
-		/// one file; subfolders are not removed.
+		/// Deletes every file in the asset's directory and then the directory itself when it is left
+		/// empty, not just the one file; subfolders are not removed.
 		/// </summary>
 		private void DeleteAssetIfExists(Sytavan.Platform.Content.Asset asset)
 		{
@@ -145,7 +145,10 @@ namespace Cars.ContentManagement.Fetch
 						File.Delete(animFiles[i]);
 					}
 				}
-				Directory.Delete(directory);
+				if ( Directory.GetFileSystemEntries(directory).Length == 0 )
+				{
+					Directory.Delete(directory);
+				}
 			}
 		}
 	}
