@@ -229,7 +229,7 @@ namespace Cars.ContentManagement.Fetch
 				{
 					// A matching .bin is checked before the .zip and wins over it; completing with
 					// null means no download is needed.
-					FilteringExistingAsset.Invoke(this, new AssetEventArgs(_binPath, _bundleBinMd5, _metaData));
+					FilteringExistingAsset.Raise(this, new AssetEventArgs(_binPath, _bundleBinMd5, _metaData));
 					CompleteFetch(null);
 					yield break;
 				}
