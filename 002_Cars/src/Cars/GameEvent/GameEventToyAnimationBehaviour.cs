@@ -45,10 +45,10 @@ namespace Cars.GameEvent
 			List<AnimationManifestData> animations = _manifest.GetAnimationsByCategory(_manifestCategory);
 			
 			// couldnt find a manifest entry for the event -- just call its finished immediatly
-			if (animations == null)
+			if (animations == null || animations.Count == 0)
 			{
-				// Reports finished at once when the category is missing; an empty list raises
-				// nothing.
+				// Reports finished at once when the category is missing or holds no
+				// animations.
 				AnimationFinished.Raise();
 				return;
 			}
