@@ -30,12 +30,13 @@ namespace Cars.ModulePresentations.SceneModules
         }
 
         /// <summary>
-        /// The handler is added on every call, even while a load is pending, so repeated calls can
-        /// stack handlers until the matching scene arrives and removes one. Only the first call
+        /// The handler is removed and added again on every call, so repeated calls leave at most
+        /// one handler until the matching scene arrives and removes it. Only the first call
         /// while not loading starts a scene load.
         /// </summary>
         public void Load()
         {
+            _sceneManager.SceneModuleLoaded -= _sceneManager_SceneModuleLoaded;
             _sceneManager.SceneModuleLoaded += _sceneManager_SceneModuleLoaded;
             if (!_isLoading)
             {
