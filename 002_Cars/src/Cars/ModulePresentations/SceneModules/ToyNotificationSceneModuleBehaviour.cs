@@ -268,6 +268,7 @@ namespace Cars.ModulePresentations.SceneModules
             _lookingForToys = false;
             if (_notificationAtDisconnect == NotificationType.Plugin)
             {
+                _notificationAtDisconnect = NotificationType.None;
                 ShowPluginNotification(_toyAdapter.State == ToyState.Pluggedin);
             }
             else
