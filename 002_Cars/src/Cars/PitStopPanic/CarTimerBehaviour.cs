@@ -25,8 +25,8 @@ namespace Cars.PitStopPanic
         }
 
         /// <summary>
-        /// Sets the slider to 1 while the count starts at timer, so the two agree only when timer
-        /// is 1.
+        /// Sets the slider to 1 while the count starts at timer; the slider shows the count as a
+        /// fraction of timer.
         /// </summary>
         public void InitializeTimer(float timer, float timeDepletionRate)
         {
@@ -50,7 +50,7 @@ namespace Cars.PitStopPanic
             {
                 // For example, timer 1 and rate 0.5 drain to zero in about 2 seconds.
                 _currentTimer -= _timerDepletionRate * Time.deltaTime;
-                _carTimer.value = _currentTimer;
+                _carTimer.value = _currentTimer / _repairTime;
                 // The count is compared to a small margin rather than exactly zero.
                 if (_currentTimer < .001)
                 {
