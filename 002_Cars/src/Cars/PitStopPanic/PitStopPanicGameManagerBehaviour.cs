@@ -207,7 +207,10 @@ namespace Cars.PitStopPanic
                 {
                     _carQueueWaitingToSpawn -= 1;
                 }
-                SpawnCar();
+                if (_numberOfCarsInPit < _numberOfCarsForStrategy)
+                {
+                    SpawnCar();
+                }
             }
         }
 
