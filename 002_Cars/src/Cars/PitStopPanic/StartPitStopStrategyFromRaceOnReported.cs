@@ -48,12 +48,11 @@ namespace Cars.PitStopPanic
 
         void CreateGameStrategy()
         {
-            // Ratio of the pit threshold to actual collisions, e.g. threshold 3 with 6 collisions
-            // gives 0.5; no collisions give zero repairs.
-            float collisionScalar = _raceManager.PlayerCollisionCount <= 0 ? 0 : (float)_raceManager.TrackData.NumberOfCollisionsForPit / (float)_raceManager.PlayerCollisionCount;
-            // Same ratio for distance; a zero or negative distance driven gives zero, which avoids
-            // division by zero.
-            float drivingDistanceScalar = _raceManager.DistanceSinceLastPit <= 0 ? 0 : (float)_raceManager.TrackData.DistanceToPit / (float)_raceManager.DistanceSinceLastPit;
+            // Ratio of actual collisions to the pit threshold, e.g. 3 collisions with threshold 6
+            // gives 0.5; a threshold of zero, which never calls a pit, gives zero repairs.
+            float collisionScalar = _raceManager.TrackData.NumberOfCollisionsForPit <= 0 ? 0 : (float)_raceManager.PlayerCollisionCount / (float)_raceManager.TrackData.NumberOfCollisionsForPit;
+            // Same ratio for distance.
+            float drivingDistanceScalar = _raceManager.TrackData.DistanceToPit <= 0 ? 0 : (float)_raceManager.DistanceSinceLastPit / (float)_raceManager.TrackData.DistanceToPit;
 
             _repairs = new List<RepairType>();
             AddRepairTypes(_collisionRepairs, collisionScalar);
