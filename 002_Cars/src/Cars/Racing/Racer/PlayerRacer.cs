@@ -51,6 +51,7 @@ namespace Cars.Racing.Racer
 			_boostTimer = 0;
 			_totalBoostTime = 0;
 			_trackPosition = 0;
+			_hasFinishedRace = false;
 
 			_allowLocatorUpdates = false;
 		}
