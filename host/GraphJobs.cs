@@ -91,7 +91,8 @@ namespace Host
 			SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("  scene loaded: {0} ({1})", scene.name, mode);
 			var graph = NewGraph(new GameObject("Flow").AddComponent<SendReportBehaviour>());
 			DontDestroy(graph.agent);
-			Report("load Garage", graph.Run(NewTask<LoadSceneActionTask>("_sceneToLoad", "Garage", "_loadSceneMode", LoadSceneMode.Single)));
+			var loaded = graph.Run(NewTask<LoadSceneActionTask>("_sceneToLoad", "Garage", "_loadSceneMode", LoadSceneMode.Single));
+			Report("load Garage", loaded);
 			var async = NewTask<LoadSceneActionTask>("_sceneToLoad", "Menu", "_loadSceneMode", LoadSceneMode.Additive, "_loadSceneAsync", true);
 			Report("load Menu beside it in the background", graph.Run(async));
 			EngineLoop.RunUntil(() => !async.isRunning, 2f);
@@ -116,7 +117,7 @@ namespace Host
 			EngineLoop.Frames(3);
 			Report("set the drive state to racing", graph.Run(NewTask<SetDriveSceneStateActionTask>("_driveSceneStateChanger", driveData, "_driveSceneState", DriveState.Racing)));
 			Report("scenes", SceneNames());
-			return kept && SceneManager.GetActiveScene().name == "Drive" && driveData.DriveSceneState == DriveState.Racing ? 0 : 1;
+			return loaded == NodeCanvas.Status.Success && kept && SceneManager.GetActiveScene().name == "Drive" && driveData.DriveSceneState == DriveState.Racing ? 0 : 1;
 		}
 
 		private static void DontDestroy(Component component)

@@ -39,7 +39,17 @@ namespace Cars.SMActionTasks.SceneActions
             }
             else
             {
+                if (_unloadPrevScene)
+                {
+                    RegisterForSceneLoadedEvent();
+                }
+
                 SceneManager.LoadScene(_sceneToLoad, _loadSceneMode);
+
+                if (!_unloadPrevScene)
+                {
+                    EndAction(true);
+                }
             }
         }
 
