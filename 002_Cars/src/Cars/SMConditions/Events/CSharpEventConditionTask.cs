@@ -45,10 +45,10 @@ namespace Cars.SMConditions.Events
                 _argsType = EventWrapper.value.CachedInstance.GetType().GetEvent(EventWrapper.value.EventName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
                 .EventHandlerType.GetMethod("Invoke", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetParameters()[1].ParameterType;
                 // The blackboard variable gets the type of the named property on that args type.
-                _parameterType = _argsType.GetProperty(EventWrapper.value.PropertyName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).PropertyType;
+                _parameterType = _argsType.GetProperty(EventWrapper.value.PropertyName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)?.PropertyType;
             }
 
-            if (_shouldSaveParameterValue && !string.IsNullOrEmpty(EventWrapper.value.PropertyName))
+            if (_shouldSaveParameterValue && !string.IsNullOrEmpty(EventWrapper.value.PropertyName) && _parameterType != null)
             {
                 // The variable is named from event and property, so event Ended with property Code
                 // becomes Ended_Code.
@@ -64,7 +64,7 @@ namespace Cars.SMConditions.Events
 
         private void Value_ReceivedEvent(object sender, EventArgs e)
         {
-            if (_shouldSaveParameterValue)
+            if (_shouldSaveParameterValue && _saveAsVariable != null)
             {
                 PropertyInfo propertyInfo = _argsType.GetProperty(_wrapper.PropertyName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
                 // The property is read from the live args object each time the event fires.
