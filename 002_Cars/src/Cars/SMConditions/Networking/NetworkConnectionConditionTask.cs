@@ -25,12 +25,13 @@ namespace Cars.SMConditions.Networking
         private static bool _checkStarted;
         private static bool _checkComplete;
         private static float _lastPingTime;
+        private static WWW _request;
 
         protected override bool OnCheck()
         {
             // The pings-per-second value is used as the minimum number of seconds between
             // requests.
-            if (!_checkStarted && Time.time - _lastPingTime > _pingsPerSecond.value)
+            if ((!_checkStarted || _request == null || _request.isDone) && Time.time - _lastPingTime > _pingsPerSecond.value)
             {
                 _checkStarted = true;
                 _lastPingTime = Time.time;
@@ -52,6 +53,7 @@ namespace Cars.SMConditions.Networking
         private IEnumerator CheckConnection()
         {
             WWW www = new WWW("https://www.bing.com/");
+            _request = www;
             yield return www;
             if (www.isDone)
             {
