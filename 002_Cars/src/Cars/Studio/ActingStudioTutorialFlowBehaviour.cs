@@ -78,6 +78,7 @@ namespace Cars.Studio
 			// never doubles a subscription and never advances two pages per tap.
 			RegisterNextPrevButtons();
 
+			bool wasRunning = _animator.GetBool("on");
 			_tutorialIndex = 0;
 			_animator.SetTrigger(_studioTrigger);
 			_animator.SetBool("on", true);
@@ -89,6 +90,8 @@ namespace Cars.Studio
 			// The current interactable states are captured here and restored by
 			// ResetControlButtons when the last page is passed, so this must run before any page
 			// disables buttons.
+			if (wasRunning)
+				ResetControlButtons();
 			StoreOriginalControlButtonConfig();
 		}
 
