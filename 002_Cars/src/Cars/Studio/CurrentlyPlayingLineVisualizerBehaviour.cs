@@ -76,7 +76,10 @@ namespace Cars.Studio
             _currentIndex = 0;
 
             _bundleSequencePlayer.AnimationFinished -= BundleSequencePlayer_AnimationFinished;
-            _currentDraggable.Animator.SetBool("playing", false);
+            if (_currentDraggable != null)
+            {
+                _currentDraggable.Animator.SetBool("playing", false);
+            }
         }
 
         #endregion Handler Methods
