@@ -126,10 +126,9 @@ namespace Cars.Studio
         /// </summary>
         private string GetFormattedText(string text)
         {
-            // Compares only the first 6 characters of the language names, and throws if the
-            // current language name is shorter than 6.
-            if (I2.Loc.LocalizationManager.CurrentLanguage.Substring(0, 6) == SystemLanguage.Japanese.ToString().Substring(0, 6)
-                || I2.Loc.LocalizationManager.CurrentLanguage.Substring(0, 6) == SystemLanguage.ChineseSimplified.ToString().Substring(0, 6))
+            // Compares only the first 6 characters of the language names.
+            if (I2.Loc.LocalizationManager.CurrentLanguage.StartsWith(SystemLanguage.Japanese.ToString().Substring(0, 6), StringComparison.Ordinal)
+                || I2.Loc.LocalizationManager.CurrentLanguage.StartsWith(SystemLanguage.ChineseSimplified.ToString().Substring(0, 6), StringComparison.Ordinal))
             {
                 _maxCharCount = 14;
             }
