@@ -187,14 +187,15 @@ namespace Cars.ToyAdapter
         }
 
         /// <summary>
-        /// Hands the toy back to the toy box and clears the field without calling CleanUp. The
-        /// handlers therefore stay attached to the native toy. Nothing happens if either the
+        /// Hands the toy back to the toy box and clears the field after calling CleanUp. The
+        /// handlers are therefore detached from the native toy. Nothing happens if either the
         /// adapter or the toy is missing.
         /// </summary>
         public void Disconnect()
         {
             if (_toyBoxAdapter != null && _nativeToy != null)
             {
+                CleanUp();
                 _toyBoxAdapter.PutAway(_nativeToy);
                 _nativeToy = null;
             }
