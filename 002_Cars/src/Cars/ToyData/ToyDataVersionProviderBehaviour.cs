@@ -165,14 +165,14 @@ namespace Cars.ToyData
         }
 
         /// <summary>
-        /// Both parts are checked separately, so 3.10 gives false even though it is above 2.145.
+        /// The minor part only matters when the major is 2, so 3.10 gives true as it is above 2.145.
         /// With the zero version set by ResetToyData this is false until the Nordic answer arrives.
         /// </summary>
         public bool NordicAudioCRCSupport
         {
             get
             {
-                return _nordicVersion.Major >= 2 && _nordicVersion.Minor >= 145;
+                return _nordicVersion.Major > 2 || (_nordicVersion.Major == 2 && _nordicVersion.Minor >= 145);
             }
         }
 
@@ -419,7 +419,7 @@ namespace Cars.ToyData
         /// <summary>
         /// Values 1 to 8 are taken as a language code and also set the pending language. The
         /// language is read from the first decimal digit, so 3456 gives 3, French. A first digit of
-        /// 0 or 9 is not in the table and throws.
+        /// 0 or 9 is not in the table and leaves the language unknown.
         /// </summary>
         private void _lmqToyContainer_AudioCRCReceived(object sender, AudioCRCEventArgs e)
         {
@@ -439,7 +439,8 @@ namespace Cars.ToyData
             }
 
             var langNumber = uint.Parse(strCRC.Substring(0,1));
-            _toyLanguage = LanguageCodeLookup[langNumber];
+            string lang;
+            _toyLanguage = LanguageCodeLookup.TryGetValue(langNumber, out lang) ? lang : UNKNOWN;
         }
 
         private void _lmqToyContainer_WifiMACReceived(object sender, WifiMACEventArgs e)
