@@ -3,6 +3,7 @@ using System.IO;
 using Cars.ContentManagement;
 using Cars.SytavanPlatform;
 using Cars.ToyUpdate;
+using Cars.ToyUpdate.Strategies;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -34,6 +35,20 @@ namespace Cars.Tests
 		public void FirmwareUpdateJobBringsBothChipsToTheDownloadedVersions()
 		{
 			Assert.Equal(0, UpdateJobs.FirmwareUpdate(new string[0]));
+		}
+
+		[Fact]
+		public void AFirmwareUpdateWaitsWhileTheCarIsOffItsCharger()
+		{
+			var scene = UpdateJobs.Downloaded("2.175", "1.8.140", "none");
+			CoreStub.Set("batterystate", "discharging");
+			scene.Car.RequestBatteryState();
+			EngineLoop.Frames(3);
+			var strategy = UpdateJobs.Strategy<FirmwareUpdateStrategy>(scene);
+			var mark = CoreStub.Count;
+			strategy.StartUpdate();
+			EngineLoop.RunFor(5f);
+			Assert.DoesNotContain(CoreStub.Received(mark), text => text.Contains("firmwareupdate"));
 		}
 
 		[Fact]

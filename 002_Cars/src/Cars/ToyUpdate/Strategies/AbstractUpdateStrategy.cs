@@ -122,12 +122,12 @@ namespace Cars.ToyUpdate.Strategies
             // not missed; the matching unsubscribe runs at the end of this coroutine.
             SubscribeForPluginStateReceived();
             // If the adapter state is not reporting the battery state, we must collect it first
-            if (_toyAdapter.State != ToyState.FirmwareUpdate && _toyAdapter.State == ToyState.LPMode)
+            if (_toyAdapter.State != ToyState.FirmwareUpdate && _toyAdapter.State != ToyState.LPMode)
             {
                 // Reset so only a reply to these requests counts; the loop also ends if the toy
-                // leaves LPMode, since requests only work in regular toy mode.
+                // enters LPMode, since requests only work in regular toy mode.
                 _pluginStateReceived = false;
-                while (!_pluginStateReceived && _toyAdapter.State == ToyState.LPMode)
+                while (!_pluginStateReceived && _toyAdapter.State != ToyState.LPMode)
                 {
                     _toyAdapter.RequestBatteryState(); // This can only be done while in regular toy mode
                     // The request is repeated every 1.5 seconds until a plug-in state arrives or
