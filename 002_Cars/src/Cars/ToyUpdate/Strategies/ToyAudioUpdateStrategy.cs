@@ -384,7 +384,7 @@ namespace Cars.ToyUpdate.Strategies
         {
             // The firmware file is only sent when the toy's firmware version differs from the
             // asset's.
-            _audioNordicPath = IsAudioNordicLoaded() == false ?
+            _audioNordicPath = IsAudioNordicLoaded() == false && _assetManager.AssetData(AUDIO_NORDIC_FILENAME) != null ?
                 _assetManager.AssetData(AUDIO_NORDIC_FILENAME).FilePath : null;
 
             _audioImagePath = _assetManager.AssetData(AUDIO_IMAGE_FILENAME).FilePath;                
