@@ -261,7 +261,7 @@ namespace Cars.ToyUpdate
 
                 // Loop until blockCount records are read, or when blockCount is 0, until the
                 // stream ends. Each record starts on a 128 KB boundary after the first block.
-                while (blocks <= blockCount || (blockCount == 0 && stream.Position != stream.Length))
+                while (blocks <= blockCount || (blockCount == 0 && stream.Position < stream.Length))
                 {
 
                     stream.Read(instructions, 0, 28);
