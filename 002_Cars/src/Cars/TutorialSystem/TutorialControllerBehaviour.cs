@@ -90,6 +90,8 @@ namespace Cars.TutorialSystem
 
         public void StartTutorial()
         {
+            _currentTutorial = this;
+            _currentStep = 0;
             // The animator needs a trigger named after each TutorialType value.
             _tutorialAnimator.SetTrigger(_tutorialType.ToString());
             _tutorialAnimator.SetBool("on", true);
