@@ -37,6 +37,7 @@ namespace Cars.UI.DriveScene {
 
         private void Handle_ToGpsReported(object sender, System.EventArgs e) {
             if(!_transitioning) {
+                TransitioningToGPS.Raise();
                 _transitioning = true;
                 _mainAnimator.SetBool(_onBoolName, true);
                 StartCoroutine(TransitionToGPS());
