@@ -30,6 +30,8 @@ namespace Cars.UI
         [SerializeField]
         private bool _repeat;
 
+        private Coroutine _pulse;
+
         private void Awake()
         {
             // The whole colour is set here, but only alpha changes during a pulse, so RGB stays at
@@ -40,7 +42,12 @@ namespace Cars.UI
 
         private void _monitor_Reported(object sender, EventArgs e)
         {
-            StartCoroutine(PulseColor());
+            if (_pulse != null)
+            {
+                StopCoroutine(_pulse);
+            }
+
+            _pulse = StartCoroutine(PulseColor());
         }
 
         private IEnumerator PulseColor()
@@ -68,7 +75,7 @@ namespace Cars.UI
             // The loop is done by starting a fresh coroutine after the fade back.
             if (_repeat)
             {
-                StartCoroutine(PulseColor());
+                _pulse = StartCoroutine(PulseColor());
             }
         }
 
