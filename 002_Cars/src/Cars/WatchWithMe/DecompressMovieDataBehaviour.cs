@@ -116,6 +116,7 @@ namespace Cars.WatchWithMe
 
                     // File.Create overwrites an existing file, and an entry of size zero leaves an
                     // empty file.
+                    Directory.CreateDirectory(Path.GetDirectoryName(targetFile));
                     using (FileStream outputFile = File.Create(targetFile))
                     {
                         if (entry.Size > 0)
