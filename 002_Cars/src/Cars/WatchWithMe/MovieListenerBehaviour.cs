@@ -90,7 +90,10 @@ namespace Cars.WatchWithMe
 
         public void UpdateFingerprintManager()
         {
-            _movieListenerAdapter.UpdateFingerprintManager();
+            if (_movieListenerAdapter != null)
+            {
+                _movieListenerAdapter.UpdateFingerprintManager();
+            }
         }
 
         public void SetFingerprintForTime(uint timestamp, byte[] data)
@@ -139,13 +142,14 @@ namespace Cars.WatchWithMe
 
         public void StopListening()
         {
-            // The field stays set after the adapter is freed, so CreateListenerAdapter must run
+            // The field is cleared after the adapter is freed, so CreateListenerAdapter must run
             // before listening again.
             if (_movieListenerAdapter != null)
             {
                 UnregisterListener();
                 _movieListenerAdapter.StopListening();
                 _movieListenerAdapter.Destroy();
+                _movieListenerAdapter = null;
             }
 
             _forceSpeaker.RestoreSpeakerDefaults();
