@@ -228,6 +228,7 @@ namespace Drive
             _screenPosition = eventData.position;
             _normalizedPosition = GetNormalizedTouchPosition(_screenPosition);
             _initialPosition = _normalizedPosition;
+            _lastPosition = _normalizedPosition;
 
             TouchStarted.Raise(this, new PositionEventArgs
             {
