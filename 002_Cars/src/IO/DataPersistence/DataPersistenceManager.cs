@@ -59,6 +59,9 @@ namespace IO.DataPersistence {
                 // Cleared only after Write returns, so an exception from the provider leaves the
                 // flag set.
                 _needsWrite = false;
+                foreach ( var value in _persistanceEntries.Values ) {
+                    value.HasUpdate = false;
+                }
             }
         }
 
