@@ -78,7 +78,7 @@ namespace UnityEngine.Networking
 			return true;
 		}
 
-		public void Dispose()
+		public virtual void Dispose()
 		{
 		}
 	}
@@ -183,6 +183,8 @@ namespace UnityEngine.Networking
 		public void Dispose()
 		{
 			_running.Remove(this);
+			if (downloadHandler != null)
+				downloadHandler.Dispose();
 		}
 
 		private void Finish(string failure)

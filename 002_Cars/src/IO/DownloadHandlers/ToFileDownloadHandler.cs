@@ -75,6 +75,16 @@ namespace IO.DownloadHandlers
             _fileStream = null;
         }
 
+        public override void Dispose()
+        {
+            if ( _fileStream != null )
+            {
+                _fileStream.Close();
+                _fileStream = null;
+            }
+            base.Dispose();
+        }
+
         /// <summary>
         /// Closes the stream. Later chunks are still counted but not written.
         /// </summary>
