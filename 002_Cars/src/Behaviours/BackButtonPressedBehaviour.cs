@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Util;
 
@@ -41,6 +42,13 @@ namespace Behaviours
         public void AddActionListener(Action action)
         {
             _consumers.Push(action);
+        }
+
+        public void RemoveActionListener(Action action)
+        {
+            var kept = _consumers.Where(consumer => consumer != action).Reverse().ToList();
+            _consumers.Clear();
+            kept.ForEach(_consumers.Push);
         }
 
         public Action PopActionListener()

@@ -9,8 +9,11 @@ namespace ModulePresentationV2
 	/// </summary>
 	public class OnActionReceived : AbstractActiveCondition
 	{
+		private readonly IActionListenable actionListenable;
+
 		public OnActionReceived(IActionListenable actionListenable, int resolutionCode = 0) : base(resolutionCode)
 		{
+			this.actionListenable = actionListenable;
 			actionListenable.AddActionListener (MeetCondition);
 		}
 
@@ -21,6 +24,7 @@ namespace ModulePresentationV2
 
 		protected override void CleanupConditions ()
 		{
+			actionListenable.RemoveActionListener (MeetCondition);
 		}
 	}
 }

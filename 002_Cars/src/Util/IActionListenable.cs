@@ -8,5 +8,7 @@ namespace Util
 	public interface IActionListenable
 	{
 		void AddActionListener(Action action);
+
+		void RemoveActionListener(Action action);
 	}
 }
