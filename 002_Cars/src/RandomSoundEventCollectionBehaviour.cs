@@ -51,18 +51,17 @@ public class RandomSoundEventCollectionBehaviour : MonoBehaviour {
         for (int i = 0; i < _callbackEventPairs.Length; i++)
         {
 
-            // Pairs that are not unique are never handled here, so only unique collections reach
-            // PlayRandomEvent.
-            if (_callbackEventPairs[i].Callback == (EventHandlerWrapperBehaviour)sender && _callbackEventPairs[i].IsUnique)
+            // Pairs that are not unique play immediately; unique collections respect the active slot.
+            if (_callbackEventPairs[i].Callback == (EventHandlerWrapperBehaviour)sender)
             {
                 // A busy slot either queues the collection or drops it, depending on QueuePlaying.
-                if (_callbackEventPairs[i].QueuePlaying && _activeEvent != null)
+                if (_callbackEventPairs[i].IsUnique && _callbackEventPairs[i].QueuePlaying && _activeEvent != null)
                 {
                     _queuedEvents.Enqueue(_callbackEventPairs[i]);
                     return;
                 }
 
-                if(_activeEvent != null)
+                if(_callbackEventPairs[i].IsUnique && _activeEvent != null)
                 {
                     return;
                 }
