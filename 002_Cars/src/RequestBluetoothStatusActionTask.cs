@@ -46,6 +46,7 @@ public class RequestBluetoothStatusActionTask : ActionTask
 
     protected override void OnStop()
     {
+        _statusRequested = false;
         if (_bluetoothStatusProvider.value != null)
         {
             _bluetoothStatusProvider.value.BluetoothEnabled -= HandleBluetoothStatusReceived;
