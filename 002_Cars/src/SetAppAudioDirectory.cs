@@ -49,6 +49,8 @@ public class SetAppAudioDirectory : MonoBehaviour
                 PlayerPrefsAdapter.SetString(_audioPathKey.Key, Path.Combine(basePath, SystemLanguage.Spanish.ToString()));
                 break;
             case SystemLanguage.Chinese:
+            case SystemLanguage.ChineseSimplified:
+            case SystemLanguage.ChineseTraditional:
                 PlayerPrefsAdapter.SetString(_audioPathKey.Key, Path.Combine(basePath, SystemLanguage.Chinese.ToString()));
                 break;
             case SystemLanguage.Japanese:
