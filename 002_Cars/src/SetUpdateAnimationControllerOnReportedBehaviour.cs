@@ -26,6 +26,11 @@ public class SetUpdateAnimationControllerOnReportedBehaviour : MonoBehaviour
         _monitor.Reported += _monitor_Reported;
     }
 
+    private void OnDestroy()
+    {
+        _monitor.Reported -= _monitor_Reported;
+    }
+
     private void _monitor_Reported(object sender, EventArgs e)
     {
         switch (_goToState)
