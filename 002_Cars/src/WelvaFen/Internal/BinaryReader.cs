@@ -289,10 +289,14 @@ namespace WelvaFen.Internal
 
 
             object key;
-            if(UnityTypeCompatibility.IsPrimitive(keyType))
+            if(UnityTypeCompatibility.IsPrimitive(keyType) || keyType == typeof(String) || keyType.IsEnum)
             {
+                if (keyType.IsEnum && reader.Peek() == (byte)ControlSequence.IsEnum)
+                    ExpectControlSequence(ControlSequence.IsEnum, reader);
                 var keyBytes = reader.ReadUpToNextControlSequence();
                 key = CreateTypedValue(keyType, keyBytes);
+                if (keyType.IsEnum)
+                    key = Enum.Parse(keyType, (string)key);
             }
             else
             {
@@ -316,10 +320,14 @@ namespace WelvaFen.Internal
 
             var valueType = typeArgs[1];
             object value;
-            if (UnityTypeCompatibility.IsPrimitive(valueType))
+            if (UnityTypeCompatibility.IsPrimitive(valueType) || valueType == typeof(String) || valueType.IsEnum)
             {
+                if (valueType.IsEnum && reader.Peek() == (byte)ControlSequence.IsEnum)
+                    ExpectControlSequence(ControlSequence.IsEnum, reader);
                 var valueBytes = reader.ReadUpToNextControlSequence();
                 value = CreateTypedValue(valueType, valueBytes);
+                if (valueType.IsEnum && value != null)
+                    value = Enum.Parse(valueType, (string)value);
             }
             else
             {
