@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Host;
 using Sytavan;
@@ -167,6 +168,32 @@ namespace Cars.Tests
 			Assert.Equal(new[] { "c:driveheadingspeed(angle=90;speed=0.5;boost=0;drift=0;)",
 				"c:rawmotor(lmode=forward;rmode=reverse;lpower=0.8;rpower=1;)",
 				"c:setackermannsteeringparameters(angle=-20;speed=0.6;)", "c:resetyaw()" }, sent);
+		}
+
+		[Fact]
+		public void OnAPhoneInGermanTheCarStillGetsAndGivesDecimalPoints()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				var car = SdkJobs.ConnectCar();
+				LocatorSensorData locator = null;
+				car.SensorControl.SensorDataReceieved += (s, e) => locator = e.GetSensorData<LocatorSensorData>();
+				var sent = Commands(() =>
+				{
+					car.Roll(90f, 0.5f);
+					car.DriveWithRawMotors(RawMotorMode.Forward, 0.8f, RawMotorMode.Reverse, 0.25f);
+					car.SensorControl.EnableSensor(SensorControl.SensorDataType.Locator);
+				});
+				Commands(() => CoreStub.Push("sensor", "loc=1.5,-2;"));
+				Assert.Equal(new[] { "c:driveheadingspeed(angle=90;speed=0.5;boost=0;drift=0;)", "c:rawmotor(lmode=forward;rmode=reverse;lpower=0.8;rpower=0.25;)" }, sent.Take(2));
+				Assert.Equal(1.5f, locator.X);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

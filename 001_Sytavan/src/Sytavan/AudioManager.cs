@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Sytavan.Bridge;
 
 namespace Sytavan
@@ -74,13 +75,13 @@ namespace Sytavan
 			switch (e.Sistr.Name) {
 			case "auprog":
 				if (AudioProgressUpdated != null) {
-					AudioProgressUpdated (this, new AudioProgressUpdatedEventArgs (Single.Parse (e.Sistr.DataDictionary ["progress"])));
+					AudioProgressUpdated (this, new AudioProgressUpdatedEventArgs (Single.Parse (e.Sistr.DataDictionary ["progress"], CultureInfo.InvariantCulture)));
 				}
 				break;
 
 			case "auadvancedprog":
 				if (AudioAdvancedProgressUpdated != null) {
-					float progress = Single.Parse (e.Sistr.DataDictionary ["progress"]);
+					float progress = Single.Parse (e.Sistr.DataDictionary ["progress"], CultureInfo.InvariantCulture);
 					int files = Int32.Parse (e.Sistr.DataDictionary ["files"]);
 					int currentFile = Int32.Parse (e.Sistr.DataDictionary ["currentfile"]);
 					float currentFileProgress;

@@ -4,6 +4,7 @@ using Sytavan.Bridge;
 #region Using Statements
 
 using System.Collections.Generic;
+using System.Globalization;
 
 #endregion Using Statements
 
@@ -72,7 +73,7 @@ namespace Sytavan
         {
             var paramsDictionary = new Dictionary<string, string>
                                        {
-                                           { "bright", brightness.ToString()}
+                                           { "bright", brightness.ToString(CultureInfo.InvariantCulture)}
                                        };
 
             var sistr = SistrFactory.MakeCommandSistr("setbackled", paramsDictionary);
@@ -83,7 +84,7 @@ namespace Sytavan
         {
             var paramsDictionary = new Dictionary<string, string>
                                        {
-                                           { "bright", brightness.ToString()}
+                                           { "bright", brightness.ToString(CultureInfo.InvariantCulture)}
                                        };
 
             var sistr = SistrFactory.MakeCommandSistr("setheadled", paramsDictionary);
@@ -94,9 +95,9 @@ namespace Sytavan
         {
             var paramsDictionary = new Dictionary<string, string>
                                        {
-                                           { "r", r.ToString()},
-                                           { "g", g.ToString()},
-                                           { "b", b.ToString()},
+                                           { "r", r.ToString(CultureInfo.InvariantCulture)},
+                                           { "g", g.ToString(CultureInfo.InvariantCulture)},
+                                           { "b", b.ToString(CultureInfo.InvariantCulture)},
                                        };
 
             var sistr = SistrFactory.MakeCommandSistr("setbodyled", paramsDictionary);

@@ -1,6 +1,7 @@
 using P31RestKit;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace Sytavan {
@@ -76,9 +77,7 @@ namespace Sytavan {
 
             set {
                 _volume = value;
-                // The float is sent with the current culture's formatting, so a decimal volume
-                // such as 0.5 may go out as "0,5" on some locales.
-                var paramsDict = new Dictionary<string, string>() { { "vol", _volume.ToString() } };
+                var paramsDict = new Dictionary<string, string>() { { "vol", _volume.ToString(CultureInfo.InvariantCulture) } };
                 SendSistr(SistrFactory.MakeCommandSistr("setaudiovol", paramsDict));
             }
         }
@@ -161,7 +160,7 @@ namespace Sytavan {
         /// <summary>Set R2-D2's head rotation.</summary>
         /// <param name="newHeadRotation">head roation, from -60 (right) to 60 (left).</param>
         public void SetHeadRotation(float newHeadRotation) {
-            var parametersDict = new Dictionary<string, string>() { { "heading", newHeadRotation.ToString() } };
+            var parametersDict = new Dictionary<string, string>() { { "heading", newHeadRotation.ToString(CultureInfo.InvariantCulture) } };
             SendSistr(SistrFactory.MakeCommandSistr("setheadposition", parametersDict));
         }
 
@@ -176,9 +175,9 @@ namespace Sytavan {
         /// <param name="blue">LED value for blue, from 0-1.</param>
         public void SetFrontRGB(float red, float green, float blue) {
             var parametersDict = new Dictionary<string, string>() {
-                { "r", red.ToString() },
-                { "g", green.ToString() },
-                { "b", blue.ToString() }
+                { "r", red.ToString(CultureInfo.InvariantCulture) },
+                { "g", green.ToString(CultureInfo.InvariantCulture) },
+                { "b", blue.ToString(CultureInfo.InvariantCulture) }
             };
             SendSistr(SistrFactory.MakeCommandSistr("setbodyled", parametersDict));
         }
@@ -189,9 +188,9 @@ namespace Sytavan {
         /// <param name="blue">LED value for blue, from 0-1.</param>
         public void SetBackRGB(float red, float green, float blue) {
             var parametersDict = new Dictionary<string, string>() {
-                { "r", red.ToString() },
-                { "g", green.ToString() },
-                { "b", blue.ToString() }
+                { "r", red.ToString(CultureInfo.InvariantCulture) },
+                { "g", green.ToString(CultureInfo.InvariantCulture) },
+                { "b", blue.ToString(CultureInfo.InvariantCulture) }
             };
             SendSistr(SistrFactory.MakeCommandSistr("setbackled", parametersDict));
         }
@@ -199,14 +198,14 @@ namespace Sytavan {
         /// <summary>Set R2-D2's Holoprojector brightness.</summary>
         /// <param name="brightness">brightness, from 0-1.</param>
         public void SetHoloLensBrightness(float brightness) {
-            var parametersDict = new Dictionary<string, string>() { { "bright", brightness.ToString() } };
+            var parametersDict = new Dictionary<string, string>() { { "bright", brightness.ToString(CultureInfo.InvariantCulture) } };
             SendSistr(SistrFactory.MakeCommandSistr("setholoprojled", parametersDict));
         }
 
         /// <summary>Set R2-D2's head/logic interface brightness.</summary>
         /// <param name="brightness">brightness, from 0-1.</param>
         public void SetLogicDisplaysBrightness(float brightness) {
-            var parametersDict = new Dictionary<string, string>() { { "bright", brightness.ToString() } };
+            var parametersDict = new Dictionary<string, string>() { { "bright", brightness.ToString(CultureInfo.InvariantCulture) } };
             SendSistr(SistrFactory.MakeCommandSistr("setlogicdisplayled", parametersDict));
         }
 
@@ -283,9 +282,8 @@ namespace Sytavan {
             switch (toyReceivedResponseEventArgs.Response.Type) {
                 case Response.ResponseType.GetHeadPosition:
                     if (HeadRotationReceived != null) {
-                        // float.Parse throws if "heading" is missing or not numeric, and it parses
-                        // with the current culture.
-                        HeadRotationReceived(this, new HeadRotationReceivedEventArgs(float.Parse(toyReceivedResponseEventArgs.Response.Data["heading"])));
+                        // float.Parse throws if "heading" is missing or not numeric.
+                        HeadRotationReceived(this, new HeadRotationReceivedEventArgs(float.Parse(toyReceivedResponseEventArgs.Response.Data["heading"], CultureInfo.InvariantCulture)));
                     }
                     break;
 
