@@ -69,8 +69,6 @@ namespace Cars.SMActionTasks.SceneActions
             // stays as it was.
             if (nextScene.IsValid())
             {
-                string prevScene = SceneManager.GetActiveScene().name;
-
                 SceneManager.SetActiveScene(nextScene);
             }
 
