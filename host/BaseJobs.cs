@@ -229,6 +229,20 @@ namespace Host
 			return EngineLoop.Errors.Count;
 		}
 
+		/// <summary>Taps a tutorial's Next once for each page after the first and prints each page
+		/// it shows.</summary>
+		public static List<string> PageThrough(SendReportBehaviour next, int pages, Func<string> shown)
+		{
+			var seen = new List<string>();
+			for (var i = 1; i < pages; i++)
+			{
+				next.SendReport();
+				seen.Add(shown());
+				Console.WriteLine(seen.Last());
+			}
+			return seen;
+		}
+
 		public static void PressBack()
 		{
 			Console.WriteLine("back pressed");

@@ -408,13 +408,7 @@ namespace Host
 			go.SetActive(true);
 			Func<string> shown = () => step.text + ": " + description.text + " [" + string.Join(" ", parts.Where(p => p.activeSelf).Select(p => p.name)) + "]";
 			Console.WriteLine(shown());
-			var seen = new List<string>();
-			for (var i = 1; i < pages.Length; i++)
-			{
-				next.SendReport();
-				seen.Add(shown());
-				Console.WriteLine(seen.Last());
-			}
+			var seen = BaseJobs.PageThrough(next, pages.Length, shown);
 			prev.SendReport();
 			Console.WriteLine("back: " + shown());
 			next.SendReport();

@@ -467,13 +467,7 @@ namespace Host
 			Console.WriteLine("the studio opens for the first time");
 			animatedIn.SendReport();
 			Console.WriteLine(shown());
-			var seen = new List<string>();
-			for (var i = 1; i < pages.Length; i++)
-			{
-				next.SendReport();
-				seen.Add(shown());
-				Console.WriteLine(seen.Last());
-			}
+			var seen = BaseJobs.PageThrough(next, pages.Length, shown);
 			next.SendReport();
 			var done = ValneRen.PlayerPrefsAdapter.GetBool(ValneRen.Tutorial.ActingStudio);
 			Console.WriteLine("done: {0}, controls back: [{1}]", done, string.Join(" ", controls.Where(c => c.interactable).Select(c => c.name)));
