@@ -357,11 +357,10 @@ namespace Cars.Animation
         /// <summary>
         /// Writes one copy of each source animation per language folder, patched with that
         /// language's sound id. Lookup tables and language folders are matched by their index in
-        /// languageDirs.
+        /// languageDirs. Each language gets its own folder under animationOutputDir.
         /// </summary>
-        public void GenerateLocalizedAnimations (string animationSourceDir, string languagesDir)
+        public void GenerateLocalizedAnimations (string animationSourceDir, string languagesDir, string animationOutputDir)
         {
-            string animationOutputDir = "/Users/devuser/git/cars-lmq/RobotAnimations/LocalizedAnimations/";
             Dictionary<string, string> animFilenamePathDictionary = CreateFilenameAndPathDictionary (animationSourceDir);
             string[] languageDirs = Directory.GetDirectories (languagesDir);
             List<Dictionary<string, UInt16>> languageLookupDictionaries = new List<Dictionary<string, UInt16>> ();
@@ -375,8 +374,9 @@ namespace Cars.Animation
                     string languageDirName = new DirectoryInfo (languageDirs [i]).Name;
                     Debug.Log ("LANGUAGE: " + languageDirName);
                     string languageOutputPath = Path.Combine (animationOutputDir, languageDirName);
+                    IOUtils.CreateDirectoryIfNonExistent (languageOutputPath);
                     languageOutputPath = Path.Combine (languageOutputPath, animation.Key + ".bin");
-                    byte[] newAnimationFile = WriteNewAnimationFile (animationByteArray, languageLookupDictionaries [i], animation.Key);
+                    byte[] newAnimationFile = WriteNewAnimationFile ((byte[])animationByteArray.Clone (), languageLookupDictionaries [i], animation.Key);
                     File.WriteAllBytes (languageOutputPath, newAnimationFile);
                 }
             }
