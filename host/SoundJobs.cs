@@ -36,7 +36,7 @@ namespace Host
 			var go = Inactive("Sounds");
 			Add<LoadAudioBankBehaviour>(go, "_languageAudioBankName", Items(typeof(LoadAudioBankBehaviour), "LanguageAudioBankName",
 				new object[] { "Language", SystemLanguage.English, "BankName", "English_Soundbank.bnk" }));
-			var greeting = Add<LocalizedAkAmbient>(Inactive("Greeting", go), "eventID", 1001);
+			var greeting = Add<LocalizedAkAmbient>(Inactive("Greeting", go), "eventID", 1001, "postOnStart", true);
 			greeting.gameObject.AddComponent<AkGameObj>();
 			var button = Add<SendReportBehaviour>(go);
 			var chime = Add<AkAmbient>(Inactive("Chime", go), "eventID", 1002);
@@ -75,7 +75,7 @@ namespace Host
 			speaker.ForceToSpeaker();
 			speaker.RestoreSpeakerDefaults();
 			Console.WriteLine("  level {0}, saved {1}", AkSoundEngine.RTPCValues["SoundFX_Volume"], ValneRen.PlayerPrefsAdapter.GetInt(ValneRen.Settings.SoundFX_Volume));
-			return AkSoundEngine.Posted.Count - posted == 6 && greeting.eventID == (Application.systemLanguage == SystemLanguage.French ? 3001 : Application.systemLanguage == SystemLanguage.English ? 2001 : 1001) ? 0 : 1;
+			return AkSoundEngine.Posted.Count - posted == 7 && AkSoundEngine.Posted[posted] == greeting.eventID + " on Greeting" && greeting.eventID == (Application.systemLanguage == SystemLanguage.French ? 3001 : Application.systemLanguage == SystemLanguage.English ? 2001 : 1001) ? 0 : 1;
 		}
 	}
 }

@@ -149,9 +149,14 @@ public class AkEvent : MonoBehaviour
 
 	public AkEventCallbackData m_callbackData;
 
-	/// <summary>Registers the event's triggers; this stand-in has none of its own.</summary>
+	/// <summary>Set by a scene whose event is triggered by its object's start, the one trigger
+	/// this stand-in plays.</summary>
+	public bool postOnStart;
+
 	protected void Start()
 	{
+		if (postOnStart)
+			HandleEvent(null);
 	}
 
 	/// <summary>Posts the event on the object, as its trigger does; the methods named in its

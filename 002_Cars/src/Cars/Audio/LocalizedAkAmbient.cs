@@ -38,8 +38,6 @@ namespace Cars.Audio
 
         private new void Start()
         {
-            base.Start();
-
             if (_localizationUtil == null)
             {
                 _localizationUtil = new AkEventLocalizationUtil();
@@ -68,12 +66,15 @@ namespace Cars.Audio
 				ambient.enabled = true;
 			}
 
-            // Localization runs after base.Start, and it is skipped when the lookup returns 0.
+            // Localization runs before base.Start, which may post the event, and it is skipped
+            // when the lookup returns 0.
             uint localizedEventId = _localizationUtil.GetLocalizedEventID((uint)eventID);
             if (localizedEventId != 0)
             {
                 eventID = (int)localizedEventId;
             }            
+
+            base.Start();
         }
 
         public override void HandleEvent(GameObject in_gameObject)
