@@ -90,6 +90,25 @@ namespace Cars.Tests
 		}
 
 		[Fact]
+		public void AClosedScreensCarHearsNoMoreFromTheCar()
+		{
+			var car = ConnectionJobs.BuildApp();
+			ConnectionJobs.Connect(car);
+			var screen = Add<Cars.ToyAdapter.LMQToyAdapterContainerBehaviour>(Inactive("Screen"));
+			screen.gameObject.SetActive(true);
+			int saved = 0, heardWhenClosed = 0;
+			car.ConfigurationSaved += (s, e) => saved++;
+			screen.ConfigurationSaved += (s, e) => heardWhenClosed++;
+			Object.Destroy(screen.gameObject);
+			EngineLoop.Frame();
+			var mark = CoreStub.Count;
+			car.SaveConfiguration();
+			SdkJobs.Settle(mark);
+			Assert.Equal(1, saved);
+			Assert.Equal(0, heardWhenClosed);
+		}
+
+		[Fact]
 		public void ToyDataJobCollectsTheCarsData()
 		{
 			Assert.Equal(0, ConnectionJobs.ToyData(new string[0]));

@@ -507,6 +507,7 @@ namespace Cars.ToyAdapter
                 _toyAdapter.PendingUpdatesReceived -= _toyAdapter_PendingUpdateFlagsReceived;
                 _toyAdapter.AudioCRCReceived -= _toyAdapter_AudioCRCReceived;
                 _toyAdapter.WifiMACReceived -= _toyAdapter_WifiMACReceived;
+                _toyAdapter.ConfigurationSaved -= _toyAdapter_ConfigurationSaved;
                 _toyAdapter.CollisionDetected -= _toyAdapter_CollisionDetected;
                 _toyAdapter.ManeuverDetected -= _toyAdapter_OnManeuverDetected;
                 _toyAdapter.LastAudioBlockWrittenReceived -= _toyAdapter_LastAudioBlockWrittenReceived;
