@@ -75,5 +75,25 @@ namespace Cars.Tests
 			Assert.Equal(1, scene.Race.PlayerCollisionCount);
 			Assert.Equal(0, required);
 		}
+
+		[Fact]
+		public void OpponentsFinishingWhileThePlayerIsInThePitLeaveTheFirstAsWinner()
+		{
+			var scene = RaceJobs.BuildRace(2);
+			var wins = 0;
+			scene.Race.OpponentWins += (s, e) => wins++;
+			scene.Root.SetActive(true);
+			EngineLoop.Frame();
+			scene.Race.SetTrackData(scene.Track);
+			Cars.Racing.Racer.AbstractRacer first = null;
+			foreach (var racer in scene.Race.Racers)
+				racer.FinishedRace += (s, e) => first = first ?? (Cars.Racing.Racer.AbstractRacer)s;
+			scene.Race.StartGame();
+			scene.Race.StartPitStop();
+			Assert.True(EngineLoop.RunUntil(() => scene.Race.Racers.Count(r => r.HasFinishedRace) == 2, 300f));
+			Assert.True(scene.Race.InPit);
+			Assert.Equal(1, wins);
+			Assert.Same(first, scene.Race.WinningRacer);
+		}
 	}
 }

@@ -85,6 +85,7 @@ namespace Cars.Racing
 			_trackData = trackData;
 
 			_racers = new List<AbstractRacer>();
+			_winningRacer = null;
 			_player = new PlayerRacer(_speedDataProvider);
 			// The player stays paused until StartGame so sensor updates before the start never
 			// move it.
@@ -200,11 +201,14 @@ namespace Cars.Racing
 		}
 
 		/// <summary>
-		/// The first finisher is recorded as winner; a later finisher would overwrite it, though
-		/// FinishRace has then already stopped updates.
+		/// The first finisher is recorded as winner; a later finisher, in the same frame or while
+		/// the player is in the pit, changes nothing.
 		/// </summary>
 		private void Handle_FinishedRace(object sender, EventArgs e)
 		{
+			if (_winningRacer != null)
+				return;
+
 			_winningRacer = sender as AbstractRacer;
 
 			if (_winningRacer is PlayerRacer)
