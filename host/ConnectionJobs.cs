@@ -29,7 +29,7 @@ namespace Host
 				yield return new Job("appcommands", "the app's commands reach the car and its replies come back", AppCommands);
 				yield return new Job("toydata", "the app collects the car's versions, address, language and Wi-Fi login", ToyData);
 				yield return new Job("battery", "the car's battery level and charger", Battery);
-				yield return new Job("captouch", "touching the car is ignored while it drives", CapTouch);
+				yield return new Job("captouch", "touching the car is ignored while it drives; the drive screen closes after the car is put away", CapTouch);
 				yield return new Job("sensordata", "position, speed, heading and acceleration from the car's sensors", SensorData);
 			}
 		}
@@ -228,7 +228,12 @@ namespace Host
 			driving.Drive(0f);
 			Console.WriteLine("stopped, touch on: " + CoreStub.Get("enablecaptouch.enable"));
 			SdkJobs.Settle(mark);
-			return CoreStub.Received(mark).Count(t => t.StartsWith("c:enablecaptouch")) == 3 ? 0 : 1;
+			Console.WriteLine("the car is put away, then the drive screen closes");
+			car.Disconnect();
+			UnityEngine.Object.Destroy(go);
+			EngineLoop.Frame();
+			Console.WriteLine("  errors: " + EngineLoop.Errors.Count);
+			return CoreStub.Received(mark).Count(t => t.StartsWith("c:enablecaptouch")) == 3 && EngineLoop.Errors.Count == 0 ? 0 : 1;
 		}
 
 		public static int SensorData(string[] args)

@@ -406,14 +406,12 @@ namespace Cars.ToyAdapter
             }
         }
 
-        /// <summary>
-        /// Unlike most commands, this one and the methods below up to
-        /// SubscribeManeuverAsyncNotification have no null check. Calling any of them with no toy
-        /// attached throws NullReferenceException.
-        /// </summary>
         public void SaveConfiguration()
         {
-            _nativeToy.SaveConfiguration();
+            if (_nativeToy != null)
+            {
+                _nativeToy.SaveConfiguration();
+            }
         }
 
         private void _nativeToy_LastAudioBlockWrittenReceived(object sender, LMQToy.LastAudioBlockWrittenEventArgs e)
@@ -426,7 +424,10 @@ namespace Cars.ToyAdapter
 
         public void ClearPendingUpdateFlags()
         {
-            _nativeToy.SendSistr(ClearUpdateFlagsSistr);
+            if (_nativeToy != null)
+            {
+                _nativeToy.SendSistr(ClearUpdateFlagsSistr);
+            }
         }
 
         /// <summary>
@@ -437,27 +438,42 @@ namespace Cars.ToyAdapter
         public void ConfigureCollisionDetection(int method = 2, int xThreshold = 180, int xSpeed = 130,
                                                                 int yThreshold = 180, int ySpeed = 130, int deadTime = 100)
         {
-            _nativeToy.ConfigureCollisionDetection(method, xThreshold, xSpeed, yThreshold, ySpeed, deadTime);
+            if (_nativeToy != null)
+            {
+                _nativeToy.ConfigureCollisionDetection(method, xThreshold, xSpeed, yThreshold, ySpeed, deadTime);
+            }
         }
 
         public void EnableCollisionDetection()
         {
-            _nativeToy.EnableCollisionDetection();
+            if (_nativeToy != null)
+            {
+                _nativeToy.EnableCollisionDetection();
+            }
         }
 
         public void DisableCollisionDetection()
         {
-            _nativeToy.DisableCollisionDetection();
+            if (_nativeToy != null)
+            {
+                _nativeToy.DisableCollisionDetection();
+            }
         }
 
         public void EnableCapacitiveTouch(bool enable)
         {
-            _nativeToy.EnableCapacitiveTouch(enable);
+            if (_nativeToy != null)
+            {
+                _nativeToy.EnableCapacitiveTouch(enable);
+            }
         }
 
         public void SubscribeManeuverAsyncNotification(ManeuverConfigData[] data)
         {
-            _nativeToy.SubscribeManeuverAsyncNotification(data);
+            if (_nativeToy != null)
+            {
+                _nativeToy.SubscribeManeuverAsyncNotification(data);
+            }
         }
 
 
